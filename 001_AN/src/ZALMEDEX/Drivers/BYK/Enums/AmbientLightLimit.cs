@@ -1,0 +1,11 @@
+namespace ZALMEDEX.Drivers.BYK.Enums
+{
+    /// <summary>
+    /// The underlying type is ushort, which matches the values carried by the command protocol.
+    /// </summary>
+    public enum AmbientLightLimit : ushort
+    {
+        FACTORY = 0,
+        CCIC = 1,
+    }
+}

@@ -1,0 +1,36 @@
+using Newtonsoft.Json;
+
+using AN.Drivers.Variable.Driver;
+
+namespace AN.Drivers.Variable.Commands.CommandData
+{
+    /// <summary>
+    /// Reply for a single worklist item.
+    /// </summary>
+    internal class WorklistGetItemResultCommandData : WorklistBaseCommandData
+    {
+        public string Name { get; set; }
+
+        [JsonProperty(PropertyName = "lbl1")]
+        public string Label1 { get; set; }
+
+        [JsonProperty(PropertyName = "lbl2")]
+        public string Label2 { get; set; }
+
+        /// <summary>
+        /// Id and Order default to -1. A reply missing them can then be told apart from id or order
+        /// 0.
+        /// </summary>
+        public int Id { get; set; } = -1;
+
+        public int Order { get; set; } = -1;
+
+        [JsonProperty(PropertyName = "has_msmt")]
+        public int HasMeasurement { get; set; }
+
+        public override string ToString()
+        {
+            return $@"cmd: {Cmd}, Name: {Name}, lbl1: {Label1}, lbl2: {Label2}, Id: {Id}, Order: {Order}, HasMeasurement: {HasMeasurement}";
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using AN.Drivers.Variable.Commands.BaseCommands;
+using AN.Drivers.Variable.Commands.CommandData;
+using AN.Drivers.Variable.Enums;
+using AN.Drivers.Variable.Info;
+
+namespace AN.Drivers.Variable.Commands
+{
+    /// <summary>
+    /// Writes only the settings given as non-null arguments and then checks the device's echoed
+    /// settings.
+    /// </summary>
+    internal class SetSettingsCommand : SingleCommand<bool>
+    {
+        private readonly string _wliKey1;
+        private readonly string _wliKey2;
+        private readonly int? _userCalibrationLimit;
+        private readonly int? _userVerificationLimit;
+
+        public override bool HasMultilineResponse
+        {
+            get { return false; }
+        }
+
+        public SetSettingsCommand(VariableConnection connection, string worklistItemLabel1 = null, string worklistItemLabel2 = null, int? userCalibrationLimit = null, int? userVerificationLimit = null) : base(connection, 2)
+        {
+            _wliKey1 = worklistItemLabel1;
+            _wliKey2 = worklistItemLabel2;
+            _userCalibrationLimit = userCalibrationLimit;
+            _userVerificationLimit = userVerificationLimit;
+        }
+
+        public override string CommandDescription
+        {
+            get { return "This command updates settings on the device"; }
+        }
+
+        public override DriverCommand DriverCommand
+        {
+            get { return DriverCommand.SetSettings; }
+        }
+
+        protected override BaseCommandData GetCommandData()
+        {
+            return new SettingsCommandData
+            {
+                WorklistItemKey1 = _wliKey1,
+                WorklistItemKey2 = _wliKey2,
+                UserCalibrationLimit = _userCalibrationLimit,
+                UserVerificationLimit = _userVerificationLimit
+            };
+        }
+
+        /// <summary>
+        /// Each supplied value overwrites the result, so only the last non-null value checked
+        /// decides the outcome. With no values supplied, the result keeps its default.
+        /// </summary>
+        protected override bool SetResult(string[] jsonResponse)
+        {
+            var sett = BaseCommandData.DeserializeOneLine<SettingsCommandData>(jsonResponse);
+            if (_wliKey1 != null)
+            {
+                Result = string.Equals(_wliKey1, sett.WorklistItemKey1);
+            }
+            if (_wliKey2 != null)
+            {
+                Result = string.Equals(_wliKey2, sett.WorklistItemKey2);
+            }
+            if (_userCalibrationLimit != null)
+            {
+                Result = _userCalibrationLimit == sett.UserCalibrationLimit;
+            }
+            if (_userVerificationLimit != null)
+            {
+                Result = _userVerificationLimit == sett.UserVerificationLimit;
+            }
+            return Result;
+        }
+    }
+}

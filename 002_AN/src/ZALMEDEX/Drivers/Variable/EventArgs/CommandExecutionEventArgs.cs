@@ -1,0 +1,20 @@
+using System;
+using ZALMEDEX.Drivers.Variable.Info;
+
+namespace ZALMEDEX.Drivers.Variable.EventArgs
+{
+    /// <summary>
+    /// Exception stays null when the command succeeded.
+    /// </summary>
+    public class CommandExecutionEventArgs : InstrumentEventArgs
+    {
+        public string Command { get; }
+        public Exception Exception { get; }
+
+        public CommandExecutionEventArgs(VariableConnection connection, string commandName, Exception exception = null) : base(connection)
+        {
+            this.Command = commandName;
+            this.Exception = exception;
+        }
+    }
+}

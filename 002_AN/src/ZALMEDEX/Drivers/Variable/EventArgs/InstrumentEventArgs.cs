@@ -1,0 +1,18 @@
+using System;
+using ZALMEDEX.Drivers.Variable.Info;
+
+namespace ZALMEDEX.Drivers.Variable.EventArgs
+{
+    /// <summary>
+    /// Base for instrument events; Connection is settable only from derived or internal code.
+    /// </summary>
+    public class InstrumentEventArgs : System.EventArgs
+    {
+        public VariableConnection Connection { get; protected internal set; }
+
+        public InstrumentEventArgs(VariableConnection connection)
+        {
+            this.Connection = connection;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using System.Collections.Generic;
+
+namespace AN.InstrumentManager.UI.ViewModels
+{
+    /// <summary>
+    /// Print request carrying SVG documents as strings.
+    /// </summary>
+    public class PrintSvgLabelRequest
+    {
+        /// <summary>
+        /// Serialised as the enum member's name rather than its number.
+        /// </summary>
+        [JsonConverter(typeof(StringEnumConverter))]
+        public PrintOrientationViewModel Orientation { get; set; }
+        public IEnumerable<string> SvgDocs { get; set; }
+    }
+}

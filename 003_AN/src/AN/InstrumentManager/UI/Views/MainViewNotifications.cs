@@ -1,0 +1,33 @@
+using AN.IM.Shared.Logger;
+using AN.InstrumentManager.Common.Translations;
+using AN.InstrumentManager.Common.EventArgs;
+using AN.InstrumentManager.UI.Helpers;
+using AN.InstrumentManager.UI.Models;
+
+namespace AN.InstrumentManager.UI.Views
+{
+    public partial class MainView
+    {
+        /// <summary>
+        /// Runs the sync synchronously on the caller's thread and shares the window's token, so
+        /// closing the window cancels it.
+        /// </summary>
+        private void OnSynchronize(object sender, InstrumentEventArgs e)
+        {
+            SetBlueNotifyIcon(_logger);
+
+            var (success, msg) = WorklistHelper.Synchronize(e.Instrument, e.InstrumentDriver, _logger, _tokenSource);
+            if (success)
+            {
+                ShowInfo(msg);
+            }
+            else
+            {
+                ShowError(msg);
+            }
+
+            // Goes back to green or red after the sync, whether it succeeded or failed.
+            ResetNotifyIcon(_logger);
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ZALMEDEX.MM.Mix.Process
+{
+    public class MixLayer
+    {
+        public int Number { get; set; }
+        public int SelectedComponentIndex { get; set; }
+        public MixLayerState State { get; set; }
+        public List<MixComponent> Components { get; set; }
+        public int UnitOfMeasure { get; set; }
+        public bool IsPrimer { get; set; }
+        public double DesiredAmount { get; set; }
+        public double PouredAmount { get; set; }
+
+        public MixLayer()
+        {
+            Components = new List<MixComponent>();
+        }
+
+        public MixComponent GetSelectedMixComponent()
+        {
+            return Components.ElementAt(SelectedComponentIndex);
+        }
+
+        /// <summary>
+        /// Derives PouredAmount in the layer's unit from the components' Poured values. Poured is
+        /// divided by 1000, and the volume path also divides by Density, so a zero Density yields
+        /// infinity or NaN.
+        /// </summary>
+        public void RecalculateActualAmount()
+        {
+            double liters = 0;
+            double gallons = 0;
+
+            foreach (var comp in Components)
+            {
+                liters += comp.Poured / 1000;
+                gallons += comp.Poured / 1000 / comp.Density;
+            }
+            // Unknown unit values fall through to the default branch, which keeps the raw volume
+            // figure.
+            switch ((UnitOfMeasure)UnitOfMeasure)
+            {
+                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Ounce:
+                    // For example, a volume of 0.0295735296 comes out as 1 in this case.
+                    PouredAmount = gallons / 0.0295735296;
+                    break;
+                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Kilogram:
+                    // In this case the mass sum is used unchanged; the Gram case scales the same
+                    // sum by 1000.
+                    PouredAmount = liters;
+                    break;
+                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Gram:
+                    PouredAmount = liters * 1000;
+                    break;
+                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Gallon:
+                    PouredAmount = gallons / 3.78541178;
+                    break;
+                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Pint:
+                    PouredAmount = gallons / 0.473176473;
+                    break;
+                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Quart:
+                    PouredAmount = gallons / 0.946352946;
+                    break;
+                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Milliliter:
+                    PouredAmount = gallons * 1000;
+                    break;
+                default:
+                    PouredAmount = gallons;
+                    break;
+            }
+        }
+    }
+}

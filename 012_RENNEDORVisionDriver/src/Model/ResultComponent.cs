@@ -1,0 +1,21 @@
+using Newtonsoft.Json;
+using RENNEDOR.Vision.Driver.Constants;
+
+namespace RENNEDOR.Vision.Driver.Model
+{
+    [JsonObject(Title = JsonConstants.Component)]
+    public class ResultComponent
+    {
+        /// <summary>
+        /// The W key reuses the name of the target weight in JobComponent, but here it holds the
+        /// weighed amount.
+        /// </summary>
+        [JsonProperty("C")]
+        public string ColorCode { get; set; }
+
+        [JsonProperty("W")]
+        public double ActualWeigth { get; set; }
+
+        public double TPC { get; set; }
+    }
+}
