@@ -1,4 +1,4 @@
-namespace ZALMEDEX.MM.Mix.Process
+namespace AN.MM.Mix.Process
 {
     /// <summary>
     /// Asks for the mix with the given MixId to be deleted; the inherited SerialNumber goes with

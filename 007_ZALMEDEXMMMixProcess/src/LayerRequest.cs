@@ -1,4 +1,4 @@
-namespace ZALMEDEX.MM.Mix.Process
+namespace AN.MM.Mix.Process
 {
     /// <summary>
     /// Describes one formula layer to be set up, with its starting amount and unit.

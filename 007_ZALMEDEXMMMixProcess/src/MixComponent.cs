@@ -1,4 +1,4 @@
-namespace ZALMEDEX.MM.Mix.Process
+namespace AN.MM.Mix.Process
 {
     /// <summary>
     /// One component of a layer. Poured is measured in the same units as DesiredAmount;

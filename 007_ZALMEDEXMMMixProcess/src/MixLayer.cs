@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace ZALMEDEX.MM.Mix.Process
+namespace AN.MM.Mix.Process
 {
     public class MixLayer
     {
@@ -43,28 +43,28 @@ namespace ZALMEDEX.MM.Mix.Process
             // figure.
             switch ((UnitOfMeasure)UnitOfMeasure)
             {
-                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Ounce:
+                case AN.MM.Mix.Process.UnitOfMeasure.Ounce:
                     // For example, a volume of 0.0295735296 comes out as 1 in this case.
                     PouredAmount = gallons / 0.0295735296;
                     break;
-                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Kilogram:
+                case AN.MM.Mix.Process.UnitOfMeasure.Kilogram:
                     // In this case the mass sum is used unchanged; the Gram case scales the same
                     // sum by 1000.
                     PouredAmount = liters;
                     break;
-                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Gram:
+                case AN.MM.Mix.Process.UnitOfMeasure.Gram:
                     PouredAmount = liters * 1000;
                     break;
-                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Gallon:
+                case AN.MM.Mix.Process.UnitOfMeasure.Gallon:
                     PouredAmount = gallons / 3.78541178;
                     break;
-                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Pint:
+                case AN.MM.Mix.Process.UnitOfMeasure.Pint:
                     PouredAmount = gallons / 0.473176473;
                     break;
-                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Quart:
+                case AN.MM.Mix.Process.UnitOfMeasure.Quart:
                     PouredAmount = gallons / 0.946352946;
                     break;
-                case ZALMEDEX.MM.Mix.Process.UnitOfMeasure.Milliliter:
+                case AN.MM.Mix.Process.UnitOfMeasure.Milliliter:
                     PouredAmount = gallons * 1000;
                     break;
                 default:

@@ -1,6 +1,6 @@
 using System;
 
-namespace ZALMEDEX.MM.Mix.Process
+namespace AN.MM.Mix.Process
 {
     /// <summary>
     /// Components are ordered by SequenceNumber but equal by Code and WeightPercentage, so ordering

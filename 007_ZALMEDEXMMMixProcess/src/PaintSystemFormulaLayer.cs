@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace ZALMEDEX.MM.Mix.Process
+namespace AN.MM.Mix.Process
 {
     public class PaintSystemFormulaLayer
 	{

@@ -1,4 +1,4 @@
-namespace ZALMEDEX.MM.Mix.Process
+namespace AN.MM.Mix.Process
 {
     /// <summary>
     /// Base for requests that carry the serial number.

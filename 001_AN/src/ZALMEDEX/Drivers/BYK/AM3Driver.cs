@@ -1,13 +1,13 @@
-using ZALMEDEX.Drivers.BYK.Drivers;
+using AN.Drivers.LORVENEX.Drivers;
 using System;
 using System.Collections.Generic;
-using ZALMEDEX.Drivers.BYK.Info;
-using ZALMEDEX.Drivers.BYK.Commands;
-using ZALMEDEX.Drivers.BYK.Commands.AM3;
-using ZALMEDEX.Drivers.BYK.Enums;
-using ZALMEDEX.Drivers.BYK.Commands.Common;
+using AN.Drivers.LORVENEX.Info;
+using AN.Drivers.LORVENEX.Commands;
+using AN.Drivers.LORVENEX.Commands.AM3;
+using AN.Drivers.LORVENEX.Enums;
+using AN.Drivers.LORVENEX.Commands.Common;
 
-namespace ZALMEDEX.Drivers.BYK
+namespace AN.Drivers.LORVENEX
 {
     /// <summary>
     /// Driver for the colour spectrometer units. Every command method follows one pattern: raise

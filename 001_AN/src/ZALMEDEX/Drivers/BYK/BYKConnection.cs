@@ -1,7 +1,7 @@
 using System.Diagnostics;
-using ZALMEDEX.Drivers.BYK.Interfaces;
+using AN.Drivers.LORVENEX.Interfaces;
 
-namespace ZALMEDEX.Drivers.BYK
+namespace AN.Drivers.LORVENEX
 {
     /// <summary>
     /// The debugger text shows CatalogNumber, which this class's constructor does not set. It is

@@ -1,12 +1,12 @@
 using System;
-using ZALMEDEX.Drivers.BYK.Commands.BYKTriGloss;
-using ZALMEDEX.Drivers.BYK.Drivers;
-using ZALMEDEX.Drivers.BYK.Enums;
-using ZALMEDEX.Drivers.BYK.Exceptions;
-using ZALMEDEX.Drivers.BYK.Info;
-using ZALMEDEX.Drivers.BYK.Interfaces;
+using AN.Drivers.LORVENEX.Commands.BYKTriGloss;
+using AN.Drivers.LORVENEX.Drivers;
+using AN.Drivers.LORVENEX.Enums;
+using AN.Drivers.LORVENEX.Exceptions;
+using AN.Drivers.LORVENEX.Info;
+using AN.Drivers.LORVENEX.Interfaces;
 
-namespace ZALMEDEX.Drivers.BYK
+namespace AN.Drivers.LORVENEX
 {
     /// <summary>
     /// Driver for the gloss meter units. Commands report start, failure and finish the same way as

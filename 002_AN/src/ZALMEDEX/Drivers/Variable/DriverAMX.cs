@@ -1,12 +1,12 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
-using ZALMEDEX.Drivers.Variable.Interfaces;
-using ZALMEDEX.Drivers.Variable.Internal;
-using ZALMEDEX.Drivers.Variable.Internal.Commands;
-using ZALMEDEX.Drivers.Variable.Internal.Info;
+using AN.Drivers.Variable.Interfaces;
+using AN.Drivers.Variable.Internal;
+using AN.Drivers.Variable.Internal.Commands;
+using AN.Drivers.Variable.Internal.Info;
 
-namespace ZALMEDEX.Drivers.Variable
+namespace AN.Drivers.Variable
 {
     /// <summary> Variable Optical Attenuator driver. </summary>
     public sealed class DriverAMX : VariableBaseDriver

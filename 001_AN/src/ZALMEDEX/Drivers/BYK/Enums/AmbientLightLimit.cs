@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Enums
+namespace AN.Drivers.LORVENEX.Enums
 {
     /// <summary>
     /// The underlying type is ushort, which matches the values carried by the command protocol.

@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Enums
+namespace AN.Drivers.LORVENEX.Enums
 {
     /// <summary>
     /// The values start at 1, not 0, so default(CalibrationThicknessMode) is not a valid mode.

@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Enums
+namespace AN.Drivers.LORVENEX.Enums
 {
     /// <summary>
     /// Short and Long are concrete exposure values, while Fixed and Limited are small mode

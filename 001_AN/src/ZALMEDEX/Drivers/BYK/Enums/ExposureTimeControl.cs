@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Enums
+namespace AN.Drivers.LORVENEX.Enums
 {
     /// <summary>
     /// 0 selects the centre-of-gravity method, and 1 selects the maximum.

@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Enums
+namespace AN.Drivers.LORVENEX.Enums
 {   
     /// <summary>
     /// The sequence index is not the angle in degrees; for example, Geo45 is 3.

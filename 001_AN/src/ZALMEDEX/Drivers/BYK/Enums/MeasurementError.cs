@@ -1,6 +1,6 @@
 using System;
 
-namespace ZALMEDEX.Drivers.BYK.Enums
+namespace AN.Drivers.LORVENEX.Enums
 {
     /// <summary>
     /// Each bit is one independent fault, so a reading can carry several at once. Test with HasFlag

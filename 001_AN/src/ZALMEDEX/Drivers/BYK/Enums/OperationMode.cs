@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Enums
+namespace AN.Drivers.LORVENEX.Enums
 {
     /// <summary>
     /// Unknown is 0x64, which lies outside the valid modes 0 and 1; default(OperationMode) is

@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Enums
+namespace AN.Drivers.LORVENEX.Enums
 {
     /// <summary>
     /// These values mirror AmbientLightLimit, but the two enums are distinct types.

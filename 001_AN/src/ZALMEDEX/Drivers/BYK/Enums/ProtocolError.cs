@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Enums
+namespace AN.Drivers.LORVENEX.Enums
 {
     /// <summary>
     /// Library errors use 0x00xx, USB and unit errors use 0x01xx, and write errors use 0x02xx,

@@ -1,6 +1,6 @@
 using System;
 
-namespace ZALMEDEX.Drivers.BYK.EventArgs
+namespace AN.Drivers.LORVENEX.EventArgs
 {
     /// <summary>
     /// These are flags, so one notification can carry attach and message bits together.

@@ -1,6 +1,6 @@
 using System;
 
-namespace ZALMEDEX.Drivers.BYK.Exceptions {
+namespace AN.Drivers.LORVENEX.Exceptions {
 
     /// <summary>
     /// Abstract, so only derived kinds can be thrown; catch this for all.

@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Info
+namespace AN.Drivers.LORVENEX.Info
 {
     /// <summary>
     /// The enum is kept as an int, 32 bits, as the trailing note requires.

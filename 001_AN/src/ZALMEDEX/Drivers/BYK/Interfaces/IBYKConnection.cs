@@ -1,6 +1,6 @@
 using System;
 
-namespace ZALMEDEX.Drivers.BYK.Interfaces
+namespace AN.Drivers.LORVENEX.Interfaces
 {    
     /// <summary>
     /// ID is meant to be unique across the system, so it can serve as a dictionary key. The numeric

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using ZALMEDEX.Drivers.BYK.Enums;
-using ZALMEDEX.Drivers.BYK.Info;
+using AN.Drivers.LORVENEX.Enums;
+using AN.Drivers.LORVENEX.Info;
 
-namespace ZALMEDEX.Drivers.BYK.Interfaces
+namespace AN.Drivers.LORVENEX.Interfaces
 {
     // dev note: we simply implement all common methods for all Instruments only
     // more advance features should be implemented in the Respective Instrument Driver Interface

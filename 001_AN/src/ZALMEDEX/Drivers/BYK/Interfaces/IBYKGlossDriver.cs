@@ -1,8 +1,8 @@
-using ZALMEDEX.Drivers.BYK.Enums;
-using ZALMEDEX.Drivers.BYK.Info;
+using AN.Drivers.LORVENEX.Enums;
+using AN.Drivers.LORVENEX.Info;
 using System.Collections.Generic;
 
-namespace ZALMEDEX.Drivers.BYK.Interfaces
+namespace AN.Drivers.LORVENEX.Interfaces
 {
     // ReSharper disable once InconsistentNaming
     public interface IBYKGlossDriver

@@ -1,6 +1,6 @@
 using System;
 
-namespace ZALMEDEX.Drivers.BYK.Interfaces
+namespace AN.Drivers.LORVENEX.Interfaces
 {
     /// <summary>
     /// The dispose pattern is declared here, and IBYKDriver declares IDisposable again with no

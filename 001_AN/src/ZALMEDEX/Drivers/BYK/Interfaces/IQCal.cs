@@ -1,6 +1,6 @@
 using System;
 
-namespace ZALMEDEX.Drivers.BYK.Interfaces
+namespace AN.Drivers.LORVENEX.Interfaces
 {
     /// <summary>
     /// This interface is separate so drivers without Qcal support do not need to implement it.

@@ -1,7 +1,7 @@
 using System;
-using ZALMEDEX.Drivers.Variable.Info;
+using AN.Drivers.Variable.Info;
 
-namespace ZALMEDEX.Drivers.Variable.Driver
+namespace AN.Drivers.Variable.Driver
 {
     /// <summary>
     /// Only one of SerialPorts or SerialPortsInfo is set by each constructor; the other stays null.

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO.Ports;
-using ZALMEDEX.Drivers.Variable.Commands.CommandData;
-using ZALMEDEX.Drivers.Variable.Enums;
-using ZALMEDEX.Drivers.Variable.Exceptions;
-using ZALMEDEX.Drivers.Variable.Info;
+using AN.Drivers.Variable.Commands.CommandData;
+using AN.Drivers.Variable.Enums;
+using AN.Drivers.Variable.Exceptions;
+using AN.Drivers.Variable.Info;
 using Newtonsoft.Json;
 
-namespace ZALMEDEX.Drivers.Variable.Driver
+namespace AN.Drivers.Variable.Driver
 {
     //Serial communication with Variable spectron in Json commands.
     internal class SerialJsonDeviceDriver

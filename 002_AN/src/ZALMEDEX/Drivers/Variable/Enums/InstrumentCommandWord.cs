@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.Variable.Enums
+namespace AN.Drivers.Variable.Enums
 {
     internal static class InstrumentCommandWord
     {

@@ -1,7 +1,7 @@
 using System;
-using ZALMEDEX.Drivers.Variable.Info;
+using AN.Drivers.Variable.Info;
 
-namespace ZALMEDEX.Drivers.Variable.EventArgs
+namespace AN.Drivers.Variable.EventArgs
 {
     /// <summary>
     /// Exception stays null when the command succeeded.

@@ -1,7 +1,7 @@
 using System;
-using ZALMEDEX.Drivers.Variable.Info;
+using AN.Drivers.Variable.Info;
 
-namespace ZALMEDEX.Drivers.Variable.EventArgs
+namespace AN.Drivers.Variable.EventArgs
 {
     /// <summary>
     /// Base for instrument events; Connection is settable only from derived or internal code.

@@ -2,9 +2,9 @@ using System;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 
-using ZALMEDEX.Drivers.Variable.Enums;
+using AN.Drivers.Variable.Enums;
 
-namespace ZALMEDEX.Drivers.Variable.Exceptions
+namespace AN.Drivers.Variable.Exceptions
 {
     /// <summary>
     /// Carries the failing command across serialization under the key

@@ -1,11 +1,11 @@
-using ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Api;
-using ZALMEDEX.InstrumentManager.UI.Services.Print;
-using ZALMEDEX.InstrumentManager.UI.Stores;
+using AN.InstrumentManager.UI.InstrumentEngine.Api;
+using AN.InstrumentManager.UI.Services.Print;
+using AN.InstrumentManager.UI.Stores;
 using GalaSoft.MvvmLight.Ioc;
 using Unity;
 using Unity.WebApi;
 
-namespace ZALMEDEX.InstrumentManager.UI.App_Start
+namespace AN.InstrumentManager.UI.App_Start
 {
     /// <summary>
     /// Specifies the Unity configuration for the main container.
@@ -26,11 +26,11 @@ namespace ZALMEDEX.InstrumentManager.UI.App_Start
             container.RegisterType<IPrintService, PrintService>();
 
             // 'ViewModelLocator' object to enable correct dependancy injection
-            container.RegisterFactory<IStoreManager>(p => SimpleIoc.Default.GetInstance<ZALMEDEX.InstrumentManager.UI.Stores.IStoreManager>());
+            container.RegisterFactory<IStoreManager>(p => SimpleIoc.Default.GetInstance<AN.InstrumentManager.UI.Stores.IStoreManager>());
 
             // 'InstrumentEngineApiService' registered on container for easier dependancy injection
-            container.RegisterFactory<ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Api.IInstrumentEngineApiService>(p => SimpleIoc.Default
-                .GetInstance<ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Api.IInstrumentEngineApiService>());
+            container.RegisterFactory<AN.InstrumentManager.UI.InstrumentEngine.Api.IInstrumentEngineApiService>(p => SimpleIoc.Default
+                .GetInstance<AN.InstrumentManager.UI.InstrumentEngine.Api.IInstrumentEngineApiService>());
 
             #endregion [/ Register custom objects]
 
@@ -38,7 +38,7 @@ namespace ZALMEDEX.InstrumentManager.UI.App_Start
 
             // Always hands out the shared Settings.Default, so changes made through one injected
             // copy are seen everywhere.
-            container.RegisterFactory<ZALMEDEX.InstrumentManager.UI.Properties.Settings>(p => ZALMEDEX.InstrumentManager.UI.Properties.Settings.Default);
+            container.RegisterFactory<AN.InstrumentManager.UI.Properties.Settings>(p => AN.InstrumentManager.UI.Properties.Settings.Default);
             #endregion Register Settings end
 
             // return container

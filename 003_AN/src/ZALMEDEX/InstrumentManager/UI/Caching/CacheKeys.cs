@@ -1,4 +1,4 @@
-namespace ZALMEDEX.InstrumentManager.UI.Caching
+namespace AN.InstrumentManager.UI.Caching
 {
     /// <summary>
     /// Names are used as text in cache keys, so renaming a member orphans entries already saved to

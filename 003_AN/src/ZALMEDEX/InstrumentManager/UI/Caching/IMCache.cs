@@ -4,13 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Caching;
 using System.Threading;
-using ZALMEDEX.InstrumentManager.UI.Helpers;
+using AN.InstrumentManager.UI.Helpers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using ZALMEDEX.InstrumentManager.Common.DataEntities;
-using ZALMEDEX.InstrumentManager.Common.Enums;
+using AN.InstrumentManager.Common.DataEntities;
+using AN.InstrumentManager.Common.Enums;
 
-namespace ZALMEDEX.InstrumentManager.UI.Caching
+namespace AN.InstrumentManager.UI.Caching
 {
     /// <summary>
     /// Process-wide cache of worklists keyed "InstrumentType.Provider", mirrored to a

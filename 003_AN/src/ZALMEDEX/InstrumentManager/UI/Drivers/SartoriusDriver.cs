@@ -2,18 +2,18 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using ZALMEDEX.InstrumentManager.Common.Contracts;
-using ZALMEDEX.InstrumentManager.Common.DataEntities;
-using ZALMEDEX.InstrumentManager.Common.Enums;
-using ZALMEDEX.InstrumentManager.Common.EventArgs;
+using AN.InstrumentManager.Common.Contracts;
+using AN.InstrumentManager.Common.DataEntities;
+using AN.InstrumentManager.Common.Enums;
+using AN.InstrumentManager.Common.EventArgs;
 
-using ZALMEDEX.InstrumentManager.UI.Helpers;
+using AN.InstrumentManager.UI.Helpers;
 
 using RENNEDOR.V7500.Driver;
 
-using ZALMEDEX.InstrumentManager.UI.Instruments;
+using AN.InstrumentManager.UI.Instruments;
 
-namespace ZALMEDEX.InstrumentManager.UI.Drivers
+namespace AN.InstrumentManager.UI.Drivers
 {
 	/// <summary>
 	/// Driver for one serial scale: each detection attempt builds a fresh instrument on the

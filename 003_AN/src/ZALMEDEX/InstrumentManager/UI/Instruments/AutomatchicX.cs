@@ -1,10 +1,10 @@
-using ZALMEDEX.Drivers.Variable.Info;
-using ZALMEDEX.InstrumentManager.Common;
-using ZALMEDEX.InstrumentManager.Common.Contracts;
-using ZALMEDEX.InstrumentManager.Common.Enums;
-using ZALMEDEX.InstrumentManager.Common.Translations;
+using AN.Drivers.Variable.Info;
+using AN.InstrumentManager.Common;
+using AN.InstrumentManager.Common.Contracts;
+using AN.InstrumentManager.Common.Enums;
+using AN.InstrumentManager.Common.Translations;
 
-namespace ZALMEDEX.InstrumentManager.UI.Instruments
+namespace AN.InstrumentManager.UI.Instruments
 {
     /// <summary>
     /// Instrument built from a serial-port connection, always reported as USB.

@@ -1,12 +1,12 @@
 using SELROTEC.DDC.Fractal;
 using SELROTEC.DDC.Fractal.Instruments;
-using ZALMEDEX.InstrumentManager.Common.Contracts;
-using ZALMEDEX.InstrumentManager.Common.Enums;
-using ZALMEDEX.InstrumentManager.Common.Translations;
+using AN.InstrumentManager.Common.Contracts;
+using AN.InstrumentManager.Common.Enums;
+using AN.InstrumentManager.Common.Translations;
 using System.Linq;
 using SELROTEC.DDC.Fractal.Interfaces;
 
-namespace ZALMEDEX.InstrumentManager.UI.Instruments
+namespace AN.InstrumentManager.UI.Instruments
 {
     /// <summary>
     /// Adapter that exposes a Fractal ICanConnect device as an IInstrument.

@@ -8,14 +8,14 @@ using System.Collections.Generic;
 using System.Security.Claims;
 using System.Threading;
 using System.Web.Http;
-using ZALMEDEX.InstrumentManager.UI.App_Start;
-using ZALMEDEX.InstrumentManager.UI.Helpers;
-using ZALMEDEX.InstrumentManager.UI.Owin.Signalr2;
+using AN.InstrumentManager.UI.App_Start;
+using AN.InstrumentManager.UI.Helpers;
+using AN.InstrumentManager.UI.Owin.Signalr2;
 using Microsoft.Owin.Cors;
 using Owin;
 using ReverseProxyMiddleware;
 
-namespace ZALMEDEX.InstrumentManager.UI.Owin
+namespace AN.InstrumentManager.UI.Owin
 {
     public static class OwinFactory
     {
@@ -57,7 +57,7 @@ namespace ZALMEDEX.InstrumentManager.UI.Owin
         private static void RunServer()
         {
             _running = true;
-            using (WebApp.Start(ZALMEDEX.InstrumentManager.Common.Infos.SignalRServerInfo.Url))
+            using (WebApp.Start(AN.InstrumentManager.Common.Infos.SignalRServerInfo.Url))
             {
                 DevicesHubHelper.Activate();
 
@@ -103,7 +103,7 @@ namespace ZALMEDEX.InstrumentManager.UI.Owin
                             return;
                         }
 
-                        var url = req.RequestUri.ToString().Replace(ZALMEDEX.InstrumentManager.Common.Infos.SignalRServerInfo.Url, ZALMEDEX.InstrumentManager.Common.Infos.SignalRServerInfo.InternalUrl);
+                        var url = req.RequestUri.ToString().Replace(AN.InstrumentManager.Common.Infos.SignalRServerInfo.Url, AN.InstrumentManager.Common.Infos.SignalRServerInfo.InternalUrl);
                         req.RequestUri = new Uri(url);
                     }
                 },

@@ -1,4 +1,4 @@
-namespace ZALMEDEX.InstrumentManager.UI.PrintModels
+namespace AN.InstrumentManager.UI.PrintModels
 {
     /// <summary>
     /// Label with a text value for printed output.

@@ -1,11 +1,11 @@
-using ZALMEDEX.InstrumentManager.UI.PrintModels.DataStructs;
+using AN.InstrumentManager.UI.PrintModels.DataStructs;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace ZALMEDEX.InstrumentManager.UI.PrintModels
+namespace AN.InstrumentManager.UI.PrintModels
 {
     public class FormulaVersion
     {

@@ -1,15 +1,15 @@
-using ZALMEDEX.InstrumentManager.Common.DataEntities;
-using ZALMEDEX.InstrumentManager.Common.Exceptions;
-using ZALMEDEX.InstrumentManager.Common.Translations;
-using ZALMEDEX.InstrumentManager.UI.Helpers;
-using ZALMEDEX.MM.Mix.Process;
+using AN.InstrumentManager.Common.DataEntities;
+using AN.InstrumentManager.Common.Exceptions;
+using AN.InstrumentManager.Common.Translations;
+using AN.InstrumentManager.UI.Helpers;
+using AN.MM.Mix.Process;
 using Microsoft.AspNet.SignalR;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-namespace ZALMEDEX.InstrumentManager.UI.SignalR
+namespace AN.InstrumentManager.UI.SignalR
 {
     /// <summary>
     /// Hub that registers paint-mixing clients and returns the drivers for the scales in

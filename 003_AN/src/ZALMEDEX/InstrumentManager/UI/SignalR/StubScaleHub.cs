@@ -1,15 +1,15 @@
-using ZALMEDEX.InstrumentManager.Common.Contracts;
-using ZALMEDEX.InstrumentManager.Common.EventArgs;
-using ZALMEDEX.InstrumentManager.Common.Exceptions;
-using ZALMEDEX.InstrumentManager.UI.Helpers;
-using ZALMEDEX.InstrumentManager.UI.Instruments;
-using ZALMEDEX.MM.Mix.Process;
+using AN.InstrumentManager.Common.Contracts;
+using AN.InstrumentManager.Common.EventArgs;
+using AN.InstrumentManager.Common.Exceptions;
+using AN.InstrumentManager.UI.Helpers;
+using AN.InstrumentManager.UI.Instruments;
+using AN.MM.Mix.Process;
 using Microsoft.AspNet.SignalR;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 
-namespace ZALMEDEX.InstrumentManager.UI.SignalR
+namespace AN.InstrumentManager.UI.SignalR
 {
     /// <summary>
     /// Hub that drives the simulated scale; every call goes to the one shared stub instrument and

@@ -1,7 +1,7 @@
-using ZALMEDEX.InstrumentManager.Common.Translations;
+using AN.InstrumentManager.Common.Translations;
 using GalaSoft.MvvmLight.Command;
 
-namespace ZALMEDEX.InstrumentManager.UI.ViewModels
+namespace AN.InstrumentManager.UI.ViewModels
 {
     /// <summary>
     /// Supplies translated labels for the awake-time window; each getter translates on every read,

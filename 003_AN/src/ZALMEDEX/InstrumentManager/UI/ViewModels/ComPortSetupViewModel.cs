@@ -1,6 +1,6 @@
-using ZALMEDEX.InstrumentManager.Common.Translations;
+using AN.InstrumentManager.Common.Translations;
 
-namespace ZALMEDEX.InstrumentManager.UI.ViewModels
+namespace AN.InstrumentManager.UI.ViewModels
 {
     /// <summary>
     /// Translated texts for the serial-port window, covering scale brand and port choice; each read

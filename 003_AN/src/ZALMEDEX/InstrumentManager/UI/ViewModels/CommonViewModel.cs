@@ -1,9 +1,9 @@
 using System.Linq;
 using System.Reflection;
-using ZALMEDEX.InstrumentManager.Common.Translations;
+using AN.InstrumentManager.Common.Translations;
 using GalaSoft.MvvmLight;
 
-namespace ZALMEDEX.InstrumentManager.UI.ViewModels
+namespace AN.InstrumentManager.UI.ViewModels
 {
     /// <summary>
     /// Base for screen view models; its labels are read through TranslationManager each time, so

@@ -1,7 +1,7 @@
-using ZALMEDEX.InstrumentManager.Common.Translations;
+using AN.InstrumentManager.Common.Translations;
 using GalaSoft.MvvmLight.Command;
 
-namespace ZALMEDEX.InstrumentManager.UI.ViewModels
+namespace AN.InstrumentManager.UI.ViewModels
 {
     /// <summary>
     /// Translated texts for the firmware update window; the serial number is a plain property and

@@ -2,12 +2,12 @@ using System;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Windows;
-using ZALMEDEX.InstrumentManager.Common.Translations;
-using ZALMEDEX.InstrumentManager.UI.Properties;
-using ZALMEDEX.IM.Shared.Logger;
+using AN.InstrumentManager.Common.Translations;
+using AN.InstrumentManager.UI.Properties;
+using AN.IM.Shared.Logger;
 using JalriTec.Drivers.AutomatchicVision;
 
-namespace ZALMEDEX.InstrumentManager.UI.Views
+namespace AN.InstrumentManager.UI.Views
 {
     /// <summary>
     /// Interaction logic for NetworkAdapterSetup.xaml

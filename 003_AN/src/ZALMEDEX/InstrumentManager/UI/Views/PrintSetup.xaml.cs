@@ -5,14 +5,14 @@ using System.Reflection;
 using System.Xml;
 using System.Windows;
 using System.Windows.Controls;
-using ZALMEDEX.InstrumentManager.UI.Properties;
-using ZALMEDEX.InstrumentManager.UI.Services.Print;
-using ZALMEDEX.IM.Shared.Logger;
+using AN.InstrumentManager.UI.Properties;
+using AN.InstrumentManager.UI.Services.Print;
+using AN.IM.Shared.Logger;
 using GalaSoft.MvvmLight.Ioc;
 using Svg;
 using Svg.Transforms;
 
-namespace ZALMEDEX.InstrumentManager.UI.Views
+namespace AN.InstrumentManager.UI.Views
 {
     /// <summary>
     /// Interaction logic for PrintSetup.xaml
@@ -149,7 +149,7 @@ namespace ZALMEDEX.InstrumentManager.UI.Views
             if (paperSize == null)
                 return;
 
-            var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("ZALMEDEX.InstrumentManager.UI.Images.arrows-directions.svg");
+            var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("AN.InstrumentManager.UI.Images.arrows-directions.svg");
             if (stream == null) return;
             var sr = new StreamReader(stream);
             var text = sr.ReadToEnd();

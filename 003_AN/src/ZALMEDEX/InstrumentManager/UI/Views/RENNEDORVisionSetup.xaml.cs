@@ -1,9 +1,9 @@
 using System;
 using System.Windows;
-using ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Drivers;
-using ZALMEDEX.IM.Shared.Logger;
+using AN.InstrumentManager.UI.InstrumentEngine.Drivers;
+using AN.IM.Shared.Logger;
 
-namespace ZALMEDEX.InstrumentManager.UI.Views
+namespace AN.InstrumentManager.UI.Views
 {
     /// <summary>
     /// Interaction logic for RENNEDORVisionSetup.xaml

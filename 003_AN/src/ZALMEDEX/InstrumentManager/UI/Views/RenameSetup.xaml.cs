@@ -1,12 +1,12 @@
-namespace ZALMEDEX.InstrumentManager.UI.Views
+namespace AN.InstrumentManager.UI.Views
 {
     public partial class RenameSetup
     {
         private readonly string _name;
 
-        private readonly ZALMEDEX.IM.Shared.Logger.ILogger _logger;
+        private readonly AN.IM.Shared.Logger.ILogger _logger;
 
-        private readonly ZALMEDEX.InstrumentManager.Common.Contracts.IInstrumentDriver _driver;
+        private readonly AN.InstrumentManager.Common.Contracts.IInstrumentDriver _driver;
 
         private readonly string _instrumentId;
 
@@ -14,7 +14,7 @@ namespace ZALMEDEX.InstrumentManager.UI.Views
         /// Fields are set before InitializeComponent, so the Loaded handler can rely on the
         /// starting name being present.
         /// </summary>
-        public RenameSetup(ZALMEDEX.InstrumentManager.Common.Contracts.IInstrumentDriver driver, string instrumentId, string name, ZALMEDEX.IM.Shared.Logger.ILogger logger)
+        public RenameSetup(AN.InstrumentManager.Common.Contracts.IInstrumentDriver driver, string instrumentId, string name, AN.IM.Shared.Logger.ILogger logger)
         {
             _driver = driver;
             _instrumentId = instrumentId;

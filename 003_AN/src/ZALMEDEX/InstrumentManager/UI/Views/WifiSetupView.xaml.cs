@@ -3,13 +3,13 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using ZALMEDEX.InstrumentManager.Common.Extensions;
-using ZALMEDEX.InstrumentManager.Common.LegalText;
-using ZALMEDEX.InstrumentManager.Common.Translations;
+using AN.InstrumentManager.Common.Extensions;
+using AN.InstrumentManager.Common.LegalText;
+using AN.InstrumentManager.Common.Translations;
 using ColorResearch.Drivers.AutomatchicVision;
-using ComboBoxItem = ZALMEDEX.InstrumentManager.UI.ViewModels.ComboBoxItem;
+using ComboBoxItem = AN.InstrumentManager.UI.ViewModels.ComboBoxItem;
 
-namespace ZALMEDEX.InstrumentManager.UI.Views
+namespace AN.InstrumentManager.UI.Views
 {
     public partial class WifiSetupView
     {
@@ -19,13 +19,13 @@ namespace ZALMEDEX.InstrumentManager.UI.Views
         /// </summary>
         private ColorResearch.Drivers.AutomatchicVision.EnumCountries _selectCountry = (ColorResearch.Drivers.AutomatchicVision.EnumCountries)19;
 
-        private readonly ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Drivers.AutomatchicVisionDriver _amvDriver;
+        private readonly AN.InstrumentManager.UI.InstrumentEngine.Drivers.AutomatchicVisionDriver _amvDriver;
 
         private readonly string _serialNumber;
 
-        private readonly ZALMEDEX.IM.Shared.Logger.ILogger _logger;
+        private readonly AN.IM.Shared.Logger.ILogger _logger;
 
-        public WifiSetupView(ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Drivers.AutomatchicVisionDriver amvDriver, string serialNumber, ZALMEDEX.IM.Shared.Logger.ILogger logger)
+        public WifiSetupView(AN.InstrumentManager.UI.InstrumentEngine.Drivers.AutomatchicVisionDriver amvDriver, string serialNumber, AN.IM.Shared.Logger.ILogger logger)
         {
             _logger = logger;
             InitializeComponent();
@@ -35,9 +35,9 @@ namespace ZALMEDEX.InstrumentManager.UI.Views
 
         public System.Exception Exception { get; private set; }
 
-        public ZALMEDEX.InstrumentManager.UI.ViewModels.WifiSetupViewModel Vm
+        public AN.InstrumentManager.UI.ViewModels.WifiSetupViewModel Vm
         {
-            get { return (ZALMEDEX.InstrumentManager.UI.ViewModels.WifiSetupViewModel)DataContext; }
+            get { return (AN.InstrumentManager.UI.ViewModels.WifiSetupViewModel)DataContext; }
         }
 
         private void WifiSetupView_OnLoaded(object sender, System.Windows.RoutedEventArgs e)

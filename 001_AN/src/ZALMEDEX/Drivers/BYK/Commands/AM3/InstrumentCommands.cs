@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Commands.AM3
+namespace AN.Drivers.LORVENEX.Commands.AM3
 {
     /// <summary>
     /// Command codes for the AM3 protocol, sent as 16-bit values, so every code must fit in a

@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Commands.BYKShared
+namespace AN.Drivers.LORVENEX.Commands.BYKShared
 {
     /// <summary>
     /// Only the info command is shared, and it has code 0x0000 in the AM3 set too.

@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Commands.BYKTriGloss
+namespace AN.Drivers.LORVENEX.Commands.BYKTriGloss
 {
     /// <summary>
     /// TriGloss codes overlap AM3 and BYKmac numbers with different meanings, so a code is only

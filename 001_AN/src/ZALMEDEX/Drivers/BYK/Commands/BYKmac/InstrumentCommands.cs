@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Commands.BYKmac
+namespace AN.Drivers.LORVENEX.Commands.BYKmac
 {
     /// <summary>
     /// Unlike the other command sets this enum is public. Several names share one value, such as

@@ -1,4 +1,4 @@
-namespace ZALMEDEX.Drivers.BYK.Commands.Base
+namespace AN.Drivers.LORVENEX.Commands.Base
 {
     /// <summary>
     /// This is the unit of work for a single instrument call; Execute performs the call.

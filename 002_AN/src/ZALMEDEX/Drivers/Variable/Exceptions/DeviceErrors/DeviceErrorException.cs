@@ -1,10 +1,10 @@
 using System;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
-using ZALMEDEX.Drivers.Variable.Commands.CommandData;
-using ZALMEDEX.Drivers.Variable.Enums;
+using AN.Drivers.Variable.Commands.CommandData;
+using AN.Drivers.Variable.Enums;
 
-namespace ZALMEDEX.Drivers.Variable.Exceptions.DeviceErrors
+namespace AN.Drivers.Variable.Exceptions.DeviceErrors
 {
     /// <summary>
     /// Raised for an error reply from the instrument and keeps its code and title beside the

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace ZALMEDEX.Drivers.Variable.Info.Internal
+namespace AN.Drivers.Variable.Info.Internal
 {
     /// <summary>
     /// Fixed binary layout decoded by BinaryReader, little-endian: 4 bytes, 744 bytes of spectra,

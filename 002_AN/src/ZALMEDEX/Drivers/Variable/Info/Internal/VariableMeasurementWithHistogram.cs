@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace ZALMEDEX.Drivers.Variable.Info.Internal
+namespace AN.Drivers.Variable.Info.Internal
 {
     /// <summary>
     /// Full measurement with three histograms read ahead of the compact fields; the byte layout

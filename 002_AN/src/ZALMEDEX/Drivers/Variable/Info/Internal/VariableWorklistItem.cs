@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace ZALMEDEX.Drivers.Variable.Info.Internal
+namespace AN.Drivers.Variable.Info.Internal
 {
     /// <summary>
     /// One worklist entry: a header with fixed-width text, then a compact measurement in the same

@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
-using ZALMEDEX.InstrumentManager.UI.DeviceDiscovery.Models;
+using AN.InstrumentManager.UI.DeviceDiscovery.Models;
 
-namespace ZALMEDEX.InstrumentManager.UI.DeviceDiscovery.Helpers
+namespace AN.InstrumentManager.UI.DeviceDiscovery.Helpers
 {
     /// <summary>
     /// Turns a published device description into a DeviceAbstraction, keeping the location it was

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZALMEDEX.InstrumentManager.Common.Contracts;
-using ZALMEDEX.InstrumentManager.Common.DataEntities;
-using ZALMEDEX.InstrumentManager.Common.Enums;
-using ZALMEDEX.InstrumentManager.Common.Extensions;
-using ZALMEDEX.InstrumentManager.UI.Caching;
-using ZALMEDEX.InstrumentManager.UI.Helpers;
-using ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Drivers;
+using AN.InstrumentManager.Common.Contracts;
+using AN.InstrumentManager.Common.DataEntities;
+using AN.InstrumentManager.Common.Enums;
+using AN.InstrumentManager.Common.Extensions;
+using AN.InstrumentManager.UI.Caching;
+using AN.InstrumentManager.UI.Helpers;
+using AN.InstrumentManager.UI.InstrumentEngine.Drivers;
 
-namespace ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Api
+namespace AN.InstrumentManager.UI.InstrumentEngine.Api
 {
     /// <summary>
     /// Groups the engine's connected instruments by driver for the UI and relays engine change

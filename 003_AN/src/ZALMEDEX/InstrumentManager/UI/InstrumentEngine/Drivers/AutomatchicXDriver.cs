@@ -2,24 +2,24 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using ZALMEDEX.Drivers.Variable;
-using ZALMEDEX.Drivers.Variable.Interfaces;
-using ZALMEDEX.Drivers.Variable.Interfaces.Enums;
-using ZALMEDEX.Drivers.Variable.Interfaces.EventArgs;
-using ZALMEDEX.InstrumentManager.Common.Contracts;
-using ZALMEDEX.InstrumentManager.Common.DataEntities;
-using ZALMEDEX.InstrumentManager.Common.Enums;
-using ZALMEDEX.InstrumentManager.Common.EventArgs;
-using ZALMEDEX.InstrumentManager.UI.Extensions;
-using ZALMEDEX.InstrumentManager.UI.Helpers;
-using ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Instruments;
-using ZALMEDEX.IM.Shared.Logger;
-using CommandExecutionEventArgs = ZALMEDEX.Drivers.Variable.Interfaces.EventArgs.CommandExecutionEventArgs;
-using ConnectionChangedEventArgs = ZALMEDEX.InstrumentManager.Common.EventArgs.ConnectionChangedEventArgs;
-using InstrumentEventArgs = ZALMEDEX.InstrumentManager.Common.EventArgs.InstrumentEventArgs;
-using IWorklist = ZALMEDEX.InstrumentManager.Common.DataEntities.Worklist;
+using AN.Drivers.Variable;
+using AN.Drivers.Variable.Interfaces;
+using AN.Drivers.Variable.Interfaces.Enums;
+using AN.Drivers.Variable.Interfaces.EventArgs;
+using AN.InstrumentManager.Common.Contracts;
+using AN.InstrumentManager.Common.DataEntities;
+using AN.InstrumentManager.Common.Enums;
+using AN.InstrumentManager.Common.EventArgs;
+using AN.InstrumentManager.UI.Extensions;
+using AN.InstrumentManager.UI.Helpers;
+using AN.InstrumentManager.UI.InstrumentEngine.Instruments;
+using AN.IM.Shared.Logger;
+using CommandExecutionEventArgs = AN.Drivers.Variable.Interfaces.EventArgs.CommandExecutionEventArgs;
+using ConnectionChangedEventArgs = AN.InstrumentManager.Common.EventArgs.ConnectionChangedEventArgs;
+using InstrumentEventArgs = AN.InstrumentManager.Common.EventArgs.InstrumentEventArgs;
+using IWorklist = AN.InstrumentManager.Common.DataEntities.Worklist;
 
-namespace ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Drivers;
+namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers;
 
 public class AutomatchicXDriver : ISpectroDriver, IDisposable
 {

@@ -1,4 +1,4 @@
-namespace ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Drivers
+namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
 {
     /// <summary>
     /// Scale configuration calls are passed straight to the engine given at construction.

@@ -2,20 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using ZALMEDEX.IM.Shared.Logger;
-using ZALMEDEX.InstrumentManager.Common.Contracts;
-using ZALMEDEX.InstrumentManager.Common.Enums;
-using ZALMEDEX.InstrumentManager.Common.Extensions;
-using ZALMEDEX.InstrumentManager.Common.Translations;
-using ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Instruments.Interfaces;
-using ZALMEDEX.MM.Mix.Process;
+using AN.IM.Shared.Logger;
+using AN.InstrumentManager.Common.Contracts;
+using AN.InstrumentManager.Common.Enums;
+using AN.InstrumentManager.Common.Extensions;
+using AN.InstrumentManager.Common.Translations;
+using AN.InstrumentManager.UI.InstrumentEngine.Instruments.Interfaces;
+using AN.MM.Mix.Process;
 using Newtonsoft.Json;
 using RENNEDOR.Vision.Driver;
 using RENNEDOR.Vision.Driver.Model;
 using RENNEDOR.Vision.Driver.Model.Action;
 using RENNEDOR.Vision.Driver.Model.Results;
 
-namespace ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Instruments
+namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
 {
     public class RENNEDORVisionInstrument : IQueueableInstrument, IInstrument, IDisposable
     {

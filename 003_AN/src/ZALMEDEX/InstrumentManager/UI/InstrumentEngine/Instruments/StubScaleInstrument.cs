@@ -1,9 +1,9 @@
-using ZALMEDEX.InstrumentManager.Common.Contracts;
-using ZALMEDEX.InstrumentManager.Common.Enums;
-using ZALMEDEX.InstrumentManager.Common.Extensions;
-using ZALMEDEX.InstrumentManager.Common.Translations;
+using AN.InstrumentManager.Common.Contracts;
+using AN.InstrumentManager.Common.Enums;
+using AN.InstrumentManager.Common.Extensions;
+using AN.InstrumentManager.Common.Translations;
 
-namespace ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Instruments
+namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
 {
     /// <summary>
     /// Stands in as a virtual scale when no real one is attached. Every setter ignores its value,

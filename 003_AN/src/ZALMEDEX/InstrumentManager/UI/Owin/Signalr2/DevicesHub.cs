@@ -3,9 +3,9 @@ using System.Threading.Tasks;
 using Microsoft.AspNet.SignalR;
 using Microsoft.AspNet.SignalR.Hubs;
 
-namespace ZALMEDEX.InstrumentManager.UI.Owin.Signalr2
+namespace AN.InstrumentManager.UI.Owin.Signalr2
 {
-    using ZALMEDEX.InstrumentManager.Common.Enums;
+    using AN.InstrumentManager.Common.Enums;
 
     public class DevicesHub : Hub
     {

@@ -1,8 +1,8 @@
 using System.Web.Http;
-using ZALMEDEX.InstrumentManager.UI.Helpers;
-using ZALMEDEX.MM.Mix.Process;
+using AN.InstrumentManager.UI.Helpers;
+using AN.MM.Mix.Process;
 
-namespace ZALMEDEX.InstrumentManager.UI.Owin.WebApi
+namespace AN.InstrumentManager.UI.Owin.WebApi
 {
     [RoutePrefix("api/mixJobsQueue")]
     public class MixJobsQueueController : ApiController

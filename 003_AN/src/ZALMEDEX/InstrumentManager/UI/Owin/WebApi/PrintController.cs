@@ -1,6 +1,6 @@
-using ZALMEDEX.InstrumentManager.UI.Extensions;
-using ZALMEDEX.InstrumentManager.UI.Services.Print;
-using ZALMEDEX.InstrumentManager.UI.ViewModels;
+using AN.InstrumentManager.UI.Extensions;
+using AN.InstrumentManager.UI.Services.Print;
+using AN.InstrumentManager.UI.ViewModels;
 using Svg;
 using System;
 using System.Collections.Generic;
@@ -12,7 +12,7 @@ using System.Net.Http;
 using System.Web.Http;
 using System.Xml;
 
-namespace ZALMEDEX.InstrumentManager.UI.Owin.WebApi
+namespace AN.InstrumentManager.UI.Owin.WebApi
 {
     [RoutePrefix("api/print")]
     public class PrintController : ApiController

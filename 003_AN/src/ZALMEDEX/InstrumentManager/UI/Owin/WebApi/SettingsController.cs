@@ -1,12 +1,12 @@
-using ZALMEDEX.InstrumentManager.UI.InstrumentEngine.Api;
-using ZALMEDEX.InstrumentManager.UI.Owin.Settings;
-using ZALMEDEX.InstrumentManager.UI.Stores;
+using AN.InstrumentManager.UI.InstrumentEngine.Api;
+using AN.InstrumentManager.UI.Owin.Settings;
+using AN.InstrumentManager.UI.Stores;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Threading.Tasks;
 using System.Web.Http;
 
-namespace ZALMEDEX.InstrumentManager.UI.Owin.WebApi
+namespace AN.InstrumentManager.UI.Owin.WebApi
 {
     [System.Web.Http.Route("api/settings")]
     public class SettingsController : ApiController

@@ -1,9 +1,9 @@
-using ZALMEDEX.InstrumentManager.UI.ViewModels;
+using AN.InstrumentManager.UI.ViewModels;
 using System.Diagnostics;
 using System.Reflection;
 using System.Web.Http;
 
-namespace ZALMEDEX.InstrumentManager.UI.Owin.WebApi
+namespace AN.InstrumentManager.UI.Owin.WebApi
 {
     [RoutePrefix("api/version")]
     public class VersionController : ApiController

@@ -1,8 +1,8 @@
-using ZALMEDEX.InstrumentManager.Common.DataEntities;
-using ZALMEDEX.InstrumentManager.UI.Helpers;
+using AN.InstrumentManager.Common.DataEntities;
+using AN.InstrumentManager.UI.Helpers;
 using System.Web.Http;
 
-namespace ZALMEDEX.InstrumentManager.UI.Owin.WebApi
+namespace AN.InstrumentManager.UI.Owin.WebApi
 {
     [RoutePrefix("api/spectroMeasurements")]
     public class WorklistController : ApiController

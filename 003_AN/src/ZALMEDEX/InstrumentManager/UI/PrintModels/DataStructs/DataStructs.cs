@@ -1,4 +1,4 @@
-namespace ZALMEDEX.InstrumentManager.UI.PrintModels.DataStructs
+namespace AN.InstrumentManager.UI.PrintModels.DataStructs
 {
     internal struct LabeledAmount
     {

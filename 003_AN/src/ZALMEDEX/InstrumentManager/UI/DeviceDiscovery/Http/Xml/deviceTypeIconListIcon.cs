@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace ZALMEDEX.InstrumentManager.UI.DeviceDiscovery.Http.Xml
+namespace AN.InstrumentManager.UI.DeviceDiscovery.Http.Xml
 {
 
     [GeneratedCodeAttribute("xsd", "4.8.3928.0")]
