@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-namespace AN.Serialization.Instruments
+namespace AN.Serialization.Measurement
 {
     /// <summary>
     /// Each branch turns the value into text first and parses that text, so a supported type is
