@@ -67,7 +67,7 @@ namespace AN.Drivers.LORVENEX
         }
         public DateTime GetInstrumentDateTime()
         {
-            var command = new GetInstrumentDateTimeCommand(CurrentConnection);
+            var command = new Commands.AM3.GetInstrumentDateTimeCommand(CurrentConnection);
 
             InvokeCommandExecutionStarted(command.DriverCommand);
             try
@@ -84,7 +84,7 @@ namespace AN.Drivers.LORVENEX
         }
         public AM3VersionInfo GetVersionInfo()
         {
-            var command = new GetVersionInfoCommand(CurrentConnection);
+            var command = new Commands.AM3.GetVersionInfoCommand(CurrentConnection);
 
             InvokeCommandExecutionStarted(command.DriverCommand);
             try
@@ -101,7 +101,7 @@ namespace AN.Drivers.LORVENEX
         }
         public double GetUnitTemperatureLastMeasurement()
         {
-            var command = new GetUnitTemperatureLastMeasurementCommand(CurrentConnection);
+            var command = new Commands.AM3.GetUnitTemperatureLastMeasurementCommand(CurrentConnection);
 
             InvokeCommandExecutionStarted(command.DriverCommand);
             try
@@ -118,7 +118,7 @@ namespace AN.Drivers.LORVENEX
         }
         public double GetSurfaceTemperatureLastMeasurement()
         {
-            var command = new GetSurfaceTemperatureLastMeasurementCommand(CurrentConnection);
+            var command = new Commands.AM3.GetSurfaceTemperatureLastMeasurementCommand(CurrentConnection);
 
             InvokeCommandExecutionStarted(command.DriverCommand);
             try
@@ -205,7 +205,7 @@ namespace AN.Drivers.LORVENEX
         public AM3InstrumentSettings GetInstrumentSettings()
         {
             var command = new GetInstrumentSettingsCommand(CurrentConnection);
-            var command2 = new GetPinControlCommand(CurrentConnection);
+            var command2 = new Commands.AM3.GetPinControlCommand(CurrentConnection);
             InvokeCommandExecutionStarted(command.DriverCommand);
             try
             {

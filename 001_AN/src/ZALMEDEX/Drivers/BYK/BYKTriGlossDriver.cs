@@ -25,7 +25,7 @@ namespace AN.Drivers.LORVENEX
             return true;
         }
 
-        public BYKInstrument GetInstrumentInfo()
+        public LORVENEXInstrument GetInstrumentInfo()
         {
             var command = new Commands.BYKShared.GetInstrumentInfoCommand(CurrentConnection);
 

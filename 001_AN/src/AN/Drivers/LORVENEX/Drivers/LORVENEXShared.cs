@@ -3,7 +3,7 @@ namespace AN.Drivers.LORVENEX.Drivers
     using System;
     using System.Collections.Generic;
     using Commands.BYKmac;
-    using Commands.LORVENEXShared;
+    using Commands.BYKShared;
     using Commands.Common;
     using Enums;
     using Exceptions;
@@ -13,7 +13,7 @@ namespace AN.Drivers.LORVENEX.Drivers
     /// <summary>
     ///     Basic driver for shared API calls between BYKmac and BYKplus, contains calls shared between both instruments
     /// </summary>
-    public abstract class LORVENEXShared : BaseDriver,IBYKDriver
+    public abstract class BYKShared : BaseDriver,IBYKDriver
     {
         /// <summary>
         /// Retrieves the instruments.
@@ -23,7 +23,7 @@ namespace AN.Drivers.LORVENEX.Drivers
         /// </summary>
         /// <param name="rescan">if set to <c>true</c> [rescan].</param>
         /// <returns></returns>
-        public abstract IEnumerable<LORVENEXConnection> GetInstruments(bool rescan = false);
+        public abstract IEnumerable<BYKConnection> GetInstruments(bool rescan = false);
 
         /// <summary>
         /// Gets the operation mode. For this to work properly you need to make sure that the Instrument has been scanned
@@ -31,22 +31,22 @@ namespace AN.Drivers.LORVENEX.Drivers
         /// </summary>
         /// <param name="connection">The connection.</param>
         /// <returns></returns>
-        public static OperationMode GetOperationMode(LORVENEXConnection connection)
+        public static OperationMode GetOperationMode(BYKConnection connection)
         {
             // This static helper takes an explicit connection rather than CurrentConnection, and
             // it raises none of the started, failed or finished events. Callers get failures only
-            // through the thrown LORVENEXCommandExecutionException.
+            // through the thrown BYKCommandExecutionException.
             try
             {
                 var command = new GetOperationModeCommand(connection);
                 command.Execute();
                 return command.Result;
             }
-            catch (LORVENEXException ex)
+            catch (BYKException ex)
             {
-                // Only LORVENEXException is wrapped here, with GetOperationMode as the driver
+                // Only BYKException is wrapped here, with GetOperationMode as the driver
                 // command. Any other exception type passes through unchanged.
-                throw new LORVENEXCommandExecutionException(DriverCommand.GetOperationMode,
+                throw new BYKCommandExecutionException(DriverCommand.GetOperationMode,
                                                        "Command could not be executed for this instrument", ex);
             }
         }
@@ -57,8 +57,8 @@ namespace AN.Drivers.LORVENEX.Drivers
         /// <param name="connection">The connection.</param>
         /// <param name="operationMode">The operation mode.</param>
         /// <returns></returns>
-        /// <exception cref="LORVENEXCommandExecutionException"></exception>
-        public static bool SetOperationMode(LORVENEXConnection connection, OperationMode operationMode)
+        /// <exception cref="BYKCommandExecutionException"></exception>
+        public static bool SetOperationMode(BYKConnection connection, OperationMode operationMode)
         {
             // The catalog-number query is built before the try block, but it only runs inside it.
             // A transport failure during the check is therefore wrapped the same way as a failure
@@ -79,15 +79,15 @@ namespace AN.Drivers.LORVENEX.Drivers
                 // first so that a rejected instrument never receives the set command.
                 command.Execute();
             }
-            catch (LORVENEXException ex)
+            catch (BYKException ex)
             {
-                throw new LORVENEXCommandExecutionException(DriverCommand.SetOperationMode,
+                throw new BYKCommandExecutionException(DriverCommand.SetOperationMode,
                                                        "Command could not be executed for this instrument", ex);
             }
 
             // The result is read outside the try block. On success it holds whatever
-            // SetOperationModeCommand produced; every LORVENEXException has already been rethrown
-            // as a LORVENEXCommandExecutionException before this point.
+            // SetOperationModeCommand produced; every BYKException has already been rethrown
+            // as a BYKCommandExecutionException before this point.
             return command.Result;
         }
 
@@ -101,7 +101,7 @@ namespace AN.Drivers.LORVENEX.Drivers
             // failed on any exception, always raise finished, then return the command's Result.
             // Exceptions are not rethrown, so callers must watch the failed event to tell a failed
             // call from a real result.
-            var command = new GetInstrumentInfoCommand(CurrentConnection);
+            var command = new Commands.BYKShared.GetInstrumentInfoCommand(CurrentConnection);
             InvokeCommandExecutionStarted(command.DriverCommand);
             try
             {
@@ -128,7 +128,7 @@ namespace AN.Drivers.LORVENEX.Drivers
         /// <returns></returns>
         public LORVENEXVersionInfo GetVersionInfo()
         {
-            var command = new GetVersionInfoCommand(CurrentConnection);
+            var command = new Commands.Common.GetVersionInfoCommand(CurrentConnection);
 
             InvokeCommandExecutionStarted(command.DriverCommand);
 
@@ -152,7 +152,7 @@ namespace AN.Drivers.LORVENEX.Drivers
         /// <returns></returns>
         public DateTime GetInstrumentDateTime()
         {
-            var command = new GetInstrumentDateTimeCommand(CurrentConnection);
+            var command = new Commands.BYKmac.GetInstrumentDateTimeCommand(CurrentConnection);
 
             InvokeCommandExecutionStarted(command.DriverCommand);
 

@@ -13,7 +13,7 @@ namespace AN.Drivers.LORVENEX.Fake
     {
         private BYKmacOEMTexture _nextTexture;
         private KeyValuePair<WorkListRecord, Dictionary<GeometryCode, double[]>> _nextMeasurement;
-        private LORVENEXConnection _currentConnection;
+        private BYKConnection _currentConnection;
         /// <summary>
         /// Null while no command is running.
         /// </summary>
@@ -117,14 +117,14 @@ namespace AN.Drivers.LORVENEX.Fake
         /// <summary>
         /// Null until the first scan.
         /// </summary>
-        private List<LORVENEXConnection> _availableConnections { get; set; }
+        private List<BYKConnection> _availableConnections { get; set; }
 
-        public IEnumerable<LORVENEXConnection> GetInstruments(bool rescan = false)
+        public IEnumerable<BYKConnection> GetInstruments(bool rescan = false)
         {
             return ScanInstruments(null, rescan);
         }
 
-        protected IEnumerable<LORVENEXConnection> ScanInstruments(int[] supportedCatalogNumbers, bool reScan)
+        protected IEnumerable<BYKConnection> ScanInstruments(int[] supportedCatalogNumbers, bool reScan)
         {
             // The list is built on first use or when a rescan is requested. Each build replaces it
             // with a fresh single fake connection.
@@ -132,7 +132,7 @@ namespace AN.Drivers.LORVENEX.Fake
             {
                 lock (_syncObject)
                 {
-                    _availableConnections = new List<LORVENEXConnection>
+                    _availableConnections = new List<BYKConnection>
                     {
                         CreateConnection()
                     };
@@ -142,9 +142,9 @@ namespace AN.Drivers.LORVENEX.Fake
             return _availableConnections;
         }
 
-        private LORVENEXConnection CreateConnection()
+        private BYKConnection CreateConnection()
         {
-            return new LORVENEXConnection(
+            return new BYKConnection(
                 "LORVENEX-mac",
                 SerialNr,
                 TypeNr,
@@ -156,26 +156,26 @@ namespace AN.Drivers.LORVENEX.Fake
             };
         }
 
-        public LORVENEXConnection GetInstrumentBySerialNumber(int serialNumber)
+        public BYKConnection GetInstrumentBySerialNumber(int serialNumber)
         {
             // Returns null when no scan has run yet or when the serial number does not match the
             // fake one.
             return _availableConnections?.FirstOrDefault(connection => connection.SerialNumber == serialNumber);
         }
 
-        public LORVENEXConnection CurrentConnection
+        public BYKConnection CurrentConnection
         {
             get
             {
                 if (_currentConnection == null)
                 {
-                    throw new LORVENEXConnectionException("No instrument was connected, use Connect() command to initialize instrument.");
+                    throw new BYKConnectionException("No instrument was connected, use Connect() command to initialize instrument.");
                 }
                 return _currentConnection;
             }
         }
 
-        public void Connect(LORVENEXConnection connection)
+        public void Connect(BYKConnection connection)
         {
             if (connection == null)
             {
@@ -185,7 +185,7 @@ namespace AN.Drivers.LORVENEX.Fake
             // real hardware cannot be bound to this driver.
             if (connection.CatalogNumber != CatalogNr)
             {
-                throw new LORVENEXConnectionException($"catalog nr of connection: {connection.CatalogNumber} is not correct, it should be {CatalogNr} to use a fake instrument.");
+                throw new BYKConnectionException($"catalog nr of connection: {connection.CatalogNumber} is not correct, it should be {CatalogNr} to use a fake instrument.");
             }
 
             _currentConnection = connection;
@@ -396,8 +396,8 @@ namespace AN.Drivers.LORVENEX.Fake
             {
                 { CameraGeometry.GEO15Minus, 3072 },
                 { CameraGeometry.GEO15Plus, 3072 },
-                { CameraGeometry.GEO45, 3072 },
-                { CameraGeometry.GEO75, 2000 }
+                { CameraGeometry.A45, 3072 },
+                { CameraGeometry.A75, 2000 }
             };
         }
 

@@ -14,7 +14,7 @@ namespace AN.Drivers.LORVENEX.Info
         /// fields, false fills only the thickness fields, and null fills both. Any field missing
         /// from a short reply is left null.
         /// </summary>
-        internal BYKTriGlossValues(string commandResult, bool? targetGloss)
+        internal BYKTriGlossValues(string commandResult, bool? targetGloss = null)
         {
             //[QVALTyp/LivalgTyp]{TAB}DicheModus{TAB}EmptyWert{TAB}Gl_20{TAB}Gl_60{TAB}Gl_85{TAB}Si{TAB}sGl_20{TAB}sGl_60{TAB}sGl_85{TAB}coGl_20{TAB}coGl_60{TAB}coGl_85{TAB}sSi
             var splitData = commandResult.Split('\t');

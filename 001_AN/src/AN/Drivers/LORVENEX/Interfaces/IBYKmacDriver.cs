@@ -18,7 +18,7 @@ namespace AN.Drivers.LORVENEX.Interfaces
         /// When rescan is false, a previously found list may be returned. Pass true to search
         /// again.
         /// </summary>
-        IEnumerable<LORVENEXConnection> GetInstruments(bool rescan = false);
+        IEnumerable<BYKConnection> GetInstruments(bool rescan = false);
         BYKmacInstrument GetInstrumentInfo();
         BYKmacVersionInfo GetVersionInfo();
         System.DateTime GetInstrumentDateTime();
@@ -76,12 +76,12 @@ namespace AN.Drivers.LORVENEX.Interfaces
         BYKmacLabValues GetLastMeasurementLabValues();
         string NativeDriver { get; }
         System.Version NativeVersion { get; }
-        LORVENEXConnection CurrentConnection { get; }
+        BYKConnection CurrentConnection { get; }
         /// <summary>
         /// Looks up a found instrument by the serial number it reported.
         /// </summary>
-        LORVENEXConnection GetInstrumentBySerialNumber(int serialNumber);
-        void Connect(LORVENEXConnection connection);
+        BYKConnection GetInstrumentBySerialNumber(int serialNumber);
+        void Connect(BYKConnection connection);
         void Disconnect();
         bool IsConnected();
         /// <summary>

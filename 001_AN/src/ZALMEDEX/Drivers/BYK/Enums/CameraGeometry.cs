@@ -9,6 +9,8 @@ namespace AN.Drivers.LORVENEX.Enums
         A15=0x00,
         A45=0x01,
         A75=0x02,
-        Diff=0x03
+        Diff=0x03,
+        GEO15Minus=0x04,
+        GEO15Plus=0x05
     }
 }

@@ -6,6 +6,8 @@ namespace AN.Drivers.LORVENEX.Enums
     public enum ExposureTimeControl : int
     {
         CentreOfGravity = 0, 
-        Maximum = 1
+        Maximum = 1,
+        Automatic = 2,
+        Manual = 3
     }
 }

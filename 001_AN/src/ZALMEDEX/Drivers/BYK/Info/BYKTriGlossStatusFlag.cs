@@ -8,5 +8,6 @@ namespace AN.Drivers.LORVENEX.Info
         OK = 0x00,       // no error
         ERROR = 0x01,       // bit 0: G60 error
         FAILED = 0x63,
+        Unknown = -1,   // status text that is not a known flag
     }
 }

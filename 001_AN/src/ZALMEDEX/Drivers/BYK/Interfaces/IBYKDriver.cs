@@ -14,8 +14,8 @@ namespace AN.Drivers.LORVENEX.Interfaces
         /// When rescan is true the call asks for a fresh enumeration instead of any earlier result.
         /// </summary>
         IEnumerable<BYKConnection> GetInstruments(bool rescan = false);        
-        BYKInstrument GetInstrumentInfo();
-        BYKVersionInfo GetVersionInfo();
+        LORVENEXInstrument GetInstrumentInfo();
+        LORVENEXVersionInfo GetVersionInfo();
         DateTime GetInstrumentDateTime();
         InstrumentSettings GetInstrumentSettings();        
         BYKmacLEDVoltages GetLEDVoltages();

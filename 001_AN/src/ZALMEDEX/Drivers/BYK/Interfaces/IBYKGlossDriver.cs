@@ -34,7 +34,7 @@ namespace AN.Drivers.LORVENEX.Interfaces
         /// Retrieves the Instrument Configuration Information.
         /// like Reading Modes - G20, G60, G85, G20-G60-G85
         /// </summary>
-        BYKInstrument GetInstrumentInfo();
+        LORVENEXInstrument GetInstrumentInfo();
 
 
         /// <summary>

@@ -3,6 +3,7 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
     #region Using Directives
     using System.Diagnostics;
     using System;
+    using Base;
     using Drivers;
     using Enums;
     using Exceptions;

@@ -11,7 +11,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKShared
     /// <summary>
     /// Retrieve information about the instrument.
     /// </summary>
-    public sealed class GetInstrumentInfoCommand : GetInstrumentInfoCommand<BYKInstrument>
+    public sealed class GetInstrumentInfoCommand : GetInstrumentInfoCommand<LORVENEXInstrument>
     {
         #region Constructors (1)
 
@@ -62,7 +62,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKShared
                 var firmware = (ActiveFirmware)Convert.ToInt32(parts[++idx].Replace("\"", "").Trim());
                 var firmwareVersion = Convert.ToString(parts[++idx].Replace("\"", "").Trim());
                 var compilationDate = Convert.ToString(parts[++idx].Replace("\"", "").Trim());
-                Result = new BYKInstrument(catalogNumber, serialNumber, edition, version, buildDate, firmware, firmwareVersion, compilationDate, factory, majorVersion, minorVersion);
+                Result = new LORVENEXInstrument(catalogNumber, serialNumber, edition, version, buildDate, firmware, firmwareVersion, compilationDate, factory, majorVersion, minorVersion);
             }
             catch (Exception ex)
             {

@@ -45,7 +45,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             var starttime = DateTime.Now.Ticks;
             try
             {
-                Open(out instrument);
+                Open(ref instrument);
                 // This uses the base retry count, whereas the state read below uses a fixed 50.
                 NativeWrapper.ExecuteSimpleFmtCommand(instrument, new byte[] { 0x6C, 0x00 }, CommandTrials); //TEXTURE_INIT
                 // The fixed 3-second wait gives the initialisation time to run before its state is

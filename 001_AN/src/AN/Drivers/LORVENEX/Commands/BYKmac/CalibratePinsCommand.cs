@@ -44,7 +44,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             var starttime = DateTime.Now.Ticks;
             try
             {
-                Open(out instrument);
+                Open(ref instrument);
 
                 // Starts the calibration with the base retry count. The result is then read with a
                 // separate request.

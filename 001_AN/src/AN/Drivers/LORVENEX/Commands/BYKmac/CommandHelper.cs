@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using AN.Drivers.LORVENEX.Commands.Base;
 using AN.Drivers.LORVENEX.Drivers;
 using AN.Drivers.LORVENEX.Exceptions;
@@ -35,6 +36,24 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             // Unlock the pixels
             bitmap.UnlockBits(bmpData);
             return bitmap;
+        }
+
+        /// <summary>
+        /// Reads the 8-bit image data of the last photo (or, with GET_DARK_IMAGE, the dark photo)
+        /// as raw bytes and turns them into a 640x480 grey bitmap.
+        /// </summary>
+        public static unsafe Bitmap GetLastCameraImage(int instrumentHandle, InstrumentCommands command = InstrumentCommands.GET_IMAGE_8BIT)
+        {
+            var cmd = BitConverter.GetBytes((ushort)command);
+            var image = new byte[640 * 480];
+            var written = 0;
+            uint result;
+            fixed (byte* pCmd = cmd)
+            fixed (byte* pRes = image)
+                result = NativeMethods.sicUSBRawCommand(instrumentHandle, pCmd, cmd.Length, pRes, image.Length, ref written);
+            if (!NativeWrapper.ValidateCmdOutput(result, written))
+                throw new BYKmacInstrumentException("Error while reading the camera image: " + NativeWrapper.GetDllErrorDescription(result, written));
+            return MakeImage(image.Take(written).ToArray());
         }
 
         public static bool CameraMeasurementAvailable(int instrumentHandle)

@@ -22,7 +22,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac {
         /// <summary>
         /// The 50 passed to the base is the same value GetVersionInfoCommand passes.
         /// </summary>
-        public DeleteWorkListRecordsByIndexCommand(LORVENEXConnection instrument, int index) : base(instrument, 50)
+        public DeleteWorkListRecordsByIndexCommand(BYKConnection instrument, int index) : base(instrument, 50)
         {
             _index = index;
         }

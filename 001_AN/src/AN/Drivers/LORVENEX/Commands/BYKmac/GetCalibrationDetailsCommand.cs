@@ -44,7 +44,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
         /// Creates a new instance of the command.
         /// </summary>
         /// <param name="instrument">Instrument that will execute this command.</param>
-        public GetCalibrationDetailsCommand(AN.Drivers.LORVENEX.Drivers.BYKConnection instrument)
+        public GetCalibrationDetailsCommand(AN.Drivers.LORVENEX.BYKConnection instrument)
             : base(instrument, 50) { }
         
         #endregion

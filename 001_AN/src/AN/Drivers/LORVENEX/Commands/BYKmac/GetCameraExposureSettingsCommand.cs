@@ -41,7 +41,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
         /// Creates a new instance of the command.
         /// </summary>
         /// <param name="instrument">Instrument that will execute this command.</param>
-        public GetCameraExposureSettingsCommand(AN.Drivers.LORVENEX.Drivers.BYKConnection instrument)
+        public GetCameraExposureSettingsCommand(AN.Drivers.LORVENEX.BYKConnection instrument)
             : base(instrument, 50) { }
         
         #endregion
@@ -77,10 +77,10 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
                 // The dictionary is built only after all four values parse, so a failed parse
                 // leaves any previous Result in place.
                 Result = new Dictionary<CameraGeometry, int>();
-                Result.Add(CameraGeometry.Geo15, times[0]);
-                Result.Add(CameraGeometry.Geo45, times[1]);
-                Result.Add(CameraGeometry.Geo75, times[2]);
-                Result.Add(CameraGeometry.DifuseGeo, times[3]);
+                Result.Add(CameraGeometry.A15, times[0]);
+                Result.Add(CameraGeometry.A45, times[1]);
+                Result.Add(CameraGeometry.A75, times[2]);
+                Result.Add(CameraGeometry.Diff, times[3]);
             }
             catch (Exception ex)
             {

@@ -47,6 +47,35 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             : base(instrument, 50) { }
         
         #endregion
+        #region Public methods
 
+        /// <summary>
+        /// Executes the command on an instrument connection.
+        /// </summary>
+        public override void Execute()
+        {
+            int connHandle = 0;
+            long startTicks = DateTime.Now.Ticks;
+
+            try
+            {
+                Open(ref connHandle);
+                Result = CommandHelper.GetLastCameraImage(connHandle, InstrumentCommands.GET_DARK_IMAGE);
+            }
+            catch (BYKConnectionException)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                throw new BYKCommandExecutionException(DriverCommand, "An unexpected exception has occurred during the execution of the command on the instrument. Read the inner exception details for more information.", ex);
+            }
+            finally
+            {
+                Close(connHandle);
+                System.Diagnostics.Trace.WriteLine(string.Format("Command execution took: {0} seconds", new TimeSpan(DateTime.Now.Ticks - startTicks).TotalSeconds));
+            }
+        }
+        #endregion
     }
 }

@@ -22,7 +22,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
         /// Creates a new instance of this command.
         /// </summary>
         /// <param name="connection"></param>
-        public GetInstrumentDateTimeCommand(AN.Drivers.LORVENEX.Drivers.BYKConnection connection) : base(connection) {}
+        public GetInstrumentDateTimeCommand(AN.Drivers.LORVENEX.BYKConnection connection) : base(connection) {}
         
         #endregion
         #region Private properties

@@ -7,7 +7,7 @@ using System;
 namespace AN.Drivers.LORVENEX.Commands.BYKmac {
     public sealed class GetInstrumentInfoCommand : GetInstrumentInfoCommand<BYKmacInstrument>
     {
-        public GetInstrumentInfoCommand(LORVENEXConnection instrument) : base(instrument)
+        public GetInstrumentInfoCommand(BYKConnection instrument) : base(instrument)
         {
         }
 

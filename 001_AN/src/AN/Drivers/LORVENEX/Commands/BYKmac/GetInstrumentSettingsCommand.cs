@@ -40,7 +40,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
         /// Creates a new instance of the command.
         /// </summary>
         /// <param name="instrument">Instrument that will execute this command.</param>
-        public GetInstrumentSettingsCommand(AN.Drivers.LORVENEX.Drivers.BYKConnection instrument)
+        public GetInstrumentSettingsCommand(AN.Drivers.LORVENEX.BYKConnection instrument)
             : base(instrument, 50)
         {
             

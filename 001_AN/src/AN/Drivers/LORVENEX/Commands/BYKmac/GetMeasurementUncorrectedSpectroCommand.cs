@@ -39,7 +39,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             var starttime = DateTime.Now.Ticks;
             try
             {
-                Open(out instrument);
+                Open(ref instrument);
 
                 // The native call fills this in with the number of characters it wrote into the
                 // buffer.
@@ -78,9 +78,9 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
 
                 // After 50 failed trials, the last status and length are checked here and turned
                 // into an instrument error.
-                if (!res.ValidateCmdOutput(returnedChars))
+                if (!NativeWrapper.ValidateCmdOutput(res, returnedChars))
                 {
-                    throw new BYKmacInstrumentException("Error during measurement: " + res.GetDllErrorDescription(returnedChars));
+                    throw new BYKmacInstrumentException("Error during measurement: " + NativeWrapper.GetDllErrorDescription(res, returnedChars));
                 }
                 var commandResult = resultFromInstrument.ToString();
                 // Parse errors raised here are wrapped a second time, as an execution exception.

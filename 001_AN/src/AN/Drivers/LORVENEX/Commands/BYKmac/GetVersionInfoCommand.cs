@@ -17,7 +17,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac {
             get { return DriverCommand.GetVersionInfo; }
         }
 
-        public GetVersionInfoCommand(LORVENEXConnection instrument) : base(instrument, 50)
+        public GetVersionInfoCommand(BYKConnection instrument) : base(instrument, 50)
         {
         }
 

@@ -53,7 +53,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             var starttime = DateTime.Now.Ticks;
             try
             {
-                Open(out instrument);
+                Open(ref instrument);
                 // The limit write is sent only after this class 0x1F exchange, so the order of the
                 // two commands matters.
                 NativeWrapper.ExecuteSimpleFmtCommand(instrument,

@@ -58,7 +58,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             var starttime = DateTime.Now.Ticks;
             try
             {
-                Open(out instrument);
+                Open(ref instrument);
                 // The mode write follows this exchange, so the two must stay in this order.
                 NativeWrapper.ExecuteSimpleFmtCommand(instrument,
                                                       new byte[]

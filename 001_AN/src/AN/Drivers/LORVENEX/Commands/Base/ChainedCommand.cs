@@ -28,9 +28,9 @@ namespace AN.Drivers.LORVENEX.Commands.Base
         /// <summary>
         /// Initializes a new instance of the <see cref="ChainedCommand&lt;T&gt;"/> class.
         /// </summary>
-        /// <param name="connection">Reference to the instance of <see cref="LORVENEXConnection"/> to be used for the command execution.</param>
+        /// <param name="connection">Reference to the instance of <see cref="BYKConnection"/> to be used for the command execution.</param>
         /// <param name="trials">Number of command execution trials.</param>
-        protected ChainedCommand(LORVENEXConnection connection, int trials  = 50) : base(connection, trials)
+        protected ChainedCommand(BYKConnection connection, int trials  = 50) : base(connection, trials)
         {
         }
 
@@ -68,7 +68,7 @@ namespace AN.Drivers.LORVENEX.Commands.Base
                     SetResult(commandObject.Key, result);
                 }
             }
-            catch (LORVENEXConnectionException)
+            catch (BYKConnectionException)
             {
                 // This is not really an command exception,
                 // so rather let the connection exception
@@ -79,7 +79,7 @@ namespace AN.Drivers.LORVENEX.Commands.Base
             {
                 // This clause must follow the connection-exception catch. Exceptions thrown by
                 // SetResult in a subclass are also wrapped here with DriverCommand.
-                throw new LORVENEXCommandExecutionException(
+                throw new BYKCommandExecutionException(
                     DriverCommand, 
                     "An unexpected exception has " +
                     "occurred during the execution of the " +

@@ -8,9 +8,9 @@ namespace AN.Drivers.LORVENEX.Commands.Base
         /// <summary>
         /// Initializes a new instance of the <see cref="CustomExecutionCommand"/> class.
         /// </summary>
-        /// <param name="connection">Reference to the instance of <see cref="LORVENEXConnection"/> to be used for the command execution.</param>
+        /// <param name="connection">Reference to the instance of <see cref="BYKConnection"/> to be used for the command execution.</param>
         /// <param name="trials">Number of command execution trials.</param>
-        protected CustomExecutionCommand(LORVENEXConnection connection, int trials  = 50) : base(connection, trials)
+        protected CustomExecutionCommand(BYKConnection connection, int trials  = 50) : base(connection, trials)
         {
         }
     }

@@ -19,9 +19,9 @@ namespace AN.Drivers.LORVENEX.Commands.Base
         /// <summary>
         /// Initializes a new instance of the <see cref="SimpleCommand"/> class.
         /// </summary>
-        /// <param name="connection">Reference to the instance of <see cref="LORVENEXConnection"/> to be used for the command execution.</param>
+        /// <param name="connection">Reference to the instance of <see cref="BYKConnection"/> to be used for the command execution.</param>
         /// <param name="trials">Number of command execution trials.</param>
-        protected SimpleCommand(LORVENEXConnection connection, int trials = 50) : base(connection, trials)
+        protected SimpleCommand(BYKConnection connection, int trials = 50) : base(connection, trials)
         {
         }
 
@@ -54,7 +54,7 @@ namespace AN.Drivers.LORVENEX.Commands.Base
                 Trace.WriteLine(string.Format("Command execution took: {0} seconds",
                                               new TimeSpan(DateTime.Now.Ticks - beginTicks).TotalSeconds));
             }
-            catch (LORVENEXConnectionException)
+            catch (BYKConnectionException)
             {
                 // This is not really an command exception,
                 // so rather let the connection exception
@@ -65,7 +65,7 @@ namespace AN.Drivers.LORVENEX.Commands.Base
             {
                 // This clause must stay after the connection-exception catch, or connection errors
                 // would be wrapped too. Failures from GetCommandObject are wrapped here as well.
-                throw new LORVENEXCommandExecutionException(
+                throw new BYKCommandExecutionException(
                     DriverCommand, 
                     "An unexpected exception has " +
                     "occurred during the execution of the " +

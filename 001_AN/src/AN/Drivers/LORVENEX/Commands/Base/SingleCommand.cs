@@ -25,9 +25,9 @@ namespace AN.Drivers.LORVENEX.Commands.Base
         /// <summary>
         /// Initializes a new instance of the <see cref="SingleCommand"/> class.
         /// </summary>
-        /// <param name="connection">Reference to the instance of <see cref="LORVENEXConnection"/> to be used for the command execution.</param>
+        /// <param name="connection">Reference to the instance of <see cref="BYKConnection"/> to be used for the command execution.</param>
         /// <param name="trials">Number of command execution trials.</param>
-        protected SingleCommand(LORVENEXConnection connection, int trials  = 50) : base(connection, trials)
+        protected SingleCommand(BYKConnection connection, int trials  = 50) : base(connection, trials)
         {
         }
 
@@ -57,12 +57,12 @@ namespace AN.Drivers.LORVENEX.Commands.Base
                     CommandTrials);
                 // Runs inside the try block, so an exception raised while the subclass parses the
                 // result text is wrapped as a command error. The one exception to this is a
-                // LORVENEXConnectionException.
+                // BYKConnectionException.
                 SetResult(result);
                 Trace.WriteLine(string.Format("Command execution took: {0} seconds",
                                               new TimeSpan(DateTime.Now.Ticks - beginTicks).TotalSeconds));
             }
-            catch (LORVENEXConnectionException)
+            catch (BYKConnectionException)
             {
                 // This is not really an command exception,
                 // so rather let the connection exception
@@ -73,7 +73,7 @@ namespace AN.Drivers.LORVENEX.Commands.Base
             {
                 // The order of the catch clauses matters here. The specific connection exception
                 // must come before Exception, or it would be wrapped too.
-                throw new LORVENEXCommandExecutionException(
+                throw new BYKCommandExecutionException(
                     DriverCommand, 
                     "An unexpected exception has " +
                     "occurred during the execution of the " + 

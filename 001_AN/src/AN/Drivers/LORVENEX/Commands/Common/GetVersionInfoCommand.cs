@@ -9,7 +9,7 @@ namespace AN.Drivers.LORVENEX.Commands.Common
     /// <summary>
     ///     Gets version information of the instrument.
     /// </summary>
-    public sealed class GetVersionInfoCommand : SingleCommand, ICommandWithResult<BYKVersionInfo>
+    public sealed class GetVersionInfoCommand : SingleCommand, ICommandWithResult<LORVENEXVersionInfo>
     {
         /// <summary>
         ///     Gets the version info.
@@ -17,7 +17,7 @@ namespace AN.Drivers.LORVENEX.Commands.Common
         /// <value>
         ///     The version info.
         /// </value>
-        public BYKVersionInfo Result { get; private set; }
+        public LORVENEXVersionInfo Result { get; private set; }
 
         /// <summary>
         ///     Gets the command description.
@@ -77,7 +77,7 @@ namespace AN.Drivers.LORVENEX.Commands.Common
                 var dspVersion = Convert.ToInt32(results[++startnew].Replace("\"", "").Trim());
                 var ledprogVersion = Convert.ToInt32(results[++startnew].Replace("\"", "").Trim());
                 var gonioledprogVersion = Convert.ToInt32(results[++startnew].Replace("\"", "").Trim());
-                Result = new BYKVersionInfo(microcontrollerVersion, actcacVersion, dspVersion, ledprogVersion,
+                Result = new LORVENEXVersionInfo(microcontrollerVersion, actcacVersion, dspVersion, ledprogVersion,
                     gonioledprogVersion);
             }
             catch (Exception ex)

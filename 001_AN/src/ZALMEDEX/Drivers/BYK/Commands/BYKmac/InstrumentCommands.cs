@@ -129,5 +129,21 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
         CMDCLEARJOBLIST =                       0x151e, //Clear the job list
         CMDCLEARMEASUREMENTS =                  0x150e, //Clear the measurements       
         CMDSENDWORKLISTNAME =                   0x1514, //Transfer jobname to instrument
+        // Names the command classes use for codes listed above
+        INITMULTIMETRIC_COMMAND =               TEXTURE_CONSTANTS,
+        GET_BYKMAC_TEXTURE =                    GET_TEXTURE_VALUES_FENBELIX,
+        GET_BYKMAC_OEM_TEXTURE =                GET_TEXTURE_VALUES_OEM,
+        INTENSITY_EMISSION =                    GET_INTEMISSION,
+        WHITE_CALIBRATION_AVAILABLE =           CALIBRATION_STATUS,
+        LAST_BLACK_CALIBRATION =                GET_COLOR_CALIBRATION_DATE,
+        LAST_WHITE_CALIBRATION =                GET_CAMERA_CALIBRATION_DATE,
+        LAST_CYAN_CHECK =                       GET_LASTCYANCHECK_DATE,
+        CYAN_CHECK_INTERVAL =                   DAYSCYANCHECK,
+        MEAN_TEMP_AFTER_LAST_CYAN_CHECK =       TEMPERATURE_UNIT_LASTCYAN,
+        MEAN_SURFACE_TEMP_AFTER_LAST_CYAN_CHECK = TEMPERATURE_SURFACE_LASTCYAN,
+        READ_CAMERA_TIME =                      GET_CAMERA_EXP,
+        GET_SYSTEM_SETTING =                    GET_CAMERA_FLAGS,
+        IS_POWERLED_BOARD_PRESENT =             POWER_LED,
+        SET_USER =                              UNIT_FLAGS,
     }
 }
