@@ -368,7 +368,7 @@ namespace AN.Serialization.Instruments
         /// Values that read as a double are returned as double, so a stored "0.5" comes back as 0.5
         /// and not as a string. Anything else is returned as stored.
         /// </summary>
-        public object? GetTextureValue(string key)
+        public dynamic? GetTextureValue(string key)
         {
             if (Textures is not null && Textures.Any())
             {
@@ -509,7 +509,7 @@ namespace AN.Serialization.Instruments
         /// Tags take precedence. The instrument is asked only when no tag with this key holds a
         /// non-null value.
         /// </summary>
-        public object? GetTagOrInstrumentValue(string key)
+        public dynamic? GetTagOrInstrumentValue(string key)
         {
             dynamic? value = GetTagValue(key);
             if (value != null)

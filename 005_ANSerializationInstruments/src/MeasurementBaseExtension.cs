@@ -34,7 +34,7 @@ namespace AN.Serialization.Instruments
         /// </summary>
         public static void Predicted(this MeasurementBase measurementBase, bool predicted)
         {
-            measurementBase.OriginOfSource = predicted ? OriginOfSource.Predicted : OriginOfSource.Physical;
+            measurementBase.OriginOfSource = predicted ? OriginOfSource.Predicted : OriginOfSource.Measured;
         }
 
         /// <summary>
@@ -331,6 +331,125 @@ namespace AN.Serialization.Instruments
         public static bool IsSolid(this MeasurementData measurementData)
         {
             return measurementData.Convert().IsSolid();
+        }
+
+        /// <summary>
+        /// Averages the reflection curves of readings of one sample: each curve of the first
+        /// reading that has reflections is averaged, value by value, with the curves of the same
+        /// angle and tag of the other readings. The rest of the record is that first reading's,
+        /// under a new UniqueId. Null when no reading has reflections.
+        /// </summary>
+        public static MeasurementBase AverageReflection(this IList<MeasurementBase> rotations)
+        {
+            var measured = rotations?.Where(r => r?.Reflections != null && r.Reflections.Any()).ToList();
+            if (measured == null || measured.Count == 0)
+            {
+                return null;
+            }
+
+            var average = measured[0].GetMeasurementData();
+            average.UniqueId = Guid.NewGuid();
+            average.ReflectionData = measured[0].Reflections.Select(reflection =>
+            {
+                var curves = measured.Select(m => m.Reflections.FirstOrDefault(r => r.ResultingAngle == reflection.ResultingAngle && $"{r.Tag}" == $"{reflection.Tag}"))
+                    .Where(r => r?.ReflectionValues != null && r.ReflectionValues.Count == reflection.ReflectionValues.Count)
+                    .Select(r => r.ReflectionValues).ToList();
+                var curve = Enumerable.Range(0, reflection.ReflectionValues.Count).Select(i => curves.Average(c => c[i])).ToList();
+                return new ReflectionData(reflection.ResultingAngle, curve, reflection.RangeStart, reflection.RangeCount, reflection.RangeStep, (object)reflection.Tag);
+            }).ToList();
+            return average.Convert();
+        }
+
+        /// <summary>
+        /// Indexes of the readings whose colour (CIELAB) differs from the average's, at any angle
+        /// of <paramref name="thresholds"/>, by more than that angle's threshold.
+        /// </summary>
+        public static List<int> FindOutliers(this MeasurementBase average, IList<MeasurementBase> rotations, Dictionary<int, double> thresholds)
+        {
+            return (rotations ?? new List<MeasurementBase>())
+                .Select((rotation, index) => new { index, deviation = average.Deviation(rotation, thresholds) })
+                .Where(r => r.deviation > 1)
+                .Select(r => r.index)
+                .ToList();
+        }
+
+        /// <summary>
+        /// Index of the reading that exceeds its thresholds the most (colour difference over the
+        /// angle's threshold), or -1 when none exceeds them.
+        /// </summary>
+        public static int FindLargestOutlier(this MeasurementBase average, IList<MeasurementBase> rotations, Dictionary<int, double> thresholds)
+        {
+            var largest = -1;
+            var largestDeviation = 1d;
+            for (var i = 0; i < (rotations?.Count ?? 0); i++)
+            {
+                var deviation = average.Deviation(rotations[i], thresholds);
+                if (deviation > largestDeviation)
+                {
+                    largestDeviation = deviation;
+                    largest = i;
+                }
+            }
+
+            return largest;
+        }
+
+        /// <summary>
+        /// A solid (non-effect) colour looks the same from every angle: true when the colour at
+        /// each angle of the instrument's thresholds lies within that angle's threshold of the mean
+        /// colour over those angles. An IsSolid value the instrument reported is taken as is.
+        /// </summary>
+        public static bool IsSolid(this MeasurementBase measurement)
+        {
+            if (measurement.TryGetTagOrInstrumentValue(GlobalConstants.IsSolid, out bool? solid) && solid.HasValue)
+            {
+                return solid.Value;
+            }
+
+            var thresholds = measurement.Instrument.Type.GetThresholds();
+            var colours = (measurement.Reflections ?? new List<ReflectionInfo>())
+                .Where(r => thresholds.ContainsKey(r.ResultingAngle))
+                .GroupBy(r => r.ResultingAngle)
+                .Select(g => new { angle = g.Key, lab = new Lab(g.First()) })
+                .ToList();
+            if (colours.Count == 0)
+            {
+                return false;
+            }
+
+            var mean = new Lab(colours.Average(c => c.lab.L), colours.Average(c => c.lab.A), colours.Average(c => c.lab.B));
+            return colours.All(c => DeltaE(c.lab, mean) <= thresholds[c.angle]);
+        }
+
+        /// <summary>
+        /// The largest colour difference of a reading from the reference over the thresholds'
+        /// angles, as a multiple of each angle's threshold; 0 when nothing can be compared.
+        /// </summary>
+        private static double Deviation(this MeasurementBase reference, MeasurementBase reading, Dictionary<int, double> thresholds)
+        {
+            var deviation = 0d;
+            if (reference?.Reflections == null || reading?.Reflections == null)
+            {
+                return deviation;
+            }
+
+            foreach (var threshold in thresholds)
+            {
+                var expected = reference.Reflections.FirstOrDefault(r => r.ResultingAngle == threshold.Key);
+                var actual = reading.Reflections.FirstOrDefault(r => r.ResultingAngle == threshold.Key);
+                if (expected != null && actual != null)
+                {
+                    deviation = Math.Max(deviation, DeltaE(new Lab(expected), new Lab(actual)) / threshold.Value);
+                }
+            }
+
+            return deviation;
+        }
+
+        /// <summary>CIE 1976 colour difference.</summary>
+        private static double DeltaE(Lab first, Lab second)
+        {
+            return Math.Sqrt(Math.Pow(first.L - second.L, 2) + Math.Pow(first.A - second.A, 2) + Math.Pow(first.B - second.B, 2));
         }
 
         /// <summary>

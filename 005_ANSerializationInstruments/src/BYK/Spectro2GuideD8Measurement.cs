@@ -53,7 +53,7 @@ namespace AN.Serialization.Instruments.BYK
         {
             // Reflections are stored per single setting, so a combined setting has no slot and is
             // rejected.
-            if (specularComponentSetting == SpecularComponentSetting.Both)
+            if (specularComponentSetting == Enums.SpecularComponentSetting.Both)
             {
                 throw new System.ArgumentException("specularComponentSetting");
             }
@@ -77,7 +77,7 @@ namespace AN.Serialization.Instruments.BYK
 
         public ReflectionInfo GetReflection(SpecularComponentSetting specularComponentSetting)
         {
-            if (specularComponentSetting == SpecularComponentSetting.Both)
+            if (specularComponentSetting == Enums.SpecularComponentSetting.Both)
             {
                 throw new System.ArgumentException("specularComponentSetting");
             }
@@ -93,7 +93,7 @@ namespace AN.Serialization.Instruments.BYK
 
             // For the Included setting, an untagged reflection is used when no tagged match
             // exists.
-            if (reflection == null && specularComponentSetting == SpecularComponentSetting.Included)
+            if (reflection == null && specularComponentSetting == Enums.SpecularComponentSetting.Included)
             {
                 reflection = Reflections.FirstOrDefault(r => r.Tag == null);
             }

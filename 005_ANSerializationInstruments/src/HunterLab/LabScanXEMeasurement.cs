@@ -14,7 +14,7 @@ namespace AN.Serialization.Instruments.HunterLab
         /// <summary>
         /// Specular reads as Excluded until the Instrument store holds a parsable value.
         /// </summary>
-        private SpecularComponentSetting? _specularComponentSetting = SpecularComponentSetting.Excluded;
+        private SpecularComponentSetting? _specularComponentSetting = Enums.SpecularComponentSetting.Excluded;
 
         public LabScanXEMeasurement() : base("1.0", InstrumentType.LabScanXE, null) { }
 

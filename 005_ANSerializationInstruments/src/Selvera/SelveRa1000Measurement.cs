@@ -7,7 +7,7 @@ namespace AN.Serialization.Instruments.Selvera
         /// <summary>
         /// DC1000 records default to specular Included at format "1.0".
         /// </summary>
-        public SelveRa1000Measurement() : base("1.0", InstrumentType.DC1000, SpecularComponentSetting.Included) { }
+        public SelveRa1000Measurement() : base("1.0", InstrumentType.DC1000, Enums.SpecularComponentSetting.Included) { }
 
         /// <summary>
         /// Use this overload to record a specular setting other than Included.

@@ -7,7 +7,7 @@ namespace AN.Serialization.Instruments.Selvera
         /// <summary>
         /// DC500 records default to specular Included at format "1.0".
         /// </summary>
-        public SelveRa500Measurement() : base("1.0", InstrumentType.DC500, SpecularComponentSetting.Included) { }
+        public SelveRa500Measurement() : base("1.0", InstrumentType.DC500, Enums.SpecularComponentSetting.Included) { }
 
         /// <summary>
         /// Use this overload to record a specular setting other than Included.

@@ -7,7 +7,7 @@ namespace AN.Serialization.Instruments.Selvera
         /// <summary>
         /// DC800 records default to specular Included at format "1.0".
         /// </summary>
-        public SelveRa800Measurement() : base("1.0", InstrumentType.DC800, SpecularComponentSetting.Included) { }
+        public SelveRa800Measurement() : base("1.0", InstrumentType.DC800, Enums.SpecularComponentSetting.Included) { }
 
         /// <summary>
         /// Use this overload to record a specular setting other than Included.

@@ -7,7 +7,7 @@ namespace AN.Serialization.Instruments.Selvera
         /// <summary>
         /// DC800Wet records default to specular Included at format "1.0".
         /// </summary>
-        public SelveRa800WetMeasurement() : base("1.0", InstrumentType.DC800Wet, SpecularComponentSetting.Included) { }
+        public SelveRa800WetMeasurement() : base("1.0", InstrumentType.DC800Wet, Enums.SpecularComponentSetting.Included) { }
 
         /// <summary>
         /// Use this overload to record a specular setting other than Included.

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AN.Serialization.Instruments.Annotations;
+using System.Runtime.Serialization;
+using JetBrains.Annotations;
 using AN.Serialization.Instruments.Enums;
 using AN.Serialization.Measurement;
 
@@ -174,7 +175,7 @@ namespace AN.Serialization.Instruments.Selvera
 
             // Tags may come back as text or, after deserialization, as int or long, so all three
             // forms are matched against the enum.
-            var result = Reflections.FirstOrDefault(r => Convert.ToString(r.Tag) == String.Format("{0}", specularComponentSetting)
+            var result = Reflections.FirstOrDefault(r => System.Convert.ToString(r.Tag) == String.Format("{0}", specularComponentSetting)
                 || (r.Tag is int && r.Tag == (int)specularComponentSetting)
                 || (r.Tag is long && r.Tag == (long)specularComponentSetting));
             // Used only when no tagged match exists; an untagged reading is treated as the

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
-using AN.Serialization.AN;
+using System.Runtime.Serialization;
 using AN.Serialization.Instruments.Enums;
 using AN.Serialization.Measurement;
 using Newtonsoft.Json;
@@ -152,7 +152,7 @@ namespace AN.Serialization.Instruments.XRite
             // Tags may come back as text or as a boxed int or long after deserialization, so all
             // three forms match.
             ReflectionInfo reflection = Reflections.FirstOrDefault((r) =>
-                Convert.ToString(r.Tag) == string.Format("{0}", specularComponentSetting) || (r.Tag is int && r.Tag == (int) specularComponentSetting) || (r.Tag is long && r.Tag == (long) specularComponentSetting)
+                System.Convert.ToString(r.Tag) == string.Format("{0}", specularComponentSetting) || (r.Tag is int && r.Tag == (int) specularComponentSetting) || (r.Tag is long && r.Tag == (long) specularComponentSetting)
             );
 
             if (reflection == null && specularComponentSetting == Enums.SpecularComponentSetting.Included)

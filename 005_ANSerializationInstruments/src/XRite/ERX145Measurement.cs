@@ -1,4 +1,3 @@
-using AN.Serialization.AN;
 using AN.Serialization.Measurement;
 
 namespace AN.Serialization.Instruments.XRite

@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using AN.Serialization.AN;
 using AN.Serialization.Measurement;
 
 namespace AN.Serialization.Instruments.XRite

@@ -161,7 +161,7 @@ namespace AN.Serialization.Measurement.Extensions
         /// Gets the texture data, will return <c>Null</c> if the key does not exist or
         /// the <c>Value</c> of the key is <c>Null</c>.
         /// </summary>
-        public static object GetTextureData(this MeasurementData measurementData, string key)
+        public static dynamic GetTextureData(this MeasurementData measurementData, string key)
         {
             return (measurementData?.TextureData).GetData(key);
         }
