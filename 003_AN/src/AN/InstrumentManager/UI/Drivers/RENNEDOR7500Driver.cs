@@ -49,7 +49,7 @@ namespace AN.InstrumentManager.UI.Drivers
 
 		public string DisplayName => "Sartorius RENNEDOR (Serial)";
 
-		public InstrumentType InstrumentType => InstrumentType.SartoriusRennedorSerial;
+		public InstrumentType InstrumentType => InstrumentType.RENNEDOR7500Scale;
 
 		public string ImageName => "RENNEDOR7500Scale";
 

@@ -26,7 +26,7 @@ namespace AN.InstrumentManager.UI.Drivers
 		public event EventHandler<CommonEventArgs.InstrumentEventArgs> ConnectionChanged;
 		public IInstrument ActiveInstrument { get; set; }
 		public string DisplayName => "Sartorius RENNEDOR Vision";
-		public InstrumentType InstrumentType => InstrumentType.SartoriusRennedorVision;
+		public InstrumentType InstrumentType => InstrumentType.RENNEDORVisionScale;
 		public string ImageName => "RENNEDORVisionScale";
 		public ConnectionStateError ConnectionStateError { get; set; }
 		public IList<IInstrument> Instruments { get; set; } = new List<IInstrument>();
@@ -162,12 +162,12 @@ namespace AN.InstrumentManager.UI.Drivers
 			var instrument = sender as RENNEDORVisionInstrument;
 			ActiveInstrument = instrument;
 			// A pending name for this serial is applied to the store once and then cleared.
-			var instrumentName = InstrumentNameHelper.GetInstrumentName(instrument.SerialNumber, InstrumentType.SartoriusRennedorVision);
+			var instrumentName = InstrumentNameHelper.GetInstrumentName(instrument.SerialNumber, InstrumentType.RENNEDORVisionScale);
 
 			if (!string.IsNullOrWhiteSpace(instrumentName))
 			{
 				_storeManager.Dispatch(new RenameRennedorConnectionAction(instrument.Id, instrumentName));
-				InstrumentNameHelper.ClearInstrumentName(instrument.SerialNumber, InstrumentType.SartoriusRennedorVision);
+				InstrumentNameHelper.ClearInstrumentName(instrument.SerialNumber, InstrumentType.RENNEDORVisionScale);
 			}
 
 			this.ConnectionChanged?.Invoke(this, new CommonEventArgs.InstrumentEventArgs { Instrument = ActiveInstrument, InstrumentDriver = this });

@@ -70,7 +70,7 @@ namespace AN.InstrumentManager.UI.Drivers
 		/// </summary>
 		public InstrumentType InstrumentType
 		{
-			get { return InstrumentType.DRAWDOWN_RACK; }
+			get { return InstrumentType.Stub; }
 		}
 
 		/// <summary>

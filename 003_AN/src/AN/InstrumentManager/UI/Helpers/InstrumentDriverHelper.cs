@@ -69,15 +69,15 @@ namespace AN.InstrumentManager.UI.Helpers
         /// </summary>
         public static AutomatchicXDriver AutomatchicXDriver => (AutomatchicXDriver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.AutomatchicX.GetNameString());
         public static AutomatchicVisionDriver AutomatchicVisionDriver => (AutomatchicVisionDriver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.AutomatchicVision.GetNameString());
-        public static MettlerDriver MettlerDriver => (MettlerDriver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.MettlerTopLoad.GetNameString());
+        public static MettlerDriver MettlerDriver => (MettlerDriver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.MettlerBBA.GetNameString());
         /// <summary>
         /// Null when there is no active instrument or it is of another type.
         /// </summary>
         public static MettlerInstrument MettlerInstrument => MettlerDriver.ActiveInstrument as MettlerInstrument;
-        public static RENNEDOR7500Driver RENNEDOR7500Driver => (RENNEDOR7500Driver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.PMAV7500.GetNameString());
+        public static RENNEDOR7500Driver RENNEDOR7500Driver => (RENNEDOR7500Driver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.RENNEDOR7500Scale.GetNameString());
         public static PMAV7500Instrument PMAV7500Instrument => RENNEDOR7500Driver.ActiveInstrument as PMAV7500Instrument;
-        public static RENNEDORVisionDriver RENNEDORVisionDriver => (RENNEDORVisionDriver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.RENNEDORVision.GetNameString());
-        public static StubScaleDriver StubScaleDriver => (StubScaleDriver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.StubScale.GetNameString());
+        public static RENNEDORVisionDriver RENNEDORVisionDriver => (RENNEDORVisionDriver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.RENNEDORVisionScale.GetNameString());
+        public static StubScaleDriver StubScaleDriver => (StubScaleDriver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.Stub.GetNameString());
         public static StubScaleInstrument StubScaleInstrument => StubScaleDriver.ActiveInstrument as StubScaleInstrument;
 
         public static event Action OnInstrumentsUpdated;

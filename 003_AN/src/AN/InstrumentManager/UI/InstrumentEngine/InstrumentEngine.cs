@@ -110,11 +110,11 @@ namespace AN.InstrumentManager.UI.InstrumentEngine
         private void InitializeSpectros()
         {
             // FractalD65 and AMV drivers are always created; only AMX depends on a setting.
-            _drivers.Add(InstrumentType.FractalD65, new FractalInstrumentDriver(_logger));
-            _drivers.Add(InstrumentType.AMV, new AutomatchicVisionDriver(_logger));
+            _drivers.Add(InstrumentType.Fractal, new FractalInstrumentDriver(_logger));
+            _drivers.Add(InstrumentType.AutomatchicVision, new AutomatchicVisionDriver(_logger));
             if(Properties.Settings.Default.AMX_UseInstrument)
             {
-                _drivers.Add(InstrumentType.AMX, new AutomatchicXDriver(_logger));
+                _drivers.Add(InstrumentType.AutomatchicX, new AutomatchicXDriver(_logger));
             }
         }
 
@@ -132,15 +132,15 @@ namespace AN.InstrumentManager.UI.InstrumentEngine
                 // RENNEDOR7500.
                 if(Properties.Settings.Default.ScaleBrand.Equals("mettler",StringComparison.OrdinalIgnoreCase))
                 {
-                    _drivers.Add(InstrumentType.Mettler, new MettlerDriver(this, _logger));
+                    _drivers.Add(InstrumentType.MettlerBBA, new MettlerDriver(this, _logger));
                 }
                 else
                 {
-                    _drivers.Add(InstrumentType.RENNEDOR7500, new RENNEDOR7500Driver(this, _logger));
+                    _drivers.Add(InstrumentType.RENNEDOR7500Scale, new RENNEDOR7500Driver(this, _logger));
                 }
             }
             // The Vision driver is added regardless of which scale is chosen.
-            _drivers.Add(InstrumentType.Vision, new RENNEDORVisionDriver(_logger));
+            _drivers.Add(InstrumentType.RENNEDORVisionScale, new RENNEDORVisionDriver(_logger));
         }
 
         private void InstrumentsUpdated()

@@ -370,7 +370,7 @@ namespace AN.InstrumentManager.UI.Instruments
                     {
                         // Only the OK button is mapped to an action, and it is raised as Tare. All
                         // other buttons are ignored.
-                        case ScaleButton.OkButton:
+                        case ScaleButton.Confirm:
                             ScaleActionReceived?.Invoke(this, new GenericEventArgs<MixActions>(MixActions.Tare));
                             break;
                         default:

@@ -475,7 +475,7 @@ namespace AN.InstrumentManager.UI.Instruments
                 if (lockTaken)
                 {
                     // Only the PG button maps to an action (Next); all other buttons are ignored.
-                    if (e.PressedButton == ScaleButton.PG)
+                    if (e.PressedButton == ScaleButton.Confirm)
                     {
                         this.ScaleActionReceived?.Invoke(this, new GenericEventArgs<MixActions>(MixActions.Next));
                     }

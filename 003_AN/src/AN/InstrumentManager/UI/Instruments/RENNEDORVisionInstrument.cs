@@ -55,7 +55,7 @@ namespace AN.InstrumentManager.UI.Instruments
 
         public string ConnectionType { get => "Network"; set { } }
 
-        public InstrumentType InstrumentType => InstrumentType.RennedorVision;
+        public InstrumentType InstrumentType => InstrumentType.RENNEDORVisionScale;
 
         public string TcpAddress { get; }
 

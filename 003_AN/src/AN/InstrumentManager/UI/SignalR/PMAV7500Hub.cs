@@ -95,7 +95,7 @@ namespace AN.InstrumentManager.UI.SignalR
                 () =>
                 {
                     // Reads the scale driver directly, not the brand-selected Instrument property.
-                    var driver = InstrumentDriverHelper.GetInstrumentDriver(Common.Enums.InstrumentType.Scale);
+                    var driver = InstrumentDriverHelper.GetInstrumentDriver(Common.Enums.InstrumentType.RENNEDOR7500Scale);
                     if (driver.ActiveInstrument == null)
                     {
                         var exception = new ApplicationException("No active instruments connected");

@@ -881,15 +881,15 @@ namespace AN.InstrumentManager.UI.Views
             {
                 // An error value not listed here leaves msg empty, and an empty child row is still
                 // added.
-                case ConnectionStateError.None:
+                case ConnectionStateError.NotConnected:
                     msg = TranslationManager.Translate(TranslationKeys.InstrumentNothingConnected);
                     break;
 
-                case ConnectionStateError.NoAdmin:
+                case ConnectionStateError.NotAdminRights:
                     msg = TranslationManager.Translate(TranslationKeys.ConnectionNoAdmin);
                     break;
 
-                case ConnectionStateError.NoDrivers:
+                case ConnectionStateError.DriverNotInstalled:
                     msg = TranslationManager.Translate(TranslationKeys.ConnectionNoDriver);
                     break;
             }

@@ -53,7 +53,7 @@ namespace AN.InstrumentManager.UI.Drivers
 
 		public string DisplayName => "Sartorius RENNEDOR (Serial)";
 
-		public InstrumentType InstrumentType => InstrumentType.Scale;
+		public InstrumentType InstrumentType => InstrumentType.Sartorius;
 
 		public string ImageName => "RENNEDOR7500Scale";
 

@@ -55,7 +55,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
         /// The instrument type
         /// Implements <see cref="IInstrumentDriver" />
         /// </summary>
-        public InstrumentType InstrumentType => InstrumentType.RENNEDORScale;
+        public InstrumentType InstrumentType => InstrumentType.RENNEDOR7500Scale;
 
         /// <summary>
         /// The image resource (for UI) to use for this device

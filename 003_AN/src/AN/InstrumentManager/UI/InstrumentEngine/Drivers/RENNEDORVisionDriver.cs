@@ -61,7 +61,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
 
         public string DisplayName => "Sartorius RENNEDOR Vision";
 
-        public InstrumentType InstrumentType => InstrumentType.RENNEDORVision;
+        public InstrumentType InstrumentType => InstrumentType.RENNEDORVisionScale;
 
         public string ImageName => "RENNEDORVisionScale";
 
@@ -217,11 +217,11 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
 
             // A pending name stored under the serial number is applied on connect and then
             // cleared, so it is applied only once.
-            string unassignedInstrumentName = InstrumentNameHelper.GetInstrumentName(rennedorInstrument.SerialNumber, InstrumentType.RENNEDORVision);
+            string unassignedInstrumentName = InstrumentNameHelper.GetInstrumentName(rennedorInstrument.SerialNumber, InstrumentType.RENNEDORVisionScale);
             if (!string.IsNullOrWhiteSpace(unassignedInstrumentName))
             {
                 _storeManager.Dispatch(new RenameRennedorConnectionAction(rennedorInstrument.Id, unassignedInstrumentName));
-                InstrumentNameHelper.ClearInstrumentName(rennedorInstrument.SerialNumber, InstrumentType.RENNEDORVision);
+                InstrumentNameHelper.ClearInstrumentName(rennedorInstrument.SerialNumber, InstrumentType.RENNEDORVisionScale);
             }
 
             ConnectionChanged?.Invoke(this, new InstrumentEventArgs { Instrument = ActiveInstrument, InstrumentDriver = this });

@@ -36,7 +36,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
 
         public string DisplayName => _activeInstrument.Name;
 
-        public InstrumentType InstrumentType => InstrumentType.RENNEDOR7500;
+        public InstrumentType InstrumentType => InstrumentType.Stub;
 
         public string ImageName => "RENNEDOR7500Scale";
 

@@ -103,12 +103,12 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Api
         public MettlerDriver GetMettlerDriver()
         {
             // Returns null when no driver is registered for the type or it is not a MettlerDriver.
-            return this._instrumentEngine.GetDriver(InstrumentType.Mettler) as MettlerDriver;
+            return this._instrumentEngine.GetDriver(InstrumentType.MettlerBBA) as MettlerDriver;
         }
 
         public RENNEDOR7500Driver GetRENNEDOR7500Driver()
         {
-            return this._instrumentEngine.GetDriver(InstrumentType.RENNEDOR) as RENNEDOR7500Driver;
+            return this._instrumentEngine.GetDriver(InstrumentType.RENNEDOR7500Scale) as RENNEDOR7500Driver;
         }
 
         private void InstrumentsUpdated()

@@ -52,12 +52,12 @@ public class AutomatchicXDriver : ISpectroDriver, IDisposable
         {
             switch (portsChangedArgs.EventType)
             {
-                case EventType.DevicesConnected:
+                case EventType.Insertion:
                     // Each reported port is added separately. AddInstrument skips ports the driver
                     // can't open and ports already tracked.
                     foreach (var connection in portsChangedArgs.SerialPortsInfo) AddInstrument((ushort)connection.PortNumber);
                     break;
-                case EventType.DevicesDisconnected:
+                case EventType.Removal:
                     // The disconnect event's port list is not used. RemoveInstrument works out the
                     // lost ports by comparing tracked connections with what the driver now
                     // reports.

@@ -45,7 +45,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
 
         public string ConnectionType { get => "Network"; set { } }
 
-        public InstrumentType InstrumentType => Common.Enums.InstrumentType.RENNEDORVision;
+        public InstrumentType InstrumentType => Common.Enums.InstrumentType.RENNEDORVisionScale;
 
         public bool? IsWiFiConfigured { get; set; }
 

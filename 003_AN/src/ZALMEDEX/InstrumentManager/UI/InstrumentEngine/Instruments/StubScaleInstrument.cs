@@ -37,7 +37,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
 
         public string ConnectionType { get => TranslationHelper.Unconnected; set { } }
 
-        public InstrumentType InstrumentType => InstrumentType.DigitalScale;
+        public InstrumentType InstrumentType => InstrumentType.Stub;
 
         /// <summary>
         /// It always reports connected and therefore active, even though ConnectionType shows the

@@ -19,7 +19,7 @@ namespace AN.InstrumentManager.UI.Owin.Signalr2
 
         #region Fields
 
-        private static readonly InstrumentType[] _supportedInstrumentTypes = new[] { InstrumentType.Mettler, InstrumentType.V7500, InstrumentType.Fractal, InstrumentType.Variable };
+        private static readonly InstrumentType[] _supportedInstrumentTypes = new[] { InstrumentType.MettlerBBA, InstrumentType.RENNEDOR7500Scale, InstrumentType.Fractal, InstrumentType.AutomatchicX };
 
         #endregion Fields
 

@@ -1,0 +1,23 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace AN.InstrumentManager.UI.Helpers
+{
+    /// <summary>
+    /// Runs work off the UI thread on a thread of its own, since the work (device transfers,
+    /// downloads) blocks for long.
+    /// </summary>
+    public static class TaskHelper
+    {
+        public static Task Run(Action action)
+        {
+            return Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+        }
+
+        public static Task<T> Run<T>(Func<T> function)
+        {
+            return Task.Factory.StartNew(function, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+        }
+    }
+}
