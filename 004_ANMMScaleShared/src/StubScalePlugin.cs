@@ -23,8 +23,8 @@ namespace AN.MM.Scale.Shared
             ConnectionType = TranslationHelper.Unconnected,
             FirmwareVersion = string.Empty,
             Id = $"virtual-scale",
-            InstrumentType = InstrumentType.AnyScale,
-            Name = InstrumentTypeHelper.GetNameString(InstrumentType.AnyScale),
+            InstrumentType = InstrumentType.Stub,
+            Name = InstrumentTypeHelper.GetNameString(InstrumentType.Stub),
             SerialNumber = string.Empty
         };
 

@@ -37,7 +37,7 @@ namespace Mettler.Driver
             ConnectionType = "Serial",
             FirmwareVersion = null,
             Id = "mettler-scale",
-            InstrumentType = InstrumentType.Scale,
+            InstrumentType = InstrumentType.MettlerBBA,
             Name = "Mettler BBA (serial)",
             SerialNumber = null,
         };

@@ -71,7 +71,7 @@ namespace RENNEDOR.V7500.Driver
                 ConnectionType = "Serial",
                 FirmwareVersion = connector.FirmwareVersion,
                 Id = "rennedor-7500-scale",
-                InstrumentType = InstrumentType.Scale,
+                InstrumentType = InstrumentType.RENNEDOR7500Scale,
                 Name = "Sartorius RENNEDOR (serial)",
                 SerialNumber = connector.SerialNumber
             };

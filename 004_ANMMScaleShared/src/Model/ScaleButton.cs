@@ -10,5 +10,6 @@ namespace AN.MM.Scale.Shared.Model
         Next = 2,
         Previous = 3,
         Tare = 4,
+        Hold = 5,
     }
 }

@@ -13,5 +13,6 @@ namespace AN.MM.Scale.Shared.Model
         public string FirmwareVersion { get; set; }
         public string ConnectionType { get; set; }
         public InstrumentType InstrumentType { get; set; }
+        public decimal? MaximumScaleWeight { get; set; }
     }
 }

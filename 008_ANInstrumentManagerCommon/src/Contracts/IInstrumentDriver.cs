@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using AN.InstrumentManager.Common.DataEntities;
 using AN.InstrumentManager.Common.Enums;
+using AN.InstrumentManager.Common.EventArgs;
 
 namespace AN.InstrumentManager.Common.Contracts
 {
@@ -30,6 +32,8 @@ namespace AN.InstrumentManager.Common.Contracts
 
         ConnectionStateError ConnectionStateError { get; }
 
+        event System.EventHandler<InstrumentEventArgs> ConnectionChanged;
+
         /// <summary>
         ///     Gets all instruments of one type connected to one port
         /// </summary>
@@ -47,6 +51,8 @@ namespace AN.InstrumentManager.Common.Contracts
         bool SetWorklist(Worklist worklist, bool cleanBeforeTransfer = true);
 
         void SetActiveInstrument(string instrumentId);
+
+        Task<bool> RenameInstrument(string instrumentId, string newName);
 
         void Usb_DeviceAdded(string identifier);
 

@@ -16,5 +16,7 @@ namespace AN.InstrumentManager.Common.Contracts
         Task DisconnectAsync();
 
         Task SetTargetWeightAsync(double value);
+
+        decimal? MaximumWeight { get; }
     }
 }

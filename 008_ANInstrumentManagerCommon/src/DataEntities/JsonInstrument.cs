@@ -22,5 +22,7 @@ namespace AN.InstrumentManager.Common.DataEntities
         public bool IsConnected { get; set; }
 
         public bool WorklistPresent { get; set; }
+
+        public decimal? MaximumWeight { get; set; }
     }
 }

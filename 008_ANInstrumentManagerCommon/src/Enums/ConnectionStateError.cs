@@ -7,6 +7,7 @@ namespace AN.InstrumentManager.Common.Enums
     {
         NotConnected = 0,
         NotAdminRights,
-        DriverNotInstalled
+        DriverNotInstalled,
+        NoError
     }
 }

@@ -205,7 +205,7 @@ namespace AN.InstrumentManager.Common.Extensions
 
         #region BalloonContextClick
 
-        private void TargetNotifyIcon_BalloonTipClicked(object sender, EventArgs e)
+        private void TargetNotifyIcon_BalloonTipClicked(object sender, System.EventArgs e)
         {
             if (balloonClicked != null)
             {
@@ -290,7 +290,7 @@ namespace AN.InstrumentManager.Common.Extensions
             TargetNotifyIcon.Icon = new Icon(iconStream);
         }
 
-        private void delayMouseLeaveEventTimer_Tick(object sender, EventArgs e)
+        private void delayMouseLeaveEventTimer_Tick(object sender, System.EventArgs e)
         {
             // The tick fires MouseLeave only after the cursor has moved away from the last
             // recorded point. While the cursor stays still, the timer keeps ticking every 100 ms

@@ -5,7 +5,7 @@ namespace AN.InstrumentManager.Common.Extensions
     /// <summary>
     /// Context defaults to the empty string rather than null.
     /// </summary>
-    public class NotifyContextEventArgs : EventArgs
+    public class NotifyContextEventArgs : System.EventArgs
     {
         public NotifyContextEventArgs(string context = "")
         {

@@ -34,6 +34,7 @@ namespace AN.InstrumentManager.Common.Translations
         public static readonly string RenameSetupWindowTitle = "RenameSetup_Window_Title";
         public static readonly string UpdateDialogWindowTitle = "UpdateDialog_Window_Title";
         public static readonly string WifiSetupWindowTitle = "WifiSetup_Window_Title";
+        public static readonly string IPAddressSetupWindowTitle = "IPAddressSetup_Window_Title";
 
         #endregion
 
@@ -185,6 +186,11 @@ namespace AN.InstrumentManager.Common.Translations
         public static readonly string TextPrintSetupExplanation = "Text_PrintSetupExplanation";
         public static readonly string TextPrintSelectPrinter = "Text_PrintSelectPrinter";
         public static readonly string TextPrintSelectFormat = "Text_PrintSelectFormat";
+        public static readonly string TextMargins = "Text_Margins";
+        public static readonly string TextMarginTop = "Text_MarginTop";
+        public static readonly string TextMarginBottom = "Text_MarginBottom";
+        public static readonly string TextMarginLeft = "Text_MarginLeft";
+        public static readonly string TextMarginRight = "Text_MarginRight";
         public static readonly string TextRenameSetupExplanation = "Text_RenameSetupExplanation";
         public static readonly string TextRenameLabel = "Text_RenameLabel";
         public static readonly string TextUpdateExplanation = "Text_UpdateExplanation";
@@ -238,6 +244,7 @@ namespace AN.InstrumentManager.Common.Translations
         public static readonly string ButtonAccept = "Button_Accept";
         public static readonly string ButtonReject = "Button_Reject";
         public static readonly string ButtonRefresh = "Button_Refresh";
+        public static readonly string ButtonPrintOrientationLabel = "Button_PrintOrientationLabel";
 
         #endregion
 

@@ -52,7 +52,7 @@ namespace Mettler.Driver.Internal.Command
 
                 // Parse "Up" key
                 case "K C 7":
-                    ButtonPressed?.Invoke(this, new ButtonPressedEventArgs(ScaleButton.Up));
+                    ButtonPressed?.Invoke(this, new ButtonPressedEventArgs(ScaleButton.Previous));
                     break;
 
                 // Parse "Tare" key
@@ -63,17 +63,17 @@ namespace Mettler.Driver.Internal.Command
                 // Parse "Down" key
                 case "K C 3":
                     // The "Down" key is reported as ReverseTare.
-                    ButtonPressed?.Invoke(this, new ButtonPressedEventArgs(ScaleButton.ReverseTare));
+                    ButtonPressed?.Invoke(this, new ButtonPressedEventArgs(ScaleButton.Next));
                     break;
 
                 // Parse "End" key
                 case "K C 1":
-                    ButtonPressed?.Invoke(this, new ButtonPressedEventArgs(ScaleButton.End));
+                    ButtonPressed?.Invoke(this, new ButtonPressedEventArgs(ScaleButton.Escape));
                     break;
 
                 // Parse "Pause" key
                 case "K C 2":
-                    ButtonPressed?.Invoke(this, new ButtonPressedEventArgs(ScaleButton.Pause));
+                    ButtonPressed?.Invoke(this, new ButtonPressedEventArgs(ScaleButton.Hold));
                     break;
             }
         }
