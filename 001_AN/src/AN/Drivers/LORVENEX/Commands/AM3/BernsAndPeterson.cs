@@ -120,7 +120,7 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
             else if (wave == range.Count - 1) //last
                 fB4 = ((-60 * source[range.Count - 5]) + (156 * source[range.Count - 4]) - (24 * source[range.Count - 3]) - (180 * source[range.Count - 2]) + (108 * source[range.Count - 1])) / 84;
             else //middle stuff
-                fB4 = ((24 * source[wave - 2]) - (12 * source[wave - 1]) - (12 * source[wave + 1]) + (24 * source[wave + 2])) / 84;
+                fB4 = ((24 * source[wave - 2]) - (12 * source[wave - 1]) - (24 * source[wave]) - (12 * source[wave + 1]) + (24 * source[wave + 2])) / 84;
         }
 
         /// <summary>

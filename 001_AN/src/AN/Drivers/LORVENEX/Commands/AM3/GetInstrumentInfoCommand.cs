@@ -36,9 +36,7 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
                 var temp = Convert.ToByte(values[index].Replace("\"", "").Trim()); index++;
                 var productname = Convert.ToString(values[index].Replace("\"", "").Trim()); index++;
                 var partnumber = Convert.ToString(values[index].Replace("\"", "").Trim()); index++;
-                // The index is not advanced after this line, so connectionType is read from the
-                // same field as activeFirmware.
-                var activeFirmware = (ActiveFirmware)Convert.ToInt32(values[index].Replace("\"", "").Trim());
+                var activeFirmware = (ActiveFirmware)Convert.ToInt32(values[index].Replace("\"", "").Trim()); index++;
                 var connectionType = Convert.ToString(values[index].Replace("\"", "").Trim());
 
                 Result = new AM3Instrument(wavelength, deviceType, productname, partnumber, serialnumber, light, temp, activeFirmware, connectionType);
