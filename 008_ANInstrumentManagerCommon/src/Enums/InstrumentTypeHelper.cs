@@ -75,7 +75,7 @@ namespace AN.InstrumentManager.Common.Enums
         /// </summary>
         /// <param name="name">The name.</param>
         /// <returns>the instrument type</returns>
-        public static InstrumentType GetByName(string name)
+        public static InstrumentType GetByName(this string name)
         {
             // The match is exact and case-sensitive. Null, empty or unknown names give None.
             // GetByName(GetNameString(t)) returns t for every type listed here.

@@ -169,13 +169,12 @@ namespace AN.InstrumentManager.Common.Translations
                 }
                 catch (Exception)
                 {
-                    // When downloading does not work use the english translations
-                    CurrentTranslations = DefaultTranslations;
+                    // When downloading does not work use the cached translations, else the english ones
+                    CurrentTranslations = File.Exists(path) ? null : DefaultTranslations;
                 }
 
-                // After a failed download the current set is the default set, which normally
-                // passes this check. The method then returns without reading any file. Only an
-                // empty set falls through to the local file.
+                // A downloaded set, or the default set when there is no cache file, ends here.
+                // Otherwise the cached file is read below.
                 if (CurrentTranslations?.Translations != null    // Verify not null
                     && CurrentTranslations.Translations.Count > 0  // and not empty
                     )
@@ -209,6 +208,7 @@ namespace AN.InstrumentManager.Common.Translations
             // Writes CurrentTranslations whole. This serialized form is what
             // ReadFileAndConvertTranslations later passes to Translation.FromJson.
             var json = Newtonsoft.Json.JsonConvert.SerializeObject(CurrentTranslations);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, json);
         }
 
