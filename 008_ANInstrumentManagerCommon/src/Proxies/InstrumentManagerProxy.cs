@@ -350,7 +350,7 @@ namespace AN.InstrumentManager.Common.Proxies
     ///<remarks></remarks>
     ///<seealso cref="T:System.EventArgumens.EventArgs"/>
     /// </summary>
-    public class ProxyEventArgs<TArgument> : EventArgs
+    public class ProxyEventArgs<TArgument> : System.EventArgs
     {
         /// <summary>
         /// Carries one payload value, exposed read-only.
