@@ -373,10 +373,11 @@ static u32 command_am3(struct device *d, int code, const u8 *p, int n)
     if ((code & 0xff) == 0xf8) { d->calibration_interval = code >> 8; reply("0"); return 0; }
     if ((code & 0xff) == 0xfd) { d->cyan_interval = code >> 8; reply("0"); return 0; }
     switch (code) {
-    case 0x0000:
-        reply("\"%d\"\t31\t\"AM3\"\t1\t1\t\"%s\"\t\"%d\"\t2\t\"USB\"", d->serial, d->name, d->catalog);
+    case 0x0000:                                                       /* id, serial, catalog, type, subtype, versions */
+        reply("\"%s\"\t%d\t\"%d\"\t%d\t%d\t\"1.2\"\t\"%s\"\t2\t\"3.1\"", d->name, d->serial, d->catalog, d->type,
+              d->subtype, d->firmware);
         return 0;
-    case 0x0001: reply("2\t5\t17\t1\t0"); return 0;
+    case 0x0001: reply("1\t2\t2\t5\t17"); return 0;                 /* bootloader 1.2, firmware 2.5.17 */
     case 0x0003: reply("1\t1"); return 0;
     case 0x0005: if (n < 7) return DE_INVALID_PARAMETER;
         d->clock_offset = (long)(bcd_to_time(p) - time(NULL)); return 0;
@@ -389,7 +390,6 @@ static u32 command_am3(struct device *d, int code, const u8 *p, int n)
     case 0x000d: reply("%.1f", d->unit_temperature); return 0;
     case 0x0011: reply("%d", d->catalog); return 0;
     case 0x001a: reply_date_string(clock_now(d), 1); return 0;
-    case 0x0047: if (n < 1) return DE_INVALID_PARAMETER; d->flags[7] = p[0] != 0; return 0;
     case 0x00ca: take_measurement(d); return 0;
     case 0x00e1: reply("0"); return 0;
     case 0x00f5:

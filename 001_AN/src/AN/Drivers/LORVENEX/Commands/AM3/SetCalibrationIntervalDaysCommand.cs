@@ -50,7 +50,8 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
         /// </summary>
         protected override void SetResult(int key, string commandResult)
         {
-            //return value not needed
+            // the reply's value is not needed: each reply means the interval was taken
+            Result = true;
         }
 
         #region ICommandResult Members

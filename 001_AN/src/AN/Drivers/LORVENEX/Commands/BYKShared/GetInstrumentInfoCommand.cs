@@ -51,8 +51,8 @@ namespace AN.Drivers.LORVENEX.Commands.BYKShared
 
                 var idx = 0;
                 var factory = Convert.ToString(parts[idx]).Replace("\"", "").Trim();
-                var catalogNumber = Convert.ToInt32(parts[++idx].Replace("\"", "").Trim());
-                var serialNumber = Convert.ToString(parts[++idx].Replace("\"", "").Trim());
+                var catalogNumber = Convert.ToString(parts[++idx].Replace("\"", "").Trim());
+                var serialNumber = Convert.ToInt32(parts[++idx].Replace("\"", "").Trim());
                 var majorVersion = Convert.ToByte(parts[++idx].Replace("\"", "").Trim());
                 var minorVersion = Convert.ToByte(parts[++idx].Replace("\"", "").Trim());
                 var edition = Convert.ToString(parts[++idx].Replace("\"", "").Trim());
@@ -62,7 +62,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKShared
                 var firmware = (ActiveFirmware)Convert.ToInt32(parts[++idx].Replace("\"", "").Trim());
                 var firmwareVersion = Convert.ToString(parts[++idx].Replace("\"", "").Trim());
                 var compilationDate = Convert.ToString(parts[++idx].Replace("\"", "").Trim());
-                Result = new LORVENEXInstrument(catalogNumber, serialNumber, edition, version, buildDate, firmware, firmwareVersion, compilationDate, factory, majorVersion, minorVersion);
+                Result = new LORVENEXInstrument(serialNumber, catalogNumber, edition, version, buildDate, firmware, firmwareVersion, compilationDate, factory, majorVersion, minorVersion);
             }
             catch (Exception ex)
             {
