@@ -7,6 +7,9 @@ using AN.InstrumentManager.UI.InstrumentEngine.UI;
 using AN.InstrumentManager.UI.Properties;
 using AN.InstrumentManager.UI.Services.Print;
 using AN.InstrumentManager.UI.Stores;
+using AN.InstrumentManager.Common.Contracts;
+using AN.InstrumentManager.Common.Enums;
+using AN.InstrumentManager.UI.Drivers;
 using GalaSoft.MvvmLight.Ioc;
 using Microsoft.Owin.Hosting.Services;
 using Logger = AN.IM.Shared.Logger.Logger;
@@ -40,6 +43,14 @@ namespace AN.InstrumentManager.UI
             SimpleIoc.Default.Register<IInstrumentEngineUiService, InstrumentEngineUiService>();
             SimpleIoc.Default.Register<IInstrumentEngineApiService, InstrumentEngineApiService>();
             SimpleIoc.Default.Register<IPrintService, PrintService>();
+
+            // The scale hubs of the legacy server reach the older drivers by instrument type name
+            // (InstrumentDriverHelper); each is built when a hub first asks for it.
+            SimpleIoc.Default.Register<IInstrumentDriver>(() => new RENNEDOR7500Driver(), InstrumentType.RENNEDOR7500Scale.GetNameString());
+            SimpleIoc.Default.Register<IInstrumentDriver>(() => new MettlerDriver(), InstrumentType.MettlerBBA.GetNameString());
+            SimpleIoc.Default.Register<IInstrumentDriver>(() => new SartoriusDriver(), InstrumentType.Sartorius.GetNameString());
+            SimpleIoc.Default.Register<IInstrumentDriver>(() => new RENNEDORVisionDriver(), InstrumentType.RENNEDORVisionScale.GetNameString());
+            SimpleIoc.Default.Register<IInstrumentDriver>(() => new StubScaleDriver(), InstrumentType.Stub.GetNameString());
         }
     }
 }

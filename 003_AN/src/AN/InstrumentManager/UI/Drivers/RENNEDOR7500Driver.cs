@@ -155,6 +155,19 @@ namespace AN.InstrumentManager.UI.Drivers
 			LogHelper.LogInfo("[rennedor7500Driver] <Usb_DeviceAdded>", "finish");
 		}
 
+
+		public System.Threading.Tasks.Task<bool> RenameInstrument(string instrumentId, string newName)
+		{
+			var instrument = Instruments.FirstOrDefault(i => i.Id == instrumentId);
+			if (instrument == null || !InstrumentNameHelper.SaveInstrumentName(instrument.SerialNumber, instrument.InstrumentType, newName))
+			{
+				return System.Threading.Tasks.Task.FromResult(false);
+			}
+
+			ConnectionChanged?.Invoke(this, new AN.InstrumentManager.Common.EventArgs.InstrumentEventArgs { Instrument = instrument, InstrumentDriver = this });
+			return System.Threading.Tasks.Task.FromResult(true);
+		}
+
 		/// <summary>
 		/// When a device is removed from the driver stack.
 		/// </summary>

@@ -219,6 +219,19 @@ namespace AN.InstrumentManager.UI.Drivers
 		{
 		}
 
+
+		public System.Threading.Tasks.Task<bool> RenameInstrument(string instrumentId, string newName)
+		{
+			var instrument = Instruments.FirstOrDefault(i => i.Id == instrumentId);
+			if (instrument == null || !InstrumentNameHelper.SaveInstrumentName(instrument.SerialNumber, instrument.InstrumentType, newName))
+			{
+				return System.Threading.Tasks.Task.FromResult(false);
+			}
+
+			ConnectionChanged?.Invoke(this, new AN.InstrumentManager.Common.EventArgs.InstrumentEventArgs { Instrument = instrument, InstrumentDriver = this });
+			return System.Threading.Tasks.Task.FromResult(true);
+		}
+
 		void IInstrumentDriver.Usb_DeviceRemoved()
 		{
 		}

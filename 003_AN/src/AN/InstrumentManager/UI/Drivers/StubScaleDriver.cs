@@ -153,6 +153,21 @@ namespace AN.InstrumentManager.UI.Drivers
 			// No operation needed for stub
 		}
 
+
+		public event System.EventHandler<AN.InstrumentManager.Common.EventArgs.InstrumentEventArgs> ConnectionChanged;
+
+		public System.Threading.Tasks.Task<bool> RenameInstrument(string instrumentId, string newName)
+		{
+			var instrument = Instruments.FirstOrDefault(i => i.Id == instrumentId);
+			if (instrument == null || !InstrumentNameHelper.SaveInstrumentName(instrument.SerialNumber, instrument.InstrumentType, newName))
+			{
+				return System.Threading.Tasks.Task.FromResult(false);
+			}
+
+			ConnectionChanged?.Invoke(this, new AN.InstrumentManager.Common.EventArgs.InstrumentEventArgs { Instrument = instrument, InstrumentDriver = this });
+			return System.Threading.Tasks.Task.FromResult(true);
+		}
+
 		/// <summary>
 		/// Handles USB device removal (no-op for stub).
 		/// </summary>

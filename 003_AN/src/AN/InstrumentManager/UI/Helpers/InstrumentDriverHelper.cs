@@ -5,11 +5,13 @@ using AN.InstrumentManager.Common.Exceptions;
 using AN.InstrumentManager.Common.Extensions;
 using AN.InstrumentManager.UI.Drivers;
 using AN.InstrumentManager.UI.Instruments;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using AN.InstrumentManager.UI.Caching;
+using AutomatchicVisionDriver = AN.InstrumentManager.UI.InstrumentEngine.Drivers.AutomatchicVisionDriver;
+using AutomatchicXDriver = AN.InstrumentManager.UI.InstrumentEngine.Drivers.AutomatchicXDriver;
 
 namespace AN.InstrumentManager.UI.Helpers
 {
@@ -79,6 +81,8 @@ namespace AN.InstrumentManager.UI.Helpers
         public static RENNEDORVisionDriver RENNEDORVisionDriver => (RENNEDORVisionDriver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.RENNEDORVisionScale.GetNameString());
         public static StubScaleDriver StubScaleDriver => (StubScaleDriver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.Stub.GetNameString());
         public static StubScaleInstrument StubScaleInstrument => StubScaleDriver.ActiveInstrument as StubScaleInstrument;
+        public static SartoriusDriver SartoriusDriver => (SartoriusDriver)ServiceLocator.Current.GetInstance<IInstrumentDriver>(InstrumentType.Sartorius.GetNameString());
+        public static SartoriusInstrument SartoriusInstrument => SartoriusDriver.ActiveInstrument as SartoriusInstrument;
 
         public static event Action OnInstrumentsUpdated;
 

@@ -3,7 +3,6 @@ using AN.InstrumentManager.Common.EventArgs;
 using AN.InstrumentManager.Common.Enums;
 
 using GalaSoft.MvvmLight.Ioc;
-using AN.InstrumentManager.UI.Events;
 using AN.InstrumentManager.Common.Translations;
 using AN.InstrumentManager.UI.Helpers;
 

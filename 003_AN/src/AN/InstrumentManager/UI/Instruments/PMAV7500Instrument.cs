@@ -177,6 +177,8 @@ namespace AN.InstrumentManager.UI.Instruments
 
         public string MinimumFirmwareVersion => "0.0";
 
+        public decimal? MaximumWeight => ScaleInfo.MaximumScaleWeight;
+
         public bool? IsWiFiConfigured { get; set; }
 
         protected virtual void Dispose(bool disposing)

@@ -6,7 +6,6 @@ using AN.InstrumentManager.Common.Enums;
 using AN.InstrumentManager.Common.Translations;
 using AN.InstrumentManager.UI.Helpers;
 using AN.MM.Scale.Shared.EventArgs;
-using AN.MM.Scale.Shared.Interface;
 using AN.MM.Scale.Shared.Model;
 using AN.InstrumentManager.Common.EventArgs;
 using RENNEDOR.V7500.Driver;

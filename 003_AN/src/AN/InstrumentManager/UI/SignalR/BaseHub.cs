@@ -1,7 +1,5 @@
 using AN.IM.Shared.Logger;
-using AN.InstrumentManager.Common.Constants;
 using AN.InstrumentManager.Common.DataEntities;
-using AN.InstrumentManager.Common.DataEntities.VersionManagement;
 using AN.InstrumentManager.Common.Enums;
 using AN.InstrumentManager.UI.Helpers;
 using AN.InstrumentManager.UI.InstrumentEngine.Api;

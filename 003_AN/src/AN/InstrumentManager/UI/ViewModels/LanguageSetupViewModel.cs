@@ -1,6 +1,5 @@
 using AN.InstrumentManager.Common;
 using AN.InstrumentManager.Common.LegalText;
-using AN.InstrumentManager.Common.Models;
 using AN.InstrumentManager.Common.Translations;
 using AN.InstrumentManager.UI.Properties;
 using AN.IM.Shared.Logger;

@@ -1,4 +1,3 @@
-using AN.InstrumentManager.Common.Models;
 using AN.InstrumentManager.Common.Translations;
 
 namespace AN.InstrumentManager.UI.ViewModels

@@ -20,7 +20,6 @@ using System.Windows.Threading;
 using AN.IM.Shared.Logger;
 using AN.InstrumentManager.Common.Enums;
 using AN.InstrumentManager.Common.Translations;
-using AN.InstrumentManager.Common.Utils;
 using AN.InstrumentManager.UI.Caching;
 using AN.InstrumentManager.UI.Helpers;
 using AN.InstrumentManager.UI.InstrumentEngine.Drivers;

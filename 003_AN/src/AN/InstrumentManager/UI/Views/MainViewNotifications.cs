@@ -2,7 +2,6 @@ using AN.IM.Shared.Logger;
 using AN.InstrumentManager.Common.Translations;
 using AN.InstrumentManager.Common.EventArgs;
 using AN.InstrumentManager.UI.Helpers;
-using AN.InstrumentManager.UI.Models;
 
 namespace AN.InstrumentManager.UI.Views
 {

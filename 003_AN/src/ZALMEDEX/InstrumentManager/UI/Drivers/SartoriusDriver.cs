@@ -143,6 +143,19 @@ namespace AN.InstrumentManager.UI.Drivers
 			LogHelper.LogInfo("[sartoriusDriver] <Usb_DeviceAdded>", "finish");
 		}
 
+
+		public System.Threading.Tasks.Task<bool> RenameInstrument(string instrumentId, string newName)
+		{
+			var instrument = Instruments.FirstOrDefault(i => i.Id == instrumentId);
+			if (instrument == null || !InstrumentNameHelper.SaveInstrumentName(instrument.SerialNumber, instrument.InstrumentType, newName))
+			{
+				return System.Threading.Tasks.Task.FromResult(false);
+			}
+
+			ConnectionChanged?.Invoke(this, new AN.InstrumentManager.Common.EventArgs.InstrumentEventArgs { Instrument = instrument, InstrumentDriver = this });
+			return System.Threading.Tasks.Task.FromResult(true);
+		}
+
 		public void Usb_DeviceRemoved()
 		{
 			LogHelper.LogInfo("[sartoriusDriver] <Usb_DeviceRemoved>", "start");

@@ -5,7 +5,7 @@ using System.Windows;
 using AN.InstrumentManager.Common.Translations;
 using AN.InstrumentManager.UI.Properties;
 using AN.IM.Shared.Logger;
-using JalriTec.Drivers.AutomatchicVision;
+using ColorResearch.Drivers.AutomatchicVision;
 
 namespace AN.InstrumentManager.UI.Views
 {

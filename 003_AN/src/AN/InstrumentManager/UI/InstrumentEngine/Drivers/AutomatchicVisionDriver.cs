@@ -5,7 +5,6 @@ using AN.InstrumentManager.Common.Enums;
 using AN.InstrumentManager.Common.EventArgs;
 using AN.InstrumentManager.Common.Exceptions;
 using AN.InstrumentManager.Common.Translations;
-using AN.InstrumentManager.Common.Worklist;
 using AN.InstrumentManager.UI.Extensions;
 using AN.InstrumentManager.UI.Helpers;
 using AN.InstrumentManager.UI.InstrumentEngine.Instruments;
@@ -19,6 +18,7 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using InstrumentEventArgs = AN.InstrumentManager.Common.EventArgs.InstrumentEventArgs;
+using ConnectionChangedEventArgs = ColorResearch.Drivers.AutomatchicVision.ConnectionChangedEventArgs;
 
 namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
 {

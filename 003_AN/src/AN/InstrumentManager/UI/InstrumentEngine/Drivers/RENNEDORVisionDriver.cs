@@ -1,6 +1,4 @@
 using AN.InstrumentManager.Common;
-using AN.InstrumentManager.Common.Common;
-using AN.InstrumentManager.Common.Common.Extensions;
 using AN.InstrumentManager.Common.Contracts;
 using AN.InstrumentManager.Common.DataEntities;
 using AN.InstrumentManager.Common.Enums;
@@ -9,7 +7,6 @@ using AN.InstrumentManager.UI.DeviceDiscovery;
 using AN.InstrumentManager.UI.DeviceDiscovery.Models;
 using AN.InstrumentManager.UI.Helpers;
 using AN.InstrumentManager.UI.InstrumentEngine.Instruments;
-using AN.InstrumentManager.UI.Service.Proxy;
 using AN.InstrumentManager.UI.Stores;
 using AN.InstrumentManager.UI.Stores.Instrument.Actions;
 using GalaSoft.MvvmLight.Ioc;

@@ -1,15 +1,14 @@
 using System.Collections.Generic;
 using System.Drawing;
-using AN.InstrumentManager.Common.Temp;
 using Svg;
 
 namespace AN.InstrumentManager.UI.Services.Print
 {
     public interface IPrintService
     {
-        (int width, int height)? GetCurrentPaperSize();
-        (int width, int height)? GetSpecificPaperSize(string printerName, string printFormat);
-        (int width, int height)? GetSpecificPaperSize(string printerName, string printFormat, int marginTop, int marginLeft, int marginBottom, int marginRight);
+        (int Width, int Height)? GetCurrentPaperSize();
+        (int Width, int Height)? GetSpecificPaperSize(string printerName, string printFormat);
+        (int Width, int Height)? GetSpecificPaperSize(string printerName, string printFormat, int marginTop, int marginLeft, int marginBottom, int marginRight);
         /// <summary>
         /// Call before printing so that the overloads without a printer name have a usable default.
         /// </summary>

@@ -46,8 +46,8 @@ namespace AN.InstrumentManager.UI.Owin.WebApi
 
             var viewModel = new PrintPageSizeViewModel
             {
-                SizeX = paperSize.Value.width,
-                SizeY = paperSize.Value.height
+                SizeX = paperSize.Value.Width,
+                SizeY = paperSize.Value.Height
             };
 
             return Ok(viewModel);
