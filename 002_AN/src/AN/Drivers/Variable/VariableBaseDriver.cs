@@ -1,20 +1,18 @@
 using AN.Drivers.Variable.Interfaces;
-using AN.Drivers.Variable.Interfaces.Enums;
-using AN.Drivers.Variable.Interfaces.EventArgs;
-using AN.Drivers.Variable.Interfaces.Exceptions;
-using AN.Drivers.Variable.Internal;
-using AN.Drivers.Variable.Internal.Commands;
-using AN.Drivers.Variable.Internal.Commands.BaseCommands;
-using AN.Drivers.Variable.Internal.Commands.CommandData;
-using AN.Drivers.Variable.Internal.Driver;
-using AN.Drivers.Variable.Internal.Info;
-using AN.Drivers.Variable.Internal.Validators;
+using AN.Drivers.Variable.Enums;
+using AN.Drivers.Variable.EventArgs;
+using AN.Drivers.Variable.Exceptions;
+using AN.Drivers.Variable.Commands;
+using AN.Drivers.Variable.Commands.BaseCommands;
+using AN.Drivers.Variable.Commands.CommandData;
+using AN.Drivers.Variable.Driver;
+using AN.Drivers.Variable.Info;
+using AN.Drivers.Variable.Validators;
 using AN.Serialization.Instruments.Variable;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using AN.Drivers.Variable.Internal.Enums;
 
 namespace AN.Drivers.Variable
 {
@@ -23,7 +21,7 @@ namespace AN.Drivers.Variable
     /// for probing, and GetConnectedInstrumentInfo, which turns a probe reply into setup
     /// information. Every device call needs a current connection set by Connect.
     /// </summary>
-    public abstract class VariableBaseDriver : IVariableBaseDriver, IDisposable
+    public abstract class VariableBaseDriver : IDisposable
     {
         /// <summary>
         /// Static, so scans and port-change handling are serialized across all driver instances,
@@ -261,7 +259,7 @@ namespace AN.Drivers.Variable
                 // we need two attempts to get a realistic result, ZTC probably has some delay on first scan after power is turned on
                 for (var i = 0; i < 2; i++)
                 {
-                    response = SerialJsonDeviceDriver.Instance.ExecuteCommand(ConnectionCommandData, true, false, 1, null);
+                    response = SerialJsonDeviceDriver.Instance.ExecuteCommand(ConnectionCommandData, true, false);
                     var devInfo = GetDeviceInfoCommandData.DeserializeFromJson(response);
 
                     // A reply whose clock is before the year 2000 is not accepted. The clock is
@@ -493,7 +491,7 @@ namespace AN.Drivers.Variable
                 throw new VariableException("No connection with instrument.");
             }
 
-            var command = new TestCommand(CurrentConnection, cmd, hasMultilineResponse, 50);
+            var command = new TestCommand(CurrentConnection, cmd, hasMultilineResponse ?? false, 50);
             if (!ExecuteCommandWithResult<TestCommandData>(command))
             {
                 Trace.TraceError("AMX TestCommand failed.");
@@ -636,7 +634,7 @@ namespace AN.Drivers.Variable
             {
                 Trace.TraceError($"AMX GetInstrumentStatus failed: {command.ErrorMessage}.");
             }
-            var deviceStatus = new AmxInstrumentStatus(CurrentConnection.InstrumentSetupInformation, command.Result);
+            var deviceStatus = AMXInstrumentStatus.CreateFromDeviceInfo(CurrentConnection.InstrumentSetupInformation, command.Result);
             LastStatus = deviceStatus;
             return deviceStatus;
         }
@@ -655,8 +653,8 @@ namespace AN.Drivers.Variable
                 throw new VariableException("No connection with instrument.");
             }
 
-            var measureCommand = new MeasureCommand(CurrentConnection, MeasurementType.Measurement, 0);
-            var downloadCommand = new DownloadLastMeasurementCommand(CurrentConnection, LastStatus, downloadHistogram, true);
+            var measureCommand = new MeasureCommand(CurrentConnection, MeasurementType.Regular, 0);
+            var downloadCommand = new DownloadLastMeasurementCommand(CurrentConnection, LastStatus, downloadHistogram);
             if (requireCalibration && !IsCalibrated())
             {
                 throw new CommandException("Instrument is not calibrated.", DriverCommand.Measure);
@@ -683,8 +681,8 @@ namespace AN.Drivers.Variable
                 throw new VariableException("No connection with instrument.");
             }
 
-            var measureCommand = new MeasureCommand(CurrentConnection, MeasurementType.WorklistMeasurement, worklistItemId);
-            var downloadCommand = new WorklistItemDownloadCommand(CurrentConnection, worklistItemId, LastStatus);
+            var measureCommand = new MeasureCommand(CurrentConnection, MeasurementType.Worklist, worklistItemId);
+            var downloadCommand = new WorklistDownloadCommand(CurrentConnection, worklistItemId, LastStatus);
 
             if (requireCalibration && !IsCalibrated())
             {
@@ -712,7 +710,7 @@ namespace AN.Drivers.Variable
             {
                 throw new VariableException("No connection with instrument.");
             }
-            var downloadCommand = new DownloadLastMeasurementCommand(CurrentConnection, LastStatus, downloadHistogram, false);
+            var downloadCommand = new DownloadLastMeasurementCommand(CurrentConnection, LastStatus, downloadHistogram);
             if (!ExecuteCommandWithResult(downloadCommand))
             {
                 Trace.TraceError($"AMX DownloadLastMeasurement failed: {downloadCommand.ErrorMessage}.");
@@ -746,6 +744,7 @@ namespace AN.Drivers.Variable
             }
             catch (Exception ex)
             {
+                command.ErrorMessage = ex.Message;
                 InvokeCommandExecutionFailed(ex);
             }
             InvokeCommandExecutionFinished();
@@ -787,7 +786,7 @@ namespace AN.Drivers.Variable
             {
                 Trace.TraceError($"AMX GetCalibrationStatus failed: {command.ErrorMessage}.");
             }
-            var calibrationStatus = new AMXCalibrationStatus(command.Result);
+            var calibrationStatus = new CalibrationStatus(command.Result);
             LastCalibrationStatus = calibrationStatus;
             return calibrationStatus;
         }
@@ -798,7 +797,7 @@ namespace AN.Drivers.Variable
             {
                 throw new VariableException("No connection with instrument.");
             }
-            var command = new CalibrateCommand(CurrentConnection, MeasurementType.WhiteDetectionFirst);
+            var command = new CalibrateCommand(CurrentConnection, MeasurementType.FieldWhiteTile);
             var success = ExecuteCommandWithResult(command);
             if (!success)
             {
@@ -814,7 +813,7 @@ namespace AN.Drivers.Variable
             {
                 throw new VariableException("No connection with instrument.");
             }
-            var command = new CalibrateCommand(CurrentConnection, MeasurementType.WhiteDetectionRepeat);
+            var command = new CalibrateCommand(CurrentConnection, MeasurementType.FieldWhiteTile);
             var success = ExecuteCommandWithResult(command);
 
             if (!success)
@@ -825,7 +824,7 @@ namespace AN.Drivers.Variable
             }
             // The check measurement is downloaded only after a successful repeat; on failure the
             // out value is null.
-            calibrationMeasurement = DownloadCalibrationMeasurement(DownloadCalibrationType.DownloadWhiteCheckMeasurement);
+            calibrationMeasurement = DownloadCalibrationMeasurement(DownloadCalibrationType.FieldWhite);
             return success;
         }
 
@@ -845,7 +844,7 @@ namespace AN.Drivers.Variable
                 return false;
             }
 
-            var command = new CalibrateCommand(CurrentConnection, MeasurementType.GreenDetectionFirst);
+            var command = new CalibrateCommand(CurrentConnection, MeasurementType.FieldGreenTile);
             var success = ExecuteCommandWithResult(command);
             if (!success)
             {
@@ -870,7 +869,7 @@ namespace AN.Drivers.Variable
                 return false;
             }
 
-            var command = new CalibrateCommand(CurrentConnection, MeasurementType.GreenDetectionRepeat);
+            var command = new CalibrateCommand(CurrentConnection, MeasurementType.FieldGreenTile);
             var success = ExecuteCommandWithResult(command);
             if (!success)
             {
@@ -878,7 +877,7 @@ namespace AN.Drivers.Variable
                 calibrationMeasurement = null;
                 return success;
             }
-            calibrationMeasurement = DownloadCalibrationMeasurement(DownloadCalibrationType.DownloadGreenCheckMeasurement);
+            calibrationMeasurement = DownloadCalibrationMeasurement(DownloadCalibrationType.FieldGreen);
             return success;
         }
 
@@ -1045,7 +1044,7 @@ namespace AN.Drivers.Variable
             return GetWorkListItem(command.Result.Id);
         }
 
-        public IWorklist SetWorklist(string[] worklistItems)
+        public IWorklist SetWorklist(params string[] worklistItems)
         {
             if (CurrentConnection == null)
             {
@@ -1054,7 +1053,7 @@ namespace AN.Drivers.Variable
 
             WorklistInputValidator.ValidateAndThrowSetWorklist(worklistItems);
 
-            var command = new WorklistSetDfuCommand(CurrentConnection, worklistItems);
+            var command = new WorklistSetCommand(CurrentConnection, worklistItems);
             if (!ExecuteCommandWithResult(command))
             {
                 Trace.TraceError($"AMX SetWorklist failed: {command.ErrorMessage}.");
@@ -1091,7 +1090,7 @@ namespace AN.Drivers.Variable
             var worklist = new Worklist(LastStatus.SerialNumber);
             // Passes null as the item id, where PerformWorklistMeasurement passes one id; the
             // whole result is added to the worklist.
-            var downloadCommand = new WorklistItemDownloadCommand(CurrentConnection, null, LastStatus);
+            var downloadCommand = new WorklistDownloadCommand(CurrentConnection, null, LastStatus);
             if (!ExecuteCommandWithResult(downloadCommand))
             {
                 Trace.TraceError($"AMX GetWorklist failed: {downloadCommand.ErrorMessage}.");
@@ -1196,7 +1195,7 @@ namespace AN.Drivers.Variable
                 return worklistRecord;
             }
 
-            var downloadCommand = new WorklistItemDownloadCommand(CurrentConnection, item.Id, LastStatus);
+            var downloadCommand = new WorklistDownloadCommand(CurrentConnection, item.Id, LastStatus);
             // Execute is called directly, so no CommandExecution events are raised for this
             // download and its exceptions propagate unchanged. First() throws if the download
             // yields no record.
@@ -1274,7 +1273,7 @@ namespace AN.Drivers.Variable
                 Connections = null;
                 if (_enableInstrumentAutoDetection)
                 {
-                    SerialPortMonitorService.PortsChanged -= OnPortsChanged;
+                    PortScanner.PortsChanged -= OnPortsChanged;
                     _enableInstrumentAutoDetection = false;
                 }
             }

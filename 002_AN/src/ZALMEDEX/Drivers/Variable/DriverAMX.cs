@@ -2,9 +2,8 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using AN.Drivers.Variable.Interfaces;
-using AN.Drivers.Variable.Internal;
-using AN.Drivers.Variable.Internal.Commands;
-using AN.Drivers.Variable.Internal.Info;
+using AN.Drivers.Variable.Commands;
+using AN.Drivers.Variable.Info;
 
 namespace AN.Drivers.Variable
 {
@@ -66,12 +65,12 @@ namespace AN.Drivers.Variable
         protected override ISetupInformation GetConnectedInstrumentInfo(string[] scanResult, IVariablePortSettings portSettings)
         {
             // cast to appropriate data objects
-            CommandData.GetDeviceInfoCommandData getDeviceInfo;
+            Commands.CommandData.GetDeviceInfoCommandData getDeviceInfo;
             // Answers that cannot be deserialized yield null, which the caller treats as no
             // instrument.
             try
             {
-                getDeviceInfo = CommandData.GetDeviceInfoCommandData.DeserializeFromJson(scanResult);
+                getDeviceInfo = Commands.CommandData.GetDeviceInfoCommandData.DeserializeFromJson(scanResult);
             }
             catch { return null; }
 
@@ -82,7 +81,7 @@ namespace AN.Drivers.Variable
                 FirmwareVersion = Utils.FirmwareStringFromMainSub(getDeviceInfo.FirmwareMain, getDeviceInfo.FirmwareSub),
                 SerialNumber = getDeviceInfo.SerialNumber,
                 PortSettings = portSettings,
-                DeviceFullModelName = getDeviceInfo.DeviceFullModelName,
+                DeviceFullModelName = getDeviceInfo.ModelName,
                 ModelNumber = getDeviceInfo.ModelNumber,
                 IsFirmwareSupported = Utils.IsFirmwareSupported(SupportedFirmwareMin, SupportedFirmwareMax,
                     getDeviceInfo.FirmwareMain)
@@ -97,7 +96,7 @@ namespace AN.Drivers.Variable
 
             // LastStatus is replaced on every successful scan, so it reflects the most recently
             // read device.
-            LastStatus = new AmxInstrumentStatus(returnValue, getDeviceInfo);
+            LastStatus = AMXInstrumentStatus.CreateFromDeviceInfo(returnValue, getDeviceInfo);
 
             return returnValue;
         }

@@ -37,7 +37,7 @@ namespace AN.Drivers.Variable.Commands
             get { return DriverCommand.Measure; }
         }
 
-        public CalibrateCommand(VariableConnection connection, MeasurementType measureType) : base(connection)
+        public CalibrateCommand(IVariableConnection connection, MeasurementType measureType) : base(connection)
         {
             _measurementType = measureType;
         }
@@ -123,7 +123,7 @@ namespace AN.Drivers.Variable.Commands
             foreach (var res in result)
             {
                 var errorCode = BaseCommandData.DeserializeOneLine<ErrorCommandData>(res);
-                if (errorCode.Code != AMXErrorCodes.ERROR_NONE)
+                if (errorCode.Code != AMXErrorCodes.NO_ERROR)
                 {
                     if (errorCode.Code == AMXErrorCodes.ERROR_CAL_THRESHOLD_FAIL)
                     {

@@ -42,7 +42,7 @@ namespace AN.Drivers.Variable.Commands
             get { return DriverCommand.Download; }
         }
 
-        public DownloadCalibrationMeasurementCommand(VariableConnection connection, DownloadCalibrationType downloadCalibrationType, IVariableInstrumentStatus instrumentStatus) : base(connection)
+        public DownloadCalibrationMeasurementCommand(IVariableConnection connection, DownloadCalibrationType downloadCalibrationType, IVariableInstrumentStatus instrumentStatus) : base(connection)
         {
             _downloadCalibrationType = downloadCalibrationType;
             _instrumentStatus = instrumentStatus;

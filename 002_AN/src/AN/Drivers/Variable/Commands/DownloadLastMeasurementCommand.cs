@@ -39,7 +39,7 @@ namespace AN.Drivers.Variable.Commands
             get { return DriverCommand.Download; }
         }
 
-        public DownloadLastMeasurementCommand(VariableConnection connection, IVariableInstrumentStatus instrumentStatus, bool downloadHistogram) : base(connection)
+        public DownloadLastMeasurementCommand(IVariableConnection connection, IVariableInstrumentStatus instrumentStatus, bool downloadHistogram) : base(connection)
         {
             _instrumentStatus = instrumentStatus;
             _downloadHistogram = downloadHistogram;

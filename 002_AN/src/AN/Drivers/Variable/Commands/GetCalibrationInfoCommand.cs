@@ -16,7 +16,7 @@ namespace AN.Drivers.Variable.Commands
             get { return false; }
         }
 
-        public GetCalibrationInfoCommand(VariableConnection connection) : base(connection, 2)
+        public GetCalibrationInfoCommand(IVariableConnection connection) : base(connection, 2)
         {
         }
 

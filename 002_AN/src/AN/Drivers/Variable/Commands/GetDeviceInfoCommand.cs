@@ -16,7 +16,7 @@ namespace AN.Drivers.Variable.Commands
             get { return false; }
         }
 
-        public GetDeviceInfoCommand(VariableConnection connection) : base(connection, 2)
+        public GetDeviceInfoCommand(IVariableConnection connection) : base(connection, 2)
         {
         }
 

@@ -16,7 +16,7 @@ namespace AN.Drivers.Variable.Commands
             get { return false; }
         }
 
-        public GetSettingsCommand(VariableConnection connection) : base(connection, 2)
+        public GetSettingsCommand(IVariableConnection connection) : base(connection, 2)
         {
         }
 

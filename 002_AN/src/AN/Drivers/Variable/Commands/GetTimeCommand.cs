@@ -15,7 +15,7 @@ namespace AN.Drivers.Variable.Commands
             get { return false; }
         }
 
-        public GetTimeCommand(VariableConnection connection) : base(connection, 2)
+        public GetTimeCommand(IVariableConnection connection) : base(connection, 2)
         {
         }
 

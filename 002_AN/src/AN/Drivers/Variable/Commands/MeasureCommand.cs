@@ -37,7 +37,7 @@ namespace AN.Drivers.Variable.Commands
             get { return DriverCommand.Measure; }
         }
 
-        public MeasureCommand(VariableConnection connection, MeasurementType measurementType, int id = 0) : base(connection)
+        public MeasureCommand(IVariableConnection connection, MeasurementType measurementType, int id = 0) : base(connection)
         {
             _measurementType = measurementType;
             _id = id;
@@ -121,7 +121,7 @@ namespace AN.Drivers.Variable.Commands
             foreach (var res in result)
             {
                 var errorCode = BaseCommandData.DeserializeOneLine<ErrorCommandData>(res);
-                if (errorCode.Code != AMXErrorCodes.ERROR_NONE)
+                if (errorCode.Code != AMXErrorCodes.NO_ERROR)
                 {
                     throw new DeviceErrorException(errorCode);
                 }

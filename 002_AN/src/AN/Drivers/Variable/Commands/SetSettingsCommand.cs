@@ -15,18 +15,24 @@ namespace AN.Drivers.Variable.Commands
         private readonly string _wliKey2;
         private readonly int? _userCalibrationLimit;
         private readonly int? _userVerificationLimit;
+        private readonly bool? _silentMode;
+        private readonly bool? _forceNoStrictMode;
+        private readonly bool? _scanOnContact;
 
         public override bool HasMultilineResponse
         {
             get { return false; }
         }
 
-        public SetSettingsCommand(VariableConnection connection, string worklistItemLabel1 = null, string worklistItemLabel2 = null, int? userCalibrationLimit = null, int? userVerificationLimit = null) : base(connection, 2)
+        public SetSettingsCommand(IVariableConnection connection, string worklistItemLabel1 = null, string worklistItemLabel2 = null, int? userCalibrationLimit = null, int? userVerificationLimit = null, bool? silentMode = null, bool? forceNoStrictMode = null, bool? scanOnContact = null) : base(connection, 2)
         {
             _wliKey1 = worklistItemLabel1;
             _wliKey2 = worklistItemLabel2;
             _userCalibrationLimit = userCalibrationLimit;
             _userVerificationLimit = userVerificationLimit;
+            _silentMode = silentMode;
+            _forceNoStrictMode = forceNoStrictMode;
+            _scanOnContact = scanOnContact;
         }
 
         public override string CommandDescription
@@ -46,7 +52,10 @@ namespace AN.Drivers.Variable.Commands
                 WorklistItemKey1 = _wliKey1,
                 WorklistItemKey2 = _wliKey2,
                 UserCalibrationLimit = _userCalibrationLimit,
-                UserVerificationLimit = _userVerificationLimit
+                UserVerificationLimit = _userVerificationLimit,
+                SilentMode = _silentMode,
+                ForceNoStrictMode = _forceNoStrictMode,
+                ScanOnContact = _scanOnContact
             };
         }
 
@@ -72,6 +81,18 @@ namespace AN.Drivers.Variable.Commands
             if (_userVerificationLimit != null)
             {
                 Result = _userVerificationLimit == sett.UserVerificationLimit;
+            }
+            if (_silentMode != null)
+            {
+                Result = _silentMode == sett.SilentMode;
+            }
+            if (_forceNoStrictMode != null)
+            {
+                Result = _forceNoStrictMode == sett.ForceNoStrictMode;
+            }
+            if (_scanOnContact != null)
+            {
+                Result = _scanOnContact == sett.ScanOnContact;
             }
             return Result;
         }

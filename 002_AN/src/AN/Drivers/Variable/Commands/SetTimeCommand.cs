@@ -20,7 +20,7 @@ namespace AN.Drivers.Variable.Commands
             get { return false; }
         }
 
-        public SetTimeCommand(VariableConnection connection, DateTime timeStamp) : base(connection, 2)
+        public SetTimeCommand(IVariableConnection connection, DateTime timeStamp) : base(connection, 2)
         {
             _timeStamp = timeStamp;
         }

@@ -14,7 +14,7 @@ namespace AN.Drivers.Variable.Commands
         private readonly string _cmd;
 
         public override bool HasMultilineResponse { get; }
-        public TestCommand(VariableConnection connection, string command, bool hasMultilineResponse, int trials = 50) : base(connection, trials)
+        public TestCommand(IVariableConnection connection, string command, bool hasMultilineResponse, int trials = 50) : base(connection, trials)
         {
             _cmd = command;
             HasMultilineResponse = hasMultilineResponse;

@@ -13,7 +13,7 @@ namespace AN.Drivers.Variable.Commands
 
         public override DriverCommand DriverCommand => DriverCommand.WorklistClear;
 
-        public WorklistClearCommand(VariableConnection connection) : base(connection, 2)
+        public WorklistClearCommand(IVariableConnection connection) : base(connection, 2)
         {
         }
 

@@ -19,7 +19,7 @@ namespace AN.Drivers.Variable.Commands
 
         public override DriverCommand DriverCommand => DriverCommand.WorklistCreateItem;
 
-        public WorklistCreateItemCommand(VariableConnection connection, string name, string label1, string label2) : base(connection, 2)
+        public WorklistCreateItemCommand(IVariableConnection connection, string name, string label1, string label2) : base(connection, 2)
         {
             _name = name;
             _label1 = label1;
@@ -42,7 +42,7 @@ namespace AN.Drivers.Variable.Commands
         protected override bool SetResult(string[] jsonResponse)
         {
             var err = JsonConvert.DeserializeObject<ErrorCommandData>(jsonResponse[0]);
-            if (err.Code != AMXErrorCodes.NOERROR)
+            if (err.Code != AMXErrorCodes.NO_ERROR)
             {
                 Trace.TraceError($"Create worklist item encountered an error: {err.Code} - {err.Message}");
                 // A device error throws instead of returning false, so trials are not spent on it.

@@ -17,7 +17,7 @@ namespace AN.Drivers.Variable.Commands
 
         public override DriverCommand DriverCommand => DriverCommand.WorklistDeleteItem;
 
-        public WorklistDeleteItemCommand(VariableConnection connection, int id) : base(connection, 2)
+        public WorklistDeleteItemCommand(IVariableConnection connection, int id) : base(connection, 2)
         {
             _id = id;
         }
@@ -38,7 +38,7 @@ namespace AN.Drivers.Variable.Commands
             // Only the first line is checked for an error, but the next parse throws if there is
             // more than one line.
             var err = JsonConvert.DeserializeObject<ErrorCommandData>(jsonResponse[0]);
-            if (err.Code != AMXErrorCodes.NOERROR)
+            if (err.Code != AMXErrorCodes.NO_ERROR)
             {
                 Trace.TraceError($"Delete worklist item encountered an error: {err.Code} - {err.Message}");
                 throw new DeviceErrorException(err);

@@ -31,7 +31,7 @@ namespace AN.Drivers.Variable.Commands
 
         public override DriverCommand DriverCommand => DriverCommand.Download;
 
-        public WorklistDownloadCommand(VariableConnection connection, int? id, IVariableInstrumentStatus instrumentStatus) : base(connection)
+        public WorklistDownloadCommand(IVariableConnection connection, int? id, IVariableInstrumentStatus instrumentStatus) : base(connection)
         {
             _id = id;
             _instrumentStatus = instrumentStatus;
@@ -126,7 +126,7 @@ namespace AN.Drivers.Variable.Commands
             foreach (var s in result)
             {
                 var err = BaseCommandData.DeserializeOneLine<ErrorCommandData>(s);
-                if (err.Code != AMXErrorCodes.NOERROR)
+                if (err.Code != AMXErrorCodes.NO_ERROR)
                 {
                     Trace.TraceError($"Downloading worklist encountered an error: {err.Code} - {err.Message}");
                     throw new DeviceErrorException(err);
@@ -164,8 +164,8 @@ namespace AN.Drivers.Variable.Commands
                     _workRecords.Add(wr);
                     // Clearing here starts the next record from an empty buffer.
                     _totalBytesPayload.Clear();
-                    // Completion is only flagged when a single id was requested.
-                    if (_id.HasValue && downloadResult.IsLast == 1)
+                    // The last chunk of the single item or of the whole worklist ends the download.
+                    if (downloadResult.IsLast == 1)
                     {
                         _retrievedAllData = true;
                         return;

@@ -15,7 +15,7 @@ namespace AN.Drivers.Variable.Commands
 
         public override DriverCommand DriverCommand => DriverCommand.WorklistRetrieve;
 
-        public WorklistGetCommand(VariableConnection connection) : base(connection, 2)
+        public WorklistGetCommand(IVariableConnection connection) : base(connection, 2)
         {
         }
 
@@ -31,7 +31,7 @@ namespace AN.Drivers.Variable.Commands
         {
             // The same single line is parsed twice: first as an error, then as the worklist.
             var err = BaseCommandData.DeserializeOneLine<ErrorCommandData>(jsonResponse);
-            if (err.Code != AMXErrorCodes.NOERROR)
+            if (err.Code != AMXErrorCodes.NO_ERROR)
             {
                 Trace.TraceError($"Get worklist encountered an error: {err.Code} - {err.Message}");
                 throw new DeviceErrorException(err);

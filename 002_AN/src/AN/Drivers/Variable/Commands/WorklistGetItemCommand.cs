@@ -17,7 +17,7 @@ namespace AN.Drivers.Variable.Commands
 
         public override DriverCommand DriverCommand => DriverCommand.WorklistGetItem;
 
-        public WorklistGetItemCommand(VariableConnection connection, int id) : base(connection, 2)
+        public WorklistGetItemCommand(IVariableConnection connection, int id) : base(connection, 2)
         {
             _id = id;
         }
@@ -37,7 +37,7 @@ namespace AN.Drivers.Variable.Commands
         {
             // The error check reads only the first line; the result parse throws on extra lines.
             var err = JsonConvert.DeserializeObject<ErrorCommandData>(jsonResponse[0]);
-            if (err.Code != AMXErrorCodes.NOERROR)
+            if (err.Code != AMXErrorCodes.NO_ERROR)
             {
                 Trace.TraceError($"Get worklist item encountered an error: {err.Code} - {err.Message}");
                 throw new DeviceErrorException(err);

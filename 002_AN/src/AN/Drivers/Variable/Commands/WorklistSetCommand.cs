@@ -20,7 +20,7 @@ namespace AN.Drivers.Variable.Commands
 
         public override DriverCommand DriverCommand => DriverCommand.WorklistSet;
 
-        public WorklistSetCommand(VariableConnection connection, IEnumerable<string> newNames) : base(connection, 2)
+        public WorklistSetCommand(IVariableConnection connection, IEnumerable<string> newNames) : base(connection, 2)
         {
             _newNames = newNames;
         }
@@ -40,7 +40,7 @@ namespace AN.Drivers.Variable.Commands
         protected override bool SetResult(string[] jsonResponse)
         {
             var err = BaseCommandData.DeserializeOneLine<ErrorCommandData>(jsonResponse);
-            if (err.Code != AMXErrorCodes.NOERROR)
+            if (err.Code != AMXErrorCodes.NO_ERROR)
             {
                 Trace.TraceError($"Set worklist encountered an error: {err.Code} - {err.Message}");
                 throw new DeviceErrorException(err);

@@ -9,6 +9,7 @@ namespace AN.Drivers.Variable.Enums
         Measure, Download,  
         WorklistRetrieve, WorklistGetItem, WorklistClear,
         WorklistUpdateItemName, WorklistUpdateItemOrder, WorklistSet, WorklistCreateItem, WorklistDeleteItem,
-        GetSettings, SetSettings, GetModel, GetLibrary
+        GetSettings, SetSettings, GetModel, GetLibrary,
+        WorklistUpdateItem, GetDeviceStatistics, GetDeviceType, SetDeviceType, GetContactInfo, GetDiagnostics, UpdateFirmware
     }
 }

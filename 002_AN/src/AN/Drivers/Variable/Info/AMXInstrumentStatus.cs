@@ -17,11 +17,15 @@ namespace AN.Drivers.Variable.Info
         public float BatteryVolts { get; private set; }
         public System.DateTime CurrentTime { get; private set; }
         public IVariableCalibrationStatus CalibrationStatus { get; private set; }
+        public string AmxFullModelName { get; set; }
+        public int CatalogNumber { get; set; }
+        public bool IsAmxPro { get; set; }
+        public int LibraryVersion { get; set; }
         /// <summary>
         /// Name and model come from the setup record, everything else from the device-info reply,
         /// so both must describe the same connected instrument.
         /// </summary>
-        internal static AMXInstrumentStatus CreateFromDeviceInfo(SetupInformation setupInfo, GetDeviceInfoCommandData deviceInfo)
+        internal static AMXInstrumentStatus CreateFromDeviceInfo(ISetupInformation setupInfo, GetDeviceInfoCommandData deviceInfo)
         {
             return new AMXInstrumentStatus()
             {
@@ -32,7 +36,11 @@ namespace AN.Drivers.Variable.Info
                 BatteryPercentage = deviceInfo.BatteryPercentage,
                 BatteryVolts = deviceInfo.BatteryVolts,
                 CalibrationStatus = deviceInfo.CalibrationStatus,
-                CurrentTime = deviceInfo.CurrentTime
+                CurrentTime = deviceInfo.CurrentTime,
+                AmxFullModelName = deviceInfo.ModelName,
+                CatalogNumber = deviceInfo.ModelNumber,
+                IsAmxPro = deviceInfo.IsAmxPro,
+                LibraryVersion = deviceInfo.LibraryVersion
             };
         }
         /// <summary>

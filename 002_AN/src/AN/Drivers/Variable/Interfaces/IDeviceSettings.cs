@@ -1,6 +1,6 @@
 namespace AN.Drivers.Variable.Interfaces
 {
-    public interface IDeviceSettings
+    public interface IVariableDeviceSettings
     {
         string WorklistItemLabel1 { get;}
         string WorklistItemLabel2 { get; }

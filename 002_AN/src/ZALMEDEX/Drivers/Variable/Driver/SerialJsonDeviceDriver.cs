@@ -5,7 +5,7 @@ using System.IO.Ports;
 using AN.Drivers.Variable.Commands.CommandData;
 using AN.Drivers.Variable.Enums;
 using AN.Drivers.Variable.Exceptions;
-using AN.Drivers.Variable.Info;
+using AN.Drivers.Variable.Interfaces;
 using Newtonsoft.Json;
 
 namespace AN.Drivers.Variable.Driver
@@ -19,7 +19,7 @@ namespace AN.Drivers.Variable.Driver
         /// </summary>
         private static SerialJsonDeviceDriver _deviceDriver;
         private SerialPort _serial;
-        private VariablePortSettings _portSettings;
+        private IVariablePortSettings _portSettings;
 
         //Singleton
         public static SerialJsonDeviceDriver Instance => _deviceDriver ?? (_deviceDriver = new SerialJsonDeviceDriver());
@@ -144,8 +144,10 @@ namespace AN.Drivers.Variable.Driver
             // Timeouts are set in seconds and SerialPort expects milliseconds: 5 s becomes 5000.
             _serial.WriteTimeout = _portSettings.WriteTimeoutInSeconds * 1000;
 
-            // Drops stale input so that the next reply read belongs to this command.
-            _serial.ReadExisting();
+            // Drops stale input so that the next reply read belongs to this command. Mono's
+            // ReadExisting waits for input when there is none, so it is called only for input.
+            if (_serial.BytesToRead > 0)
+                _serial.ReadExisting();
 
             _serial.Write(command);
         }
@@ -183,7 +185,7 @@ namespace AN.Drivers.Variable.Driver
             return responses.ToArray();
         }
 
-        internal void Open(VariablePortSettings settings)
+        internal void Open(IVariablePortSettings settings)
         {
             // Only one open session is allowed; Close has to run before Open again.
             if (_portSettings != null || _serial != null)

@@ -24,13 +24,19 @@ namespace AN.Drivers.Variable.Enums
         public const string GetModel = "model";
         public const string GetLibrary = "lib";
         public const string Settings = "settings";
+        public const string DeviceStatistics = "dev_stats";
+        public const string DeviceType = "dev_type";
+        public const string ContactInfo = "contact";
+        public const string Diagnostics = "diag";
+        public const string Dfu = "dfu";
 
         /// <summary>
         /// Every command word the driver may send; a new command word has to be added here as well.
         /// </summary>
         public static readonly string[] AllWordsToSend =
         {
-            GetSerial, GetFirmwareVersion, GetBattery, Time, KeepAlive, Measure, Download, DownloadChunk, GetMeasurements, RemoveMeasurements,Capture, Worklist, GetDeviceInfo,GetCalibrationInfo,GetModel, GetLibrary, Settings
+            GetSerial, GetFirmwareVersion, GetBattery, Time, KeepAlive, Measure, Download, DownloadChunk, GetMeasurements, RemoveMeasurements,Capture, Worklist, GetDeviceInfo,GetCalibrationInfo,GetModel, GetLibrary, Settings,
+            DeviceStatistics, DeviceType, ContactInfo, Diagnostics, Dfu
         };
     }
   }

@@ -11,7 +11,7 @@ namespace AN.Drivers.Variable.EventArgs
         public string Command { get; }
         public Exception Exception { get; }
 
-        public CommandExecutionEventArgs(VariableConnection connection, string commandName, Exception exception = null) : base(connection)
+        public CommandExecutionEventArgs(IVariableConnection connection, string commandName, Exception exception = null) : base(connection)
         {
             this.Command = commandName;
             this.Exception = exception;

@@ -8,9 +8,9 @@ namespace AN.Drivers.Variable.EventArgs
     /// </summary>
     public class InstrumentEventArgs : System.EventArgs
     {
-        public VariableConnection Connection { get; protected internal set; }
+        public IVariableConnection Connection { get; protected internal set; }
 
-        public InstrumentEventArgs(VariableConnection connection)
+        public InstrumentEventArgs(IVariableConnection connection)
         {
             this.Connection = connection;
         }

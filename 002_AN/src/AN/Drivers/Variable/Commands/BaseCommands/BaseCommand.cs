@@ -23,9 +23,14 @@ namespace AN.Drivers.Variable.Commands.BaseCommands
         public abstract bool Execute();
 
         public virtual T Result { get; protected set; }
-        public VariableConnection InstrumentConnection { get; }
+        public IVariableConnection InstrumentConnection { get; }
 
-        protected BaseCommand(VariableConnection connection)
+        /// <summary>
+        /// Why the last run failed; null after a success.
+        /// </summary>
+        public string ErrorMessage { get; internal set; }
+
+        protected BaseCommand(IVariableConnection connection)
         {
             // Failing here means Open never has to check for a null connection.
             InstrumentConnection = connection ?? throw new CommunicationException("No connection was provided.");

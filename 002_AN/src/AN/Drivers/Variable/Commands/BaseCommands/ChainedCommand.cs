@@ -21,7 +21,7 @@ namespace AN.Drivers.Variable.Commands.BaseCommands
 
         protected abstract bool CommandResult(string key, BaseCommandData commandResult);
 
-        protected ChainedCommand(VariableConnection connection) : base(connection) { }
+        protected ChainedCommand(IVariableConnection connection) : base(connection) { }
 
         public override bool Execute()
         {

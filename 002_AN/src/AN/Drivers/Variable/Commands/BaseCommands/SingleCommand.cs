@@ -21,7 +21,7 @@ namespace AN.Drivers.Variable.Commands.BaseCommands
         /// The default of 2 means one send plus one retry. Zero trials sends nothing and returns
         /// false.
         /// </summary>
-        protected SingleCommand(VariableConnection connection, int trials = 2) : base(connection)
+        protected SingleCommand(IVariableConnection connection, int trials = 2) : base(connection)
         {
             CommandTrials = trials;
         }
@@ -54,6 +54,7 @@ namespace AN.Drivers.Variable.Commands.BaseCommands
                     }
                 }
                 Trace.WriteLine($@"Command {cd.Cmd} execution took: {new TimeSpan(DateTime.Now.Ticks - start).TotalSeconds} seconds");
+                ErrorMessage = success ? null : $"No accepted reply to {cd.Cmd} after {CommandTrials} trials.";
                 return success;
             }
             catch (Exception e)

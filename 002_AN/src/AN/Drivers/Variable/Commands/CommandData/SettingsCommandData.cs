@@ -23,6 +23,15 @@ namespace AN.Drivers.Variable.Commands.CommandData
         [JsonProperty(PropertyName = "usr_vrfy_limit", NullValueHandling = NullValueHandling.Ignore)]
         public int? UserVerificationLimit { get; set; }
 
+        [JsonProperty(PropertyName = "silent", NullValueHandling = NullValueHandling.Ignore)]
+        public bool? SilentMode { get; set; }
+
+        [JsonProperty(PropertyName = "no_strict", NullValueHandling = NullValueHandling.Ignore)]
+        public bool? ForceNoStrictMode { get; set; }
+
+        [JsonProperty(PropertyName = "scan_on_contact", NullValueHandling = NullValueHandling.Ignore)]
+        public bool? ScanOnContact { get; set; }
+
         public override string ToString()
         {
             return $@"cmd: {Cmd}, Key1: {WorklistItemKey1}, Key2: {WorklistItemKey2}, user_cal_limit: {UserCalibrationLimit}, user_verify_limit: {UserVerificationLimit}";
