@@ -37,7 +37,7 @@ namespace AN.InstrumentManager.UI
             SimpleIoc.Default.Register<ITelemetryClient>(() => new ApplicationInsightsTelemetryClient(Settings.Default.TelemetryKey));
             // The logger resolves the telemetry client from the container, so that registration
             // must exist before the first logger is requested.
-            SimpleIoc.Default.Register<ILogger>(() => new Logger(Settings.Default.ShowInfoLogs, Settings.Default.TelemetryEnabled, SimpleIoc.Default.GetService<ITelemetryClient>()));
+            SimpleIoc.Default.Register<ILogger>(() => new Logger(Settings.Default.ShowInfoLogs, Settings.Default.TelemetryEnabled, SimpleIoc.Default.GetInstance<ITelemetryClient>()));
             SimpleIoc.Default.Register<ITranslationsService, TranslationsService>();
             SimpleIoc.Default.Register<IInstrumentEngine, InstrumentEngine.InstrumentEngine>();
             SimpleIoc.Default.Register<IInstrumentEngineUiService, InstrumentEngineUiService>();

@@ -15,7 +15,8 @@ namespace AN.InstrumentManager.UI.Views
         {
             SetBlueNotifyIcon(_logger);
 
-            var (success, msg) = WorklistHelper.Synchronize(e.Instrument, e.InstrumentDriver, _logger, _tokenSource);
+            var result = WorklistHelper.Synchronize(e.Instrument, e.InstrumentDriver, _logger, _tokenSource);
+            var (success, msg) = (result.Item1, result.Item2);
             if (success)
             {
                 ShowInfo(msg);

@@ -7,6 +7,7 @@ using AN.InstrumentManager.Common.Extensions;
 using AN.InstrumentManager.Common.LegalText;
 using AN.InstrumentManager.Common.Translations;
 using ColorResearch.Drivers.AutomatchicVision;
+using AN.InstrumentManager.UI.Extensions;
 using ComboBoxItem = AN.InstrumentManager.UI.ViewModels.ComboBoxItem;
 
 namespace AN.InstrumentManager.UI.Views

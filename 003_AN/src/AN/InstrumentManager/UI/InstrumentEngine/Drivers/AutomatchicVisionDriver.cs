@@ -19,6 +19,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using InstrumentEventArgs = AN.InstrumentManager.Common.EventArgs.InstrumentEventArgs;
 using ConnectionChangedEventArgs = ColorResearch.Drivers.AutomatchicVision.ConnectionChangedEventArgs;
+using ConnectionType = ColorResearch.Drivers.AutomatchicVision.ConnectionType;
 
 namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
 {

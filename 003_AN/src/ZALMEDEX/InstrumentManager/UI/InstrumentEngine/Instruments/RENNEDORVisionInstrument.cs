@@ -23,7 +23,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
         private const int MaxRennedorTonerCodeLength = 8;
         private readonly ILogger _logger;
 
-        public IQueueableScale Scale { get; set; }
+        public IPMAVisionScale Scale { get; set; }
         public Status Status { get; set; }
 
         public event EventHandler OnConnected;
@@ -62,7 +62,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
         {
         }
 
-        public RENNEDORVisionInstrument(string id, string name, string tcpAddress, ILogger logger, IQueueableScale scale)
+        public RENNEDORVisionInstrument(string id, string name, string tcpAddress, ILogger logger, IPMAVisionScale scale)
         {
             Id = id;
             Name = name;
