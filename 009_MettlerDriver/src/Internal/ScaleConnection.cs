@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
+using System.Threading;
 
 namespace Mettler.Driver.Internal
 {
@@ -91,6 +92,12 @@ namespace Mettler.Driver.Internal
             try
             {
                 _serialPort.Open();
+                // Mono's SerialPort never raises DataReceived: there the received text is polled.
+                if (Type.GetType("Mono.Runtime") != null)
+                {
+                    new Thread(PollReceivedData) { IsBackground = true }.Start();
+                }
+
                 // Sent straight after opening, before any other command. The same command is sent
                 // before closing.
                 SendCommand("@");
@@ -101,6 +108,28 @@ namespace Mettler.Driver.Internal
                 // Only UnauthorizedAccessException is reported as false. Other exceptions from
                 // Open propagate to the caller.
                 return false;
+            }
+        }
+
+        private void PollReceivedData()
+        {
+            while (_serialPort.IsOpen)
+            {
+                try
+                {
+                    if (_serialPort.BytesToRead > 0)
+                    {
+                        OnSerialPortDataReceived(_serialPort, null);
+                        continue;
+                    }
+                }
+                catch (Exception)
+                {
+                    // A reply that a command rejects (such as "ES") leaves that command unfinished;
+                    // a port closed meanwhile ends the loop.
+                }
+
+                Thread.Sleep(10);
             }
         }
 
