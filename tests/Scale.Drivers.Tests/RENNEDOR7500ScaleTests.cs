@@ -1,9 +1,12 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using AN.MM.Scale.Shared.Model;
 using RENNEDOR.V7500.Driver;
+using Scale.Drivers.Tests.Helpers;
 using Xunit;
 
 namespace Scale.Drivers.Tests
@@ -20,6 +23,13 @@ namespace Scale.Drivers.Tests
 
         private const int MemKey = 119;
 
+        static RENNEDOR7500ScaleTests()
+        {
+            // The driver runs taskkill before opening the scale: the stand-in in stubs/scal_cli.
+            Environment.SetEnvironmentVariable("PATH",
+                SimulatedDevice.StubPath("scal_cli") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+        }
+
         [Fact]
         public void Connect_ReadsSerialNumberAndFirmware_ThenDisconnects()
         {
@@ -32,6 +42,27 @@ namespace Scale.Drivers.Tests
 
             scale.Disconnect();
             Assert.False(scale.Connected);
+        }
+
+        [Fact]
+        public void Connect_EndsARunningSrvComFirst()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "srvcom-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.Copy("/bin/sleep", Path.Combine(folder, "srvcom"));
+            try
+            {
+                using (var srvcom = Process.Start(Path.Combine(folder, "srvcom"), "30"))
+                using (var scale = new RENNEDOR7500Scale("COM3"))
+                {
+                    Assert.True(scale.Connect());
+                    Assert.True(srvcom.WaitForExit(5000));
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]
