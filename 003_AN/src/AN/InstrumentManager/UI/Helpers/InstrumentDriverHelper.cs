@@ -100,7 +100,7 @@ namespace AN.InstrumentManager.UI.Helpers
             // Drivers with an empty instrument list are left out entirely.
             foreach (var driver in InstrumentDrivers.Where(d => supportedInstrumentTypes.Contains(d.InstrumentType) && d.Instruments.Any()))
             {
-                IList<JsonInstrument> jsonInstruments = new List<JsonInstrument>();
+                var jsonInstruments = new List<JsonInstrument>();
                 var instruments = driver.Instruments ?? new List<IInstrument>();
 
                 // Only connected instruments are listed, narrowed by serial number.

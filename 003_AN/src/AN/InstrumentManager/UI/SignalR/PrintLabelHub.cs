@@ -17,7 +17,7 @@ namespace AN.InstrumentManager.UI.SignalR
 
         public PrintLabelHub()
         {
-            this._logger = SimpleIoc.Default.GetService<ILogger>();
+            this._logger = SimpleIoc.Default.GetInstance<ILogger>();
         }
 
         public void Print(string clientName, string connectionId, string json, string labelType)

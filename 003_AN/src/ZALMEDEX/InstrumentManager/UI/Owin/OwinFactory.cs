@@ -82,7 +82,7 @@ namespace AN.InstrumentManager.UI.Owin
         {
             var serializer = new JsonSerializer
             {
-                ContractResolver = new Helpers.SignalRContractResolver()
+                ContractResolver = new Helpers.SignalRLegacyContractResolver()
             };
             GlobalHost.DependencyResolver.Register(
             typeof(JsonSerializer), () => serializer);

@@ -1,3 +1,4 @@
+using AN.Drivers.Variable;
 using AN.Drivers.Variable.Interfaces;
 using AN.InstrumentManager.Common.Contracts;
 using AN.InstrumentManager.Common.DataEntities;
