@@ -23,7 +23,7 @@ namespace AN.InstrumentManager.UI.SignalR
 		private readonly ILogger _logger;
 		private IInstrumentEngineApiService _instrumentEngineApiService;
 
-		protected InstrumentType[] _supportedScales = new InstrumentType[0];
+		protected InstrumentType[] _supportedScales = { InstrumentType.RENNEDOR7500Scale, InstrumentType.MettlerBBA, InstrumentType.Sartorius, InstrumentType.RENNEDORVisionScale, InstrumentType.Stub };
 
 		public BaseHub()
 		{

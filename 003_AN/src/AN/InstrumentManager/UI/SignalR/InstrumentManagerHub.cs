@@ -34,6 +34,12 @@ namespace AN.InstrumentManager.UI.SignalR
 
         #endregion
 
+        public InstrumentManagerHub()
+        {
+            _logger = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<ILogger>();
+            _instrumentEngine = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<IInstrumentEngine>();
+        }
+
         public Task<WorklistPresentData> GetActiveInstrumentsAndWorklists(string clientName, string connectionId)
         {
             this._logger.LogInfo("Start");

@@ -38,8 +38,8 @@ namespace AN.InstrumentManager.UI.Views
             CmbFormat.IsEnabled = false;
             MarginTop.Text =     Settings.Default.DefaultPrintMarginTop   .ToString();
             MarginBottom.Text =  Settings.Default.DefaultPrintMarginBottom.ToString();
-            MarginLeft.Text =    Settings.Default.DefaultPrintMarginRight .ToString();
-            MarginRight.Text =   Settings.Default.DefaultPrintMarginLeft  .ToString();
+            MarginLeft.Text =    Settings.Default.DefaultPrintMarginLeft  .ToString();
+            MarginRight.Text =   Settings.Default.DefaultPrintMarginRight .ToString();
             InitializePrinters();
         }
 
@@ -88,7 +88,7 @@ namespace AN.InstrumentManager.UI.Views
             if (!int.TryParse(MarginLeft.Text, out left)) left =  0;
             int right;
             if (!int.TryParse(MarginRight.Text, out right)) right =  0;
-            return (top, left, bottom, right);
+            return (top, right, bottom, left);
         }
 
         private void InitializePrinters()
@@ -142,7 +142,7 @@ namespace AN.InstrumentManager.UI.Views
             
             var printService = SimpleIoc.Default.GetInstance<IPrintService>();
             var (top, right, bottom, left) = GetMargin();
-            var paperSize = printService.GetSpecificPaperSize(printer, format,  top, right, bottom, left);
+            var paperSize = printService.GetSpecificPaperSize(printer, format, top, left, bottom, right);
 
             // A null size means the print service returned no paper size for this printer and
             // format, so nothing is printed.
