@@ -22,7 +22,7 @@ namespace AN.Drivers.Variable.Tests
 
         static SimulatedAmx()
         {
-            // Mono 6.8's SerialPort cannot open a pseudo-terminal: see stubs/amx/monopty.c.
+            // Mono 6.8's SerialPort cannot open a pseudo-terminal: see stubs/monopty/monopty.c.
             mono_dllmap_insert(IntPtr.Zero, "MonoPosixHelper", "set_signal",
                 Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libamxmonopty.so"), "set_signal");
         }

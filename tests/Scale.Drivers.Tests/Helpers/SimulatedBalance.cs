@@ -17,7 +17,7 @@ namespace Scale.Drivers.Tests.Helpers
 
         static SimulatedBalance()
         {
-            // Mono 6.8's SerialPort cannot open a pseudo-terminal: see stubs/mettler/monopty.c.
+            // Mono 6.8's SerialPort cannot open a pseudo-terminal: see stubs/monopty/monopty.c.
             mono_dllmap_insert(IntPtr.Zero, "MonoPosixHelper", "set_signal",
                 Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libmonopty.so"), "set_signal");
         }

@@ -3,8 +3,8 @@
  * it when it opens a port: it sets DTR/RTS, and on a pseudo-terminal, which has no modem lines, the
  * ioctl fails with ENOTTY (Linux 5.13 and later) and Open throws. Later Mono accepts EINVAL and
  * ENOTTY there as a pseudo-terminal; so does this one. Every other MonoPosixHelper function comes
- * from the real library, which this one links. The Mettler tests map MonoPosixHelper's set_signal
- * to it (mono_dllmap_insert) before opening the simulated balance's pseudo-terminal.
+ * from the real library, which this one links. The tests map MonoPosixHelper's set_signal
+ * to it (mono_dllmap_insert) before opening a simulated device's pseudo-terminal (Mettler, AMX).
  */
 #include <errno.h>
 #include <sys/ioctl.h>
