@@ -5,8 +5,11 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using AN.IM.Shared.Logger;
+using AN.InstrumentManager.Common.Enums;
 using AN.InstrumentManager.Common.Infos;
+using AN.InstrumentManager.Common.Translations;
 using AN.InstrumentManager.UI.Helpers;
+using AN.InstrumentManager.UI.InstrumentEngine;
 using AN.InstrumentManager.UI.InstrumentEngine.UI;
 using AN.InstrumentManager.UI.Owin;
 using AN.InstrumentManager.UI.Properties;
@@ -52,23 +55,31 @@ namespace AN.InstrumentManager.UI.Tests
             SignalRLegacyHelper.StartServer(logger);
             OwinFactory.StartServer();
             engineUi.Initialize();
+            // No translation service here: the embedded default texts are taken.
+            TaskHelper.Run(() => TranslationManager.Instance.InitializeTranslation(Settings.Default.WebApiUrl, Settings.Default.CurrentLocale, true)).Wait();
 
             var version = JObject.Parse(GetWithRetry(new Uri(SignalRServerInfo.Url).Port, "api/version"));
             Assert.Equal(FileVersionInfo.GetVersionInfo(typeof(Dependencies).Assembly.Location).FileVersion, (string)version["InstrumentManagerVersion"]);
 
-            var categories = engineUi.GetInstrumentCategories().ToList();
-            Assert.Contains(categories, c => c.Label == "Stub scale" || c.Instruments.Any());
-            var labels = categories.SelectMany(c => c.Instruments.Select(i => c.Label)).ToList();
-            Assert.Contains("Sartorius RENNEDOR Vision", labels);
-            Assert.Contains("Fractal (USB)", labels);
-            Assert.Equal(4, categories.Count(c => c.Instruments.Any()));
-            Assert.True(engineUi.HasConnectedInstruments());
+            // The tray lists one category per driver that has instruments.
+            var listed = engineUi.GetInstrumentCategories().Where(c => c.Instruments.Any()).Select(c => c.Label).ToList();
+            Assert.Equal(4, listed.Count);
+            Assert.Contains("Sartorius RENNEDOR Vision", listed);
+            Assert.Contains("Fractal (USB)", listed);
+            var engine = SimpleIoc.Default.GetInstance<IInstrumentEngine>();
+            Assert.Equal(
+                new[] { InstrumentType.Stub, InstrumentType.RENNEDORVisionScale, InstrumentType.Fractal, InstrumentType.AutomatchicVision }.OrderBy(t => t),
+                engine.GetDrivers().Where(d => d.Instruments.Any(i => i.IsConnected)).Select(d => d.InstrumentType).OrderBy(t => t));
+            var serials = engine.GetDrivers().SelectMany(d => d.Instruments).Select(i => i.SerialNumber).ToList();
+            Assert.Contains("AMV-0001", serials);
+            Assert.Contains("FR-0001", serials);
+            Assert.Contains("VS-0001", serials);
 
             SignalRLegacyHelper.StopServer(logger);
             OwinFactory.StopServer();
             engineUi.Deinitialize();
 
-            Assert.Empty(engineUi.GetInstrumentCategories());
+            Assert.Empty(engine.GetDrivers());
         }
 
         private string StartVisionScale()
@@ -113,6 +124,11 @@ namespace AN.InstrumentManager.UI.Tests
             }
 
             _visionScale?.Dispose();
+
+            if (Directory.Exists(_dataHome))
+            {
+                Directory.Delete(_dataHome, true);
+            }
         }
     }
 }

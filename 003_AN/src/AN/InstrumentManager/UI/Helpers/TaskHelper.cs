@@ -10,14 +10,14 @@ namespace AN.InstrumentManager.UI.Helpers
     /// </summary>
     public static class TaskHelper
     {
-        public static Task Run(Action action)
+        public static Task Run(Action action, CancellationToken cancellationToken = default)
         {
-            return Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+            return Task.Factory.StartNew(action, cancellationToken, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }
 
-        public static Task<T> Run<T>(Func<T> function)
+        public static Task<T> Run<T>(Func<T> function, CancellationToken cancellationToken = default)
         {
-            return Task.Factory.StartNew(function, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+            return Task.Factory.StartNew(function, cancellationToken, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }
     }
 }
