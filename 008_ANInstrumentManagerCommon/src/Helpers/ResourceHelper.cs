@@ -1,6 +1,7 @@
 namespace AN.InstrumentManager.Common.Helpers
 {
     using LegalText;
+    using Properties;
     using System.Globalization;
     using System.IO;
     using System.Threading;
@@ -15,6 +16,16 @@ namespace AN.InstrumentManager.Common.Helpers
         {
             Thread.CurrentThread.CurrentUICulture = new CultureInfo(culture);
         }
+
+        /// <summary>
+        /// Texts of Properties/Resource, in the UI culture set above.
+        /// </summary>
+        public static string Error => Resource.Error;
+        public static string GetWorklistError => Resource.GetWorklistError;
+        public static string SetWorklistError => Resource.SetWorklistError;
+        public static string InstrumentManagerError => Resource.InstrumentManagerError;
+        public static string InstrumentManagerNotConnected => Resource.InstrumentManagerNotConnected;
+        public static string NoInstrumentConnected => Resource.NoInstrumentConnected;
 
         /// <summary>Gets the legal text resource for data privacy (EULA)</summary>
         /// <value>The legal text resource for data privacy (EULA).</value>

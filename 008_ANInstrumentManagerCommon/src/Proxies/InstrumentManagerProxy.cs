@@ -108,7 +108,7 @@ namespace AN.InstrumentManager.Common.Proxies
                 {
                     if (InstrumentManagerClosed != null)
                     {
-                        InstrumentManagerClosed(null, EventArgs.Empty);
+                        InstrumentManagerClosed(null, System.EventArgs.Empty);
                     }
                 });
 
