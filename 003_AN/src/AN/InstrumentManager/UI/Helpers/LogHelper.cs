@@ -73,16 +73,16 @@ namespace AN.InstrumentManager.UI.Helpers
             var message = string.Format("{0}\t{1}", source, friendlyMessage);
             switch (logType)
             {
-                case LogType.Fatal:
+                case LogType.FATAL:
                     _log.Fatal(message);
                     break;
-                case LogType.Error:
+                case LogType.ERROR:
                     _log.Error(message);
                     break;
-                case LogType.Warning:
+                case LogType.WARNING:
                     _log.Warn(message);
                     break;
-                case LogType.Debug:
+                case LogType.DEBUG:
                     _log.Debug(message);
                     break;
                 default:
@@ -138,22 +138,22 @@ namespace AN.InstrumentManager.UI.Helpers
             // Info messages are dropped unless ShowInfoLogs is set, and the format string is then
             // never evaluated.
             if(ShowInfoLogs)
-                Log(LogType.Info, source, formatString, args);
+                Log(LogType.INFO, source, formatString, args);
         }
 
         public static void LogWarning(string source, string formatString, params object[] args)
         {
-            Log(LogType.Warning, source, formatString, args);
+            Log(LogType.WARNING, source, formatString, args);
         }
 
         public static void LogError(string source, Exception ex, string formatString, params object[] args)
         {
-            Log(LogType.Error, source, ex, formatString, args);
+            Log(LogType.ERROR, source, ex, formatString, args);
         }
 
         public static void LogFatal(string source, Exception ex, string formatString, params object[] args)
         {
-            Log(LogType.Fatal, source, ex, formatString, args);
+            Log(LogType.FATAL, source, ex, formatString, args);
         }
 
         private static void Log(LogType logType, string source, Exception exception, string formatString, params object[] args)

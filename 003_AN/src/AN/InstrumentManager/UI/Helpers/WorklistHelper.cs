@@ -86,7 +86,7 @@ namespace AN.InstrumentManager.UI.Helpers
                     // The state is set only when the driver lists instruments. Errors while
                     // setting it are logged and do not turn a successful sync into a failure.
                     if (driver.Instruments.Count > 0)
-                        driver.SetSynchronizeWorklistState(SyncState.Finished);
+                        driver.SetSynchronizeWorklistState(SyncState.Completed);
                 }
                 catch (System.Exception e)
                 {
@@ -190,7 +190,7 @@ namespace AN.InstrumentManager.UI.Helpers
                     try
                     {
                         if (driver.Instruments.Count > 0)
-                            driver.SetSynchronizeWorklistState(SyncState.Failed);
+                            driver.SetSynchronizeWorklistState(SyncState.Faulted);
                     }
                     catch (System.Exception e)
                     {
@@ -225,7 +225,7 @@ namespace AN.InstrumentManager.UI.Helpers
                     throw ex;
                 }
                 // ok is cleared only when the push succeeded, so the finally block reports
-                // SyncState.Failed only after an exception. The method returns !ok, which means
+                // SyncState.Faulted only after an exception. The method returns !ok, which means
                 // true on success.
                 ok = false;
             }
@@ -254,7 +254,7 @@ namespace AN.InstrumentManager.UI.Helpers
                     try
                     {
                         if (driver.Instruments.Count > 0)
-                            driver.SetSynchronizeWorklistState(SyncState.Failed);
+                            driver.SetSynchronizeWorklistState(SyncState.Faulted);
                     }
                     catch (System.Exception e)
                     {

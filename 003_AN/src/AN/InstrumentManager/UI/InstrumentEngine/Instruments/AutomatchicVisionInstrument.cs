@@ -183,7 +183,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
             {
                 // The progress state is set before any device call so the driver sees the sync as
                 // running while it reads and writes the worklist.
-                SetSyncState(SyncState.Progress);
+                SetSyncState(SyncState.Started);
 
                 // The device's current worklist is read first and the new records are appended to
                 // it, so records already on the device are sent back together with the new ones.
@@ -204,7 +204,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
 
                 // Done is set only after the transfer reports success; any failure above falls
                 // through to the catch, which sets Error.
-                SetSyncState(SyncState.Done);
+                SetSyncState(SyncState.Completed);
 
                 var measurements = new Worklist
                 {
@@ -227,7 +227,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
             {
                 // The error state is reported to the driver and the same exception is rethrown, so
                 // callers still see the original failure.
-                SetSyncState(SyncState.Error);
+                SetSyncState(SyncState.Faulted);
                 throw;
             }
         }
