@@ -127,6 +127,14 @@ namespace AN.InstrumentManager.UI.Views
         /// </summary>
         private void LoadInstrumentRelatedUi()
         {
+            // A sync asked for at an AMV is carried out here; the drivers are new after each
+            // rebuild of the engine, so they are subscribed once each time.
+            foreach (var driver in SimpleIoc.Default.GetInstance<InstrumentEngine.IInstrumentEngine>().GetDrivers().OfType<AutomatchicVisionDriver>())
+            {
+                driver.Synchronize -= OnSynchronize;
+                driver.Synchronize += OnSynchronize;
+            }
+
             IMThreadHelper.ExecuteThreadSafe(() =>
             {
                 // The Options menu is rebuilt first, because PopulateOptionsMenu clears it before
