@@ -31,6 +31,8 @@ namespace AN.InstrumentManager.UI.Tests
     {
         private readonly string _dataHome = Path.Combine(Path.GetTempPath(), "im-start-" + Guid.NewGuid().ToString("N"));
         private Process _visionScale;
+        private SimulatedInstrument _amv;
+        private ICanConnect _fractal;
 
         public StartTests()
         {
@@ -44,8 +46,8 @@ namespace AN.InstrumentManager.UI.Tests
             var visionAddress = StartVisionScale();
             Settings.Default.UseDisconnectedScale = true;
             Settings.Default.AMX_UseInstrument = false;
-            SimulatedInstrument.Add("AMV-0001");
-            DeviceManager.Attach("FR-0001");
+            _amv = SimulatedInstrument.Add("AMV-0001");
+            _fractal = DeviceManager.Attach("FR-0001");
 
             Dependencies.InitializeDependencies();
             var logger = SimpleIoc.Default.GetInstance<ILogger>();
@@ -55,18 +57,21 @@ namespace AN.InstrumentManager.UI.Tests
             SignalRLegacyHelper.StartServer(logger);
             OwinFactory.StartServer();
             engineUi.Initialize();
+            var engine = SimpleIoc.Default.GetInstance<IInstrumentEngine>();
             // No translation service here: the embedded default texts are taken.
             TaskHelper.Run(() => TranslationManager.Instance.InitializeTranslation(Settings.Default.WebApiUrl, Settings.Default.CurrentLocale, true)).Wait();
 
             var version = JObject.Parse(GetWithRetry(new Uri(SignalRServerInfo.Url).Port, "api/version"));
             Assert.Equal(FileVersionInfo.GetVersionInfo(typeof(Dependencies).Assembly.Location).FileVersion, (string)version["InstrumentManagerVersion"]);
 
+            // The AMV SDK finds its instrument in the background.
+            Assert.True(SpinWait.SpinUntil(() => engine.GetDrivers().Any(d => d.InstrumentType == InstrumentType.AutomatchicVision && d.Instruments.Any()), 5000));
+
             // The tray lists one category per driver that has instruments.
             var listed = engineUi.GetInstrumentCategories().Where(c => c.Instruments.Any()).Select(c => c.Label).ToList();
             Assert.Equal(4, listed.Count);
             Assert.Contains("Sartorius RENNEDOR Vision", listed);
             Assert.Contains("Fractal (USB)", listed);
-            var engine = SimpleIoc.Default.GetInstance<IInstrumentEngine>();
             Assert.Equal(
                 new[] { InstrumentType.Stub, InstrumentType.RENNEDORVisionScale, InstrumentType.Fractal, InstrumentType.AutomatchicVision }.OrderBy(t => t),
                 engine.GetDrivers().Where(d => d.Instruments.Any(i => i.IsConnected)).Select(d => d.InstrumentType).OrderBy(t => t));
@@ -124,6 +129,16 @@ namespace AN.InstrumentManager.UI.Tests
             }
 
             _visionScale?.Dispose();
+
+            if (_amv != null)
+            {
+                SimulatedInstrument.Remove(_amv);
+            }
+
+            if (_fractal != null)
+            {
+                DeviceManager.Detach(_fractal);
+            }
 
             if (Directory.Exists(_dataHome))
             {
