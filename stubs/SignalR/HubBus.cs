@@ -133,9 +133,22 @@ namespace SignalR.Infrastructure
         public void MapHubs()
         {
             foreach (var type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(WebApp.LoadableTypes)
-                .Where(t => t.IsPublic && !t.IsAbstract && _hubBase.IsAssignableFrom(t)))
+                .Where(t => IsHub(t)))
             {
                 _hubs[type.Name] = type;
+            }
+        }
+
+        private bool IsHub(Type type)
+        {
+            try
+            {
+                return type.IsPublic && !type.IsAbstract && _hubBase.IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                // A type whose base can't be loaded here (WPF under Mono) is no hub.
+                return false;
             }
         }
 

@@ -27,7 +27,7 @@ class Scale:
         self.results = []
 
     def status(self):
-        return {"ScaleManufacturer": "RENNEDOR", "ScaleModel": "RENNEDOR.Vision", "ScaleSn": self.args.serial,
+        return {"ScaleManufacturer": "Sartorius", "ScaleModel": "RENNEDOR.Vision", "ScaleSn": self.args.serial,
                 "DeviceId": "vision-" + self.args.serial, "SwVers": "1.5" if self.args.results == "v15" else "2.0",
                 "Queued": len(self.jobs), "Results": len(self.results),
                 "CurrentJob": self.jobs[0]["Id"] if self.jobs else None}

@@ -367,10 +367,10 @@ namespace AN.InstrumentManager.UI.Instruments
                 {
                     switch (e.PressedButton)
                     {
-                        // Only the OK button is mapped to an action, and it is raised as Tare. All
+                        // Only the OK button is mapped to an action, and it is raised as Next. All
                         // other buttons are ignored.
                         case ScaleButton.Confirm:
-                            ScaleActionReceived?.Invoke(this, new GenericEventArgs<MixActions>(MixActions.Tare));
+                            ScaleActionReceived?.Invoke(this, new GenericEventArgs<MixActions>(MixActions.Next));
                             break;
                         default:
                             break;

@@ -444,15 +444,15 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
             EnumWorklistTransferState state;
             switch (syncState)
             {
-                case SyncState.Enable:
+                case SyncState.Started:
                     state = EnumWorklistTransferState.ENABLED;
                     break;
 
-                case SyncState.Disable:
+                case SyncState.Faulted:
                     state = EnumWorklistTransferState.DISABLED;
                     break;
 
-                case SyncState.EnableForOneCycle:
+                case SyncState.Completed:
                     state = EnumWorklistTransferState.ENABLED_FOR_ONE_CYCLE;
                     break;
 

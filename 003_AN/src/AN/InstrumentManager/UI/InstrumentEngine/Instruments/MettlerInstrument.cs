@@ -288,7 +288,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
                     // Only the Hold button is mapped. Other buttons are ignored.
                     if (e.PressedButton == ScaleButton.Hold)
                     {
-                        this.ScaleActionReceived?.Invoke(this, new GenericEventArgs<MixActions>(MixActions.Hold));
+                        this.ScaleActionReceived?.Invoke(this, new GenericEventArgs<MixActions>(MixActions.Pause));
                     }
                 }
                 finally

@@ -182,7 +182,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
                 // weight is being forwarded is dropped. Other buttons are ignored.
                 if (isEntered && (e.PressedButton == ScaleButton.Confirm))
                 {
-                    this.ScaleActionReceived?.Invoke(this, new GenericEventArgs<MixActions>(MixActions.Confirm));
+                    this.ScaleActionReceived?.Invoke(this, new GenericEventArgs<MixActions>(MixActions.Next));
                 }
 
             }

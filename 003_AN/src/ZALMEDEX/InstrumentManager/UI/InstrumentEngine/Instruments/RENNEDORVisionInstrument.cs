@@ -104,8 +104,8 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
 
         public MixLog StartMix(MixLog log)
         {
-            log.State = MixState.Started;
-            // If the status check fails, no jobs are sent and the log comes back marked Started
+            log.State = MixState.Queued;
+            // If the status check fails, no jobs are sent and the log comes back marked Queued
             // with its layers left unchanged.
             if (GetScaleStatus())
             {
@@ -164,9 +164,9 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
 
                     jobToDispense.Recipe.Add(layerRecipe);
 
-                    // Each layer is marked Pending before its job is sent, one job per layer, in
+                    // Each layer is marked Queued before its job is sent, one job per layer, in
                     // layer order.
-                    mixLayer.State = MixLayerState.Pending;
+                    mixLayer.State = MixLayerState.Queued;
                     Scale.SendJob(jobToDispense);
                 }
             }
