@@ -49,6 +49,7 @@ namespace AN.InstrumentManager.UI.Tests
             _amv = SimulatedInstrument.Add("AMV-0001");
             _fractal = DeviceManager.Attach("FR-0001");
 
+            SimpleIoc.Default.Reset();
             Dependencies.InitializeDependencies();
             var logger = SimpleIoc.Default.GetInstance<ILogger>();
             SimpleIoc.Default.GetInstance<IStoreManager>().Dispatch(new AddRennedorConnectionAction("Vision", visionAddress));
@@ -64,8 +65,8 @@ namespace AN.InstrumentManager.UI.Tests
             var version = JObject.Parse(GetWithRetry(new Uri(SignalRServerInfo.Url).Port, "api/version"));
             Assert.Equal(FileVersionInfo.GetVersionInfo(typeof(Dependencies).Assembly.Location).FileVersion, (string)version["InstrumentManagerVersion"]);
 
-            // The AMV SDK finds its instrument in the background.
-            Assert.True(SpinWait.SpinUntil(() => engine.GetDrivers().Any(d => d.InstrumentType == InstrumentType.AutomatchicVision && d.Instruments.Any()), 5000));
+            // The AMV SDK finds its instrument and the Vision scale answers its status in the background.
+            Assert.True(SpinWait.SpinUntil(() => engine.GetDrivers().Count(d => d.Instruments.Any(i => i.IsConnected)) == 4, 5000));
 
             // The tray lists one category per driver that has instruments.
             var listed = engineUi.GetInstrumentCategories().Where(c => c.Instruments.Any()).Select(c => c.Label).ToList();
@@ -89,7 +90,7 @@ namespace AN.InstrumentManager.UI.Tests
 
         private string StartVisionScale()
         {
-            var script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stubs", "rennedor-vision", "vision_scale.py");
+            var script = Path.Combine(Path.GetDirectoryName(typeof(ProgramFixture).Assembly.Location), "stubs", "rennedor-vision", "vision_scale.py");
             _visionScale = Process.Start(new ProcessStartInfo("python3", script + " --serial VS-0001")
             {
                 UseShellExecute = false,
