@@ -174,7 +174,7 @@ namespace AN.InstrumentManager.UI.Views
             document.Children.Clear();
             document.Children.Add(gr);
 
-            printService.PrintSvg(new List<SvgDocument>() { document },false, printer, format,  top, right, bottom, left);
+            printService.PrintSvg(new List<SvgDocument>() { document },false, printer, format,  top, left, bottom, right);
 
             stream.Dispose();
             sr.Dispose();
