@@ -3,6 +3,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine
 {
     using AN.IM.Shared.Logger;
     using AN.InstrumentManager.Common.Contracts;
+    using AN.InstrumentManager.Common.DataEntities;
     using AN.InstrumentManager.Common.EventArgs;
     using AN.InstrumentManager.Common.Enums;
     using AN.InstrumentManager.Common.Exceptions;
@@ -156,6 +157,11 @@ namespace AN.InstrumentManager.UI.InstrumentEngine
         private void InstrumentDriverOnConnectionChanged(object sender, InstrumentEventArgs e)
         {
             InstrumentsUpdated();
+            if (e.Instrument != null)
+            {
+                // The clients of the legacy hub (InstrumentManagerProxy) learn of it as ConnectionChangedEvent.
+                Helpers.SignalRLegacyHelper.BroadcastConnectionChanged(new JsonInstrument { ConnectionType = e.Instrument.ConnectionType, InstrumentType = e.InstrumentDriver.InstrumentType.GetNameString(), Id = e.Instrument.Id, DisplayName = e.Instrument.Name, SerialNumber = e.Instrument.SerialNumber, IsConnected = e.Instrument.IsConnected });
+            }
         }
     }
 }
