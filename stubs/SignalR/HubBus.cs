@@ -297,7 +297,11 @@ namespace SignalR.Infrastructure
             }
             finally
             {
-                (hub as IDisposable)?.Dispose();
+                // SignalR 2 disposes a hub after its call; the old server does not.
+                if (_lifecycle)
+                {
+                    (hub as IDisposable)?.Dispose();
+                }
             }
         }
 

@@ -44,6 +44,8 @@ namespace AN.InstrumentManager.UI.SignalR
 			return Task<ClientRegistrationData>.Factory.StartNew(() => {
 
 				var name = GetClientName(clientName, Context.ConnectionId);
+				// Each client gets its own group, as in ScaleHub, so the events sent to it by name reach it.
+				Groups.Add(Context.ConnectionId, name);
 
 				_logger.LogInfo("ConnectionID: " + Context.ConnectionId);
 

@@ -5,6 +5,7 @@ using System.Linq;
 
 namespace AN.InstrumentManager.UI.SignalR
 {
+    using System.Diagnostics;
     using System.Threading;
     using System.Threading.Tasks;
 
@@ -13,6 +14,7 @@ namespace AN.InstrumentManager.UI.SignalR
     using AN.InstrumentManager.Common.Contracts;
     using AN.InstrumentManager.Common.DataEntities;
     using AN.InstrumentManager.Common.Enums;
+    using AN.InstrumentManager.Common.Exceptions;
     using AN.InstrumentManager.Common.Infos;
     using AN.InstrumentManager.UI.Caching;
     using AN.InstrumentManager.UI.Extensions;
@@ -241,6 +243,74 @@ namespace AN.InstrumentManager.UI.SignalR
             this._logger.LogInfo("Finish");
 
             return task;
+        }
+
+        public Task<SyncWorklistData> SetWorklist(string clientName, string connectionId, string newWorklistJson, string instrumentType)
+        {
+            return this.SyncWorklist(clientName, connectionId, newWorklistJson, instrumentType);
+        }
+
+        public Task<SyncWorklistData> GetWorklist(string clientName, string connectionId, string instrumentType)
+        {
+            this._logger.LogInfo("Invoked by " + clientName + ", connection ID " + connectionId + " for instrument type " + instrumentType);
+
+            var instrumentTypeMapped = instrumentType.GetByName();
+
+            return Task.Factory.StartNew(
+                () =>
+                    {
+                        var driver = this._instrumentEngine.GetDriver(instrumentTypeMapped);
+                        var serialNumber = driver.ActiveInstrument?.SerialNumber ?? string.Empty;
+                        Worklist worklist = null;
+
+                        // The active instrument's measured records come back through a sync, as in SyncWorklist.
+                        if (driver.ActiveInstrument != null && WorklistHelper.Synchronize(driver.ActiveInstrument, driver, this._logger, new CancellationTokenSource()).Item1)
+                        {
+                            worklist = WorklistHelper.GetFromCache(instrumentTypeMapped, CacheKeys.WorklistClientApp);
+                        }
+
+                        InstrumentHelper.ReleaseInstrument(InstrumentManagerInfo.SignalRHub, serialNumber);
+
+                        var item = new SyncWorklistData { Worklist = worklist, InstrumentType = instrumentType, SerialNumber = serialNumber };
+                        Clients[GetClientName(clientName, connectionId)].GetWorklistEvent(item);
+                        WorklistHelper.RemoveFromCache(instrumentTypeMapped, CacheKeys.WorklistClientApp);
+                        MessageHelper.UpdateTrayUIWorkList();
+
+                        return item;
+                    });
+        }
+
+        public Task SetActiveInstrument(string clientName, string connectionId, string instrumentType, string serialNumber)
+        {
+            this._logger.LogInfo("Invoked by " + clientName + ", connection ID " + connectionId + " for " + instrumentType + " " + serialNumber);
+
+            var instrumentTypeMapped = instrumentType.GetByName();
+
+            return Task.Factory.StartNew(
+                () =>
+                    {
+                        var driver = this._instrumentEngine.GetDriver(instrumentTypeMapped);
+                        var instrument = driver?.Instruments.FirstOrDefault(i => i.SerialNumber == serialNumber);
+                        if (instrument == null)
+                        {
+                            throw new NoActiveInstrumentException($"Instrument '{serialNumber}' of type '{instrumentType}' not connected.");
+                        }
+
+                        driver.SetActiveInstrument(instrument.Id);
+                        Clients[GetClientName(clientName, connectionId)].SetActiveInstrumentEvent(serialNumber);
+                    });
+        }
+
+        public void ShowNotification(string clientName, string message, bool isError)
+        {
+            this._logger.LogInfo("Invoked by " + clientName);
+            MessageHelper.NotifyTrayUI(message, isError ? EventLogEntryType.Error : EventLogEntryType.Information);
+        }
+
+        public void ExitInstrumentManager(string clientName)
+        {
+            this._logger.LogInfo("Invoked by " + clientName);
+            System.Windows.Application.Current.Dispatcher.Invoke(() => System.Windows.Application.Current.Shutdown());
         }
     }
 }
