@@ -31,7 +31,6 @@ namespace AN.InstrumentManager.UI.Tests
     public sealed class ProgramFixture : IDisposable
     {
         private readonly string _dataHome = Path.Combine(Path.GetTempPath(), "im-program-" + Guid.NewGuid().ToString("N"));
-        private readonly ICanConnect _fractal;
 
         public ProgramFixture()
         {
@@ -41,7 +40,7 @@ namespace AN.InstrumentManager.UI.Tests
             VisionScale = StartVisionScale(out var visionAddress);
             VisionAddress = visionAddress;
             Amv = SimulatedInstrument.Add("AMV-1001");
-            _fractal = DeviceManager.Attach("FR-1001");
+            Fractal = DeviceManager.Attach("FR-1001");
 
             SimpleIoc.Default.Reset();
             Dependencies.InitializeDependencies();
@@ -63,6 +62,8 @@ namespace AN.InstrumentManager.UI.Tests
         public IInstrumentEngineUiService EngineUi { get; }
 
         public SimulatedInstrument Amv { get; }
+
+        public SELROTEC.DDC.Fractal.Instruments.AM3Device Fractal { get; }
 
         public Process VisionScale { get; }
 
@@ -93,7 +94,7 @@ namespace AN.InstrumentManager.UI.Tests
             }
         }
 
-        private static Process StartVisionScale(out string address)
+        internal static Process StartVisionScale(out string address)
         {
             var script = Path.Combine(Path.GetDirectoryName(typeof(ProgramFixture).Assembly.Location), "stubs", "rennedor-vision", "vision_scale.py");
             var process = Process.Start(new ProcessStartInfo("python3", script + " --serial VS-1001")
@@ -125,7 +126,7 @@ namespace AN.InstrumentManager.UI.Tests
 
             VisionScale.Dispose();
             SimulatedInstrument.Remove(Amv);
-            DeviceManager.Detach(_fractal);
+            DeviceManager.Detach(Fractal);
             SimpleIoc.Default.Reset();
             if (Directory.Exists(_dataHome))
             {
