@@ -48,14 +48,21 @@ namespace AN.InstrumentManager.UI.Services.Print
                 // Subtracts the unprintable strips on both sides, then the margins, all in
                 // hundredths of an inch; e.g. width 400, printable 10..390, margins 20 and 20
                 // gives 400-10-10-40 = 340.
+                // Mono leaves the printable area empty: the whole paper is printable then.
+                var printableArea = printDocument.DefaultPageSettings.PrintableArea;
+                if (printableArea.IsEmpty)
+                {
+                    printableArea = new RectangleF(0, 0, paperSize.Width, paperSize.Height);
+                }
+
                 double width = Math.Floor(paperSize.Width
-                                          - printDocument.DefaultPageSettings.PrintableArea.Left
-                                          - (paperSize.Width - printDocument.DefaultPageSettings.PrintableArea.Right)
+                                          - printableArea.Left
+                                          - (paperSize.Width - printableArea.Right)
                                           - printDocument.DefaultPageSettings.Margins.Left
                                           - printDocument.DefaultPageSettings.Margins.Right);
                 double height = Math.Floor(paperSize.Height
-                                           - printDocument.DefaultPageSettings.PrintableArea.Top
-                                           - (paperSize.Height - printDocument.DefaultPageSettings.PrintableArea.Bottom)
+                                           - printableArea.Top
+                                           - (paperSize.Height - printableArea.Bottom)
                                            - printDocument.DefaultPageSettings.Margins.Top
                                            - printDocument.DefaultPageSettings.Margins.Bottom);
 
@@ -75,9 +82,7 @@ namespace AN.InstrumentManager.UI.Services.Print
 
             using (var printDocument = new PrintDocument())
             {
-                printDocument.PrinterSettings.PrinterName = printerName;
-
-                if (string.IsNullOrEmpty(printerName) || !printDocument.PrinterSettings.IsValid)
+                if (!TrySetPrinter(printDocument.PrinterSettings, printerName))
                 {
                     MessageHelper.NotifyTrayUI("You first need to set a valid printer", EventLogEntryType.Warning);
 
@@ -254,6 +259,21 @@ namespace AN.InstrumentManager.UI.Services.Print
             tempSvgDoc.Draw(args.Graphics);
         }
 
+        /// <summary>
+        /// Mono throws on a printer name that the system does not know instead of leaving the
+        /// settings invalid, so the name is checked against the installed printers first.
+        /// </summary>
+        private static bool TrySetPrinter(PrinterSettings printerSettings, string printerName)
+        {
+            if (string.IsNullOrEmpty(printerName) || !PrinterSettings.InstalledPrinters.Cast<string>().Contains(printerName))
+            {
+                return false;
+            }
+
+            printerSettings.PrinterName = printerName;
+            return printerSettings.IsValid;
+        }
+
         private static int MmToHundredthsInch(float mm)
         {
             // Example: 10 mm / 25.4 * 100 = 39.37, rounded to 39 hundredths of an inch.
@@ -264,11 +284,9 @@ namespace AN.InstrumentManager.UI.Services.Print
         {
             PrintDocument printDocument = new PrintDocument();
 
-            printDocument.PrinterSettings.PrinterName = printerName;
-
             // Returns null for an empty or unknown printer, and also when the format has no
             // matching paper size; callers treat null as invalid.
-            if (string.IsNullOrEmpty(printerName) || !printDocument.PrinterSettings.IsValid)
+            if (!TrySetPrinter(printDocument.PrinterSettings, printerName))
             {
                 return null;
             }
