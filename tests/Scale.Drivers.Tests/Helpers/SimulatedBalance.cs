@@ -19,7 +19,7 @@ namespace Scale.Drivers.Tests.Helpers
         {
             // Mono 6.8's SerialPort cannot open a pseudo-terminal: see stubs/monopty/monopty.c.
             mono_dllmap_insert(IntPtr.Zero, "MonoPosixHelper", "set_signal",
-                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libmonopty.so"), "set_signal");
+                SimulatedDevice.OutputPath("libmonopty.so"), "set_signal");
         }
 
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "mettler-" + Guid.NewGuid().ToString("N"));

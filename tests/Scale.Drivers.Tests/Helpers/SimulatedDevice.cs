@@ -12,8 +12,11 @@ namespace Scale.Drivers.Tests.Helpers
     {
         private readonly Process _process;
 
-        public static string StubPath(string relative) =>
-            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stubs", relative);
+        /// <summary>The test assembly's folder (the test host's base directory may be another one).</summary>
+        public static string OutputPath(string relative) =>
+            Path.Combine(Path.GetDirectoryName(typeof(SimulatedDevice).Assembly.Location), relative);
+
+        public static string StubPath(string relative) => OutputPath(Path.Combine("stubs", relative));
 
         public SimulatedDevice(string fileName, string arguments)
         {
