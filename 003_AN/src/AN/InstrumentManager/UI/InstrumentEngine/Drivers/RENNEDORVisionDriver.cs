@@ -25,7 +25,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
     /// RENNEDOR Vision device driver for Sartorius RENNEDOR.Vision instruments.
     /// Handles device discovery and manual connections of multiple instruments.
     /// </summary>
-    public class RENNEDORVisionDriver : IPMAVisionDriver
+    public class RENNEDORVisionDriver : IPMAVisionDriver, IDisposable
     {
         private readonly IStoreManager _storeManager = SimpleIoc.Default.GetInstance<IStoreManager>();
         private readonly ILogger _logger;
