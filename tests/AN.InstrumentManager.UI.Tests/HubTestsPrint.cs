@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Threading;
+using AN.InstrumentManager.UI.Messages;
+using AN.InstrumentManager.UI.Properties;
+using GalaSoft.MvvmLight.Messaging;
+using Xunit;
+
+namespace AN.InstrumentManager.UI.Tests
+{
+    /// <summary>
+    /// PrintLabelHub prints the labels a web client sends on the default printer: CUPS' PDF printer here,
+    /// whose jobs land as files in ~/PDF.
+    /// </summary>
+    public class HubTestsPrint : IClassFixture<ProgramFixture>, IDisposable
+    {
+        private const string Hub = "PrintLabelHub";
+        private static readonly string PdfFolder = Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? "/root", "PDF");
+        private const string Weights = "[{ name: 'T1', description: 'White', weight: 60.5, unit: 'g' }, { name: 'T2', description: 'Black', weight: 39.5, unit: 'g' }]";
+        private const string Total = "{ name: 'Total', weight: 100, unit: 'g' }";
+        private readonly HubClient _client;
+
+        public HubTestsPrint(ProgramFixture program)
+        {
+            Settings.Default.DefaultPrinter = "PDF";
+            Settings.Default.DefaultPrintFormat = "A5";
+            Directory.CreateDirectory(PdfFolder);
+            _client = new HubClient(program.InternalAddress + "signalr", Hub);
+        }
+
+        [Theory]
+        [InlineData("formula", "{ color: 'Red', colorDescription: 'Bright red', productline: 'Base', codes: ['R1'], original: 'OEM', formulaDate: '2026-12-01', amount: 100, unit: 'g', tonerWeights: " + Weights + ", total: " + Total + ", layer: 'Base', layerNumber: 1, primer: 'P', showPrice: true, priceGroup: 'A', showLayerPrice: true, layerPrice: { label: 'Price', value: 12.5 } }")]
+        [InlineData("distributor", "{ color: 'Red', colorDescription: { description: 'Bright red' }, colorCodes: { codes: ['R1'] }, mixedBy: { name: 'Mixed by', shopName: 'Shop', mixedAt: '2026-12-01' }, formulaVersion: { name: 'Version', formulaVersionDate: '2026-12-01' }, productline: { name: 'Line', productLine: 'Base' }, batchNumber: { name: 'Batch', number: 'B7' }, layer: 'Base', layerNumber: 1, primer: 'P', totalPouredLiters: " + Total + ", priceGroup: { name: 'Group', group: 'A' }, imVersion: { name: 'IM' } }")]
+        [InlineData("commercialproductformula", "{ description: 'Thinner', amount: 1, unit: 'l', componentWeights: " + Weights + ", total: " + Total + ", showPrice: true, price: { label: 'Price', value: 3 } }")]
+        [InlineData("ufiCode", "{ Ufi: 'N1QV-R02E-F00K-3T6V', Mix: { Label: 'Mix', Value: 'M1' }, Layer: { Label: 'Layer', Value: 'Base' }, TotalAmount: { Label: 'Total', Amount: 100 }, UfiRules: [], ImVersion: { name: 'IM' } }")]
+        public void LabelIsPrinted(string labelType, string json)
+        {
+            var printed = Directory.GetFiles(PdfFolder).Length;
+
+            _client.Invoke(Hub, "Print", "shop", _client.ConnectionId, json, labelType);
+
+            Assert.True(SpinWait.SpinUntil(() => Directory.GetFiles(PdfFolder).Length > printed, 20000), "no PDF");
+        }
+
+        [Fact]
+        public void UnknownLabelTypeIsTakenForAFormulaAndBadDataIsReported()
+        {
+            string notified = null;
+            Messenger.Default.Register<NotifyTrayUIMessage>(this, m => notified = m.NotifyText);
+
+            _client.Invoke(Hub, "Print", "shop", _client.ConnectionId, "[]", "poster");
+
+            Assert.Equal("An error occurred while processing the formula data", notified);
+        }
+
+        public void Dispose()
+        {
+            Messenger.Default.Unregister(this);
+            _client.Dispose();
+        }
+    }
+}
