@@ -115,6 +115,12 @@ namespace AN.Drivers.Variable.Driver
             {
                 Trace.TraceError(e.Message);
             }
+            catch (NotImplementedException e)
+            {
+                // Mono has no WMI events: the service runs without device notifications.
+                Trace.TraceWarning(e.Message);
+                IsServiceRegistered = true;
+            }
         }
 
         /// <summary>
