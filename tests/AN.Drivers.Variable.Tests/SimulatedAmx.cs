@@ -24,7 +24,7 @@ namespace AN.Drivers.Variable.Tests
         {
             // Mono 6.8's SerialPort cannot open a pseudo-terminal: see stubs/monopty/monopty.c.
             mono_dllmap_insert(IntPtr.Zero, "MonoPosixHelper", "set_signal",
-                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libamxmonopty.so"), "set_signal");
+                Path.Combine(Path.GetDirectoryName(typeof(SimulatedAmx).Assembly.Location), "libamxmonopty.so"), "set_signal");
         }
 
         private readonly Process _socat;
@@ -54,7 +54,7 @@ namespace AN.Drivers.Variable.Tests
             Directory.CreateDirectory(StateFolder);
             _link = Path.Combine(Environment.CurrentDirectory, "COM" + PortNumber);
             File.Delete(_link);
-            var script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stubs", "amx", "amx_sim.py");
+            var script = Path.Combine(Path.GetDirectoryName(typeof(SimulatedAmx).Assembly.Location), "stubs", "amx", "amx_sim.py");
             _socat = Process.Start(new ProcessStartInfo("socat",
                 $"PTY,link={_link},raw,echo=0 \"EXEC:python3 {script} {StateFolder} {options}\"") { UseShellExecute = false });
             var watch = Stopwatch.StartNew();
