@@ -7,7 +7,11 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Reflection;
 using System.Threading;
+using AN.Drivers.Variable.Driver;
+using AN.Drivers.Variable.Enums;
+using AN.Drivers.Variable.Tests;
 using AN.InstrumentManager.Common.Enums;
 using AN.InstrumentManager.UI.Properties;
 using Newtonsoft.Json.Linq;
@@ -138,6 +142,39 @@ namespace AN.InstrumentManager.UI.Tests
             measured = Sync(InstrumentType.Fractal, fractal)["Worklist"]["WorklistRecords"];
             Assert.Equal("Red", (string)measured.Single()["Name"]);
             Assert.True((bool)measured.Single()["Measured"]);
+        }
+
+        [Fact]
+        public void AmxWorklistIsSyncedAndItsMeasurementComesBack()
+        {
+            using (var amx = new SimulatedAmx())
+            {
+                Read(Send(new HttpMethod("PATCH"), "api/settings", JObject.Parse("{ Instruments: { UseAMX: true } }")));
+                try
+                {
+                    Assert.True(SpinWait.SpinUntil(() => _program.Engine.GetDriver(InstrumentType.AutomatchicX) != null, 10000));
+                    // The instrument is plugged in: the port the system's scan would list, and its arrival.
+                    PortScanner.Instance.AddOrUpdateSerialPort(amx.Port);
+                    var arrival = (EventHandler<PortsChangedEventArgs>)typeof(PortScanner).GetField(nameof(PortScanner.PortsChanged), BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    arrival(null, new PortsChangedEventArgs(EventType.Insertion, new[] { amx.Port }));
+                    var id = Instrument(InstrumentType.AutomatchicX, "AMX0012345");
+
+                    Assert.Empty(Sync(InstrumentType.AutomatchicX, id, "Door")["Worklist"]["WorklistRecords"]);
+                    using (var driver = amx.Connect())
+                    {
+                        Assert.True(driver.CalibrateWhiteFirst());
+                        driver.PerformWorklistMeasurement(driver.GetWorklistWithoutMeasurements().Single(r => r.Name == "Door").Id);
+                    }
+
+                    var measured = Sync(InstrumentType.AutomatchicX, id)["Worklist"]["WorklistRecords"].Single();
+                    Assert.Equal("Door", (string)measured["Name"]);
+                    Assert.True((bool)measured["Measured"]);
+                }
+                finally
+                {
+                    Read(Send(new HttpMethod("PATCH"), "api/settings", JObject.Parse("{ Instruments: { UseAMX: false } }")));
+                }
+            }
         }
 
         [Fact]
