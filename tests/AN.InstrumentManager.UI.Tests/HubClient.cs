@@ -43,15 +43,15 @@ namespace AN.InstrumentManager.UI.Tests
             return body;
         }
 
-        /// <summary>The arguments of the next call of the method the hubs sent this client.</summary>
-        public JArray WaitFor(string method, int timeoutMs = 10000)
+        /// <summary>The arguments of the next call of the method (matching if given) the hubs sent this client.</summary>
+        public JArray WaitFor(string method, Func<JArray, bool> matching = null, int timeoutMs = 10000)
         {
             var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
             lock (_calls)
             {
                 while (true)
                 {
-                    var call = _calls.FirstOrDefault(c => string.Equals((string)c["method"], method, StringComparison.OrdinalIgnoreCase));
+                    var call = _calls.FirstOrDefault(c => string.Equals((string)c["method"], method, StringComparison.OrdinalIgnoreCase) && (matching == null || matching((JArray)c["args"])));
                     if (call != null)
                     {
                         _calls.Remove(call);
