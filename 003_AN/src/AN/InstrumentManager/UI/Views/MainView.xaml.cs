@@ -700,7 +700,7 @@ namespace AN.InstrumentManager.UI.Views
 
                         _logger.LogInfo("Update process started");
 
-                        UpdaterHelper.StartUpdater();
+                        UpdaterHelper.StartUpdater(version);
                     }
                 }
                 else
