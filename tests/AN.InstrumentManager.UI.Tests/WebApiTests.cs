@@ -55,13 +55,13 @@ namespace AN.InstrumentManager.UI.Tests
                 settings = Read(Send(HttpMethod.Get, "api/settings"));
                 Assert.Equal("mettler", (string)settings["SerialScaleSettings"]["Brand"]);
                 Assert.False((bool)settings["SerialScaleSettings"]["UseDisconnected"]);
-                Assert.True(SpinWait.SpinUntil(() => _program.Engine.GetDriver(InstrumentType.MettlerBBA) != null, 10000));
+                WaitForReload(InstrumentType.MettlerBBA, true);
                 Assert.Null(_program.Engine.GetDriver(InstrumentType.Stub));
             }
             finally
             {
                 Read(Send(new HttpMethod("PATCH"), "api/settings", JObject.Parse("{ SerialScaleSettings: { UseDisconnected: true, Brand: '' } }")));
-                Assert.True(SpinWait.SpinUntil(() => _program.Engine.GetDriver(InstrumentType.Stub) != null, 10000));
+                WaitForReload(InstrumentType.Stub, true);
             }
         }
 
@@ -152,7 +152,7 @@ namespace AN.InstrumentManager.UI.Tests
                 Read(Send(new HttpMethod("PATCH"), "api/settings", JObject.Parse("{ Instruments: { UseAMX: true } }")));
                 try
                 {
-                    Assert.True(SpinWait.SpinUntil(() => _program.Engine.GetDriver(InstrumentType.AutomatchicX) != null, 10000));
+                    WaitForReload(InstrumentType.AutomatchicX, true);
                     // The instrument is plugged in: the port the system's scan would list, and its arrival.
                     PortScanner.Instance.AddOrUpdateSerialPort(amx.Port);
                     var arrival = (EventHandler<PortsChangedEventArgs>)typeof(PortScanner).GetField(nameof(PortScanner.PortsChanged), BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
@@ -173,6 +173,7 @@ namespace AN.InstrumentManager.UI.Tests
                 finally
                 {
                     Read(Send(new HttpMethod("PATCH"), "api/settings", JObject.Parse("{ Instruments: { UseAMX: false } }")));
+                    WaitForReload(InstrumentType.AutomatchicX, false);
                 }
             }
         }
@@ -186,6 +187,16 @@ namespace AN.InstrumentManager.UI.Tests
             // A scale is no spectrophotometer, nor a spectrophotometer a mix queue.
             Assert.Equal(HttpStatusCode.InternalServerError, Send(HttpMethod.Post, "api/spectroMeasurements/" + Uri.EscapeDataString(InstrumentType.RENNEDORVisionScale.GetNameString()) + "/" + VisionId() + "/sync", worklist).StatusCode);
             Assert.Equal(HttpStatusCode.InternalServerError, Send(HttpMethod.Get, "api/mixJobsQueue/Fractal/" + Instrument(InstrumentType.Fractal, "FR-1001") + "/results").StatusCode);
+        }
+
+        /// <summary>
+        /// The drivers are reloaded in the background after a settings change: waits until the
+        /// driver of the type is there (or gone), then for the engine's lock the reload holds.
+        /// </summary>
+        private void WaitForReload(InstrumentType type, bool present)
+        {
+            Assert.True(SpinWait.SpinUntil(() => (_program.Engine.GetDriver(type) != null) == present, 10000));
+            _program.Engine.InitializeDrivers();
         }
 
         private string VisionId() => Instrument(InstrumentType.RENNEDORVisionScale, "VS-1001");
