@@ -553,8 +553,8 @@ namespace AN.InstrumentManager.UI.Helpers
 
 			var brush = Brushes.Black;
 
-			// Disposes args.Graphics when the handler ends.
-			using (var graphics = args.Graphics)
+			// args.Graphics belongs to the print controller, which still ends the page with it.
+			var graphics = args.Graphics;
 			{
 				int fontSize = 12;
 				var fontFamily = "Tahoma";
