@@ -18,13 +18,18 @@ namespace AN.Drivers.Variable.Tests
         [DllImport("__Internal")]
         private static extern void mono_dllmap_insert(IntPtr assembly, string dll, string func, string tdll, string tfunc);
 
+        /// <summary>
+        /// Where the test assembly was built (CodeBase, not a shadow copy), with the pty stand-in and the simulator.
+        /// </summary>
+        private static readonly string Folder = Path.GetDirectoryName(new Uri(typeof(SimulatedAmx).Assembly.CodeBase).LocalPath);
+
         private static int _nextPort = 100 + Process.GetCurrentProcess().Id % 30000;
 
         static SimulatedAmx()
         {
             // Mono 6.8's SerialPort cannot open a pseudo-terminal: see stubs/monopty/monopty.c.
             mono_dllmap_insert(IntPtr.Zero, "MonoPosixHelper", "set_signal",
-                Path.Combine(Path.GetDirectoryName(typeof(SimulatedAmx).Assembly.Location), "libamxmonopty.so"), "set_signal");
+                Path.Combine(Folder, "libamxmonopty.so"), "set_signal");
         }
 
         private readonly Process _socat;
@@ -54,7 +59,7 @@ namespace AN.Drivers.Variable.Tests
             Directory.CreateDirectory(StateFolder);
             _link = Path.Combine(Environment.CurrentDirectory, "COM" + PortNumber);
             File.Delete(_link);
-            var script = Path.Combine(Path.GetDirectoryName(typeof(SimulatedAmx).Assembly.Location), "stubs", "amx", "amx_sim.py");
+            var script = Path.Combine(Folder, "stubs", "amx", "amx_sim.py");
             _socat = Process.Start(new ProcessStartInfo("socat",
                 $"PTY,link={_link},raw,echo=0 \"EXEC:python3 {script} {StateFolder} {options}\"") { UseShellExecute = false });
             var watch = Stopwatch.StartNew();
