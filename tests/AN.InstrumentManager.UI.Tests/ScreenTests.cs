@@ -169,6 +169,8 @@ namespace AN.InstrumentManager.UI.Tests
                 using (var restarted = new RENNEDORVisionDriver(_program.Logger))
                 {
                     Assert.Equal("Booth", restarted.Instruments.Single(i => i.Id == "VS-3003").Name);
+                    // The driver looks the name up before it stores a discovered scale, so it is stored once.
+                    Assert.Single(SimpleIoc.Default.GetInstance<IStoreManager>().GetStore().InstrumentStore.NamedScales, x => x.SerialNumber == "VS-3003");
                 }
             }
             finally
