@@ -1,13 +1,12 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Text;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using AN.Drivers.Variable.Driver;
 using AN.Drivers.Variable.Enums;
@@ -15,7 +14,6 @@ using AN.Drivers.Variable.Tests;
 using AN.InstrumentManager.Common.Enums;
 using AN.InstrumentManager.UI.Properties;
 using Newtonsoft.Json.Linq;
-using SELROTEC.DDC.Fractal;
 using Xunit;
 
 namespace AN.InstrumentManager.UI.Tests
@@ -44,6 +42,7 @@ namespace AN.InstrumentManager.UI.Tests
         public void SettingsPatchIsSavedShownAndReloadsTheDrivers()
         {
             var settings = Read(Send(HttpMethod.Get, "api/settings"));
+            var scale = settings["SerialScaleSettings"];
             Assert.False((bool)settings["Instruments"]["UseStub"]);
             Assert.Equal("Vision", (string)settings["Store"]["InstrumentStore"]["NamedScales"][0]["Name"]);
             try
@@ -60,7 +59,7 @@ namespace AN.InstrumentManager.UI.Tests
             }
             finally
             {
-                Read(Send(new HttpMethod("PATCH"), "api/settings", JObject.Parse("{ SerialScaleSettings: { UseDisconnected: true, Brand: '' } }")));
+                Read(Send(new HttpMethod("PATCH"), "api/settings", new JObject { ["SerialScaleSettings"] = scale }));
                 WaitForReload(InstrumentType.Stub, true);
             }
         }
@@ -70,10 +69,11 @@ namespace AN.InstrumentManager.UI.Tests
         {
             UsePdfPrinter(() =>
             {
+                // A4 less 10 mm margins, in hundredths of an inch.
                 var size = Read(Send(HttpMethod.Get, "api/print/pagesize"));
-                Assert.True((int)size["SizeX"] > 0 && (int)size["SizeY"] > (int)size["SizeX"]);
+                Assert.Equal((826 - 78, 1169 - 78), ((int)size["SizeX"], (int)size["SizeY"]));
 
-                var printed = Directory.GetFiles(PdfFolder).Length;
+                var printed = Directory.GetFiles(PdfFolder, "*.pdf").Length;
                 var page = Png();
                 Read(Send(HttpMethod.Post, "api/print/page/img", new JObject { ["Orientation"] = "Portrait", ["PagesBase64"] = new JArray(page, page) }));
                 WaitForPdfs(printed + 2);
@@ -95,6 +95,18 @@ namespace AN.InstrumentManager.UI.Tests
                 var response = Send(HttpMethod.Post, "api/print/page/img", new JObject { ["PagesBase64"] = new JArray(Png()) });
                 Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
                 Assert.Equal("Printer setup not found", response.Content.ReadAsStringAsync().Result);
+            });
+        }
+
+        [Fact]
+        public void MissingOrMalformedPagesAreBadRequests()
+        {
+            UsePdfPrinter(() =>
+            {
+                Assert.Equal(HttpStatusCode.BadRequest, Send(HttpMethod.Post, "api/print/page/img", new JObject()).StatusCode);
+                Assert.Equal(HttpStatusCode.BadRequest, Send(HttpMethod.Post, "api/print/page/img", new JObject { ["PagesBase64"] = new JArray("no picture") }).StatusCode);
+                Assert.Equal(HttpStatusCode.BadRequest, Send(HttpMethod.Post, "api/print/page/svg", new JObject()).StatusCode);
+                Assert.Equal(HttpStatusCode.BadRequest, Send(HttpMethod.Post, "api/print/page/svg", new JObject { ["SvgDocs"] = new JArray("<svg") }).StatusCode);
             });
         }
 
@@ -220,10 +232,10 @@ namespace AN.InstrumentManager.UI.Tests
 
         private static void UsePdfPrinter(Action action)
         {
-            var printer = Settings.Default.DefaultPrinter;
-            var format = Settings.Default.DefaultPrintFormat;
-            Settings.Default.DefaultPrinter = "PDF";
-            Settings.Default.DefaultPrintFormat = new PrinterSettings { PrinterName = "PDF" }.PaperSizes.Cast<PaperSize>().First(p => p.PaperName == "A4").PaperName;
+            var settings = Settings.Default;
+            var saved = (settings.DefaultPrinter, settings.DefaultPrintFormat, settings.DefaultPrintMarginTop, settings.DefaultPrintMarginLeft, settings.DefaultPrintMarginBottom, settings.DefaultPrintMarginRight);
+            (settings.DefaultPrinter, settings.DefaultPrintFormat) = ("PDF", "A4");
+            settings.DefaultPrintMarginTop = settings.DefaultPrintMarginLeft = settings.DefaultPrintMarginBottom = settings.DefaultPrintMarginRight = 10;
             Directory.CreateDirectory(PdfFolder);
             try
             {
@@ -231,8 +243,7 @@ namespace AN.InstrumentManager.UI.Tests
             }
             finally
             {
-                Settings.Default.DefaultPrinter = printer;
-                Settings.Default.DefaultPrintFormat = format;
+                (settings.DefaultPrinter, settings.DefaultPrintFormat, settings.DefaultPrintMarginTop, settings.DefaultPrintMarginLeft, settings.DefaultPrintMarginBottom, settings.DefaultPrintMarginRight) = saved;
             }
         }
 
