@@ -124,7 +124,9 @@ namespace AN.InstrumentManager.UI.Tests
 
             // The operator weighs the first layer; the second is taken off the queue.
             _program.VisionScale.StandardInput.WriteLine("weigh");
-            Assert.Equal("ok", _program.VisionScale.StandardOutput.ReadLine());
+            var answer = _program.VisionScale.StandardOutput.ReadLineAsync();
+            Assert.True(answer.Wait(5000));
+            Assert.Equal("ok", answer.Result);
             Assert.Equal(1, (int)Read(Send(HttpMethod.Delete, queue + "byMixLogReference/M7/layer/2")));
 
             var results = Read(Send(HttpMethod.Get, queue + "results"))["Results"];
