@@ -17,10 +17,12 @@ namespace AN.InstrumentManager.UI.Tests
     /// instrument type name: the stub scale, the simulated Mettler balance and V7500 scale (by ScaleBrand),
     /// the Sartorius scale (on the V7500 stand-in) and the simulated Vision scale.
     /// </summary>
-    public class HubTestsScales : IClassFixture<ProgramFixture>
+    public class HubTestsScales : IClassFixture<ProgramFixture>, IDisposable
     {
         private const int MemKey = 119;
         private readonly ProgramFixture _program;
+        private readonly string _brand = Settings.Default.ScaleBrand;
+        private readonly string _port = Settings.Default.RENNEDOR_ComPort;
 
         [DllImport("libscal_cli.so")] private static extern void Sim_load(double grams);
         [DllImport("libscal_cli.so")] private static extern void Sim_press_key(int code);
@@ -36,6 +38,14 @@ namespace AN.InstrumentManager.UI.Tests
             _program = program;
             // As the program's ViewModelLocator does at the start.
             ServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
+            // The V7500 (and the Sartorius scale on it) sits on a COM port.
+            Settings.Default.RENNEDOR_ComPort = "COM3";
+        }
+
+        public void Dispose()
+        {
+            Settings.Default.ScaleBrand = _brand;
+            Settings.Default.RENNEDOR_ComPort = _port;
         }
 
         private static MixLog Log(params double[] desired)
@@ -81,24 +91,16 @@ namespace AN.InstrumentManager.UI.Tests
         [Fact]
         public void PMAV7500HubMixesOnTheMettlerBalanceWhenThatIsTheBrand()
         {
-            var brand = Settings.Default.ScaleBrand;
             using (var balance = new SimulatedBalance())
             using (var client = Connect("PMAV7500Hub"))
             {
-                try
-                {
-                    Settings.Default.ScaleBrand = "Mettler";
-                    Settings.Default.RENNEDOR_ComPort = balance.PortName;
-                    Call(client, "PMAV7500Hub", "StartMix", Log(100, 50), 1);
-                    balance.Operate("weight 97");
+                Settings.Default.ScaleBrand = "Mettler";
+                Settings.Default.RENNEDOR_ComPort = balance.PortName;
+                Call(client, "PMAV7500Hub", "StartMix", Log(100, 50), 1);
+                balance.Operate("weight 97");
 
-                    client.WaitFor("UpdateStatus", s => (double)s[0]["percentage"] == 97);
-                    Assert.Equal(97, (double)Call(client, "PMAV7500Hub", "CompleteMix")["layers"][0]["components"][0]["poured"]);
-                }
-                finally
-                {
-                    Settings.Default.ScaleBrand = brand;
-                }
+                client.WaitFor("UpdateStatus", s => (double)s[0]["percentage"] == 97);
+                Assert.Equal(97, (double)Call(client, "PMAV7500Hub", "CompleteMix")["layers"][0]["components"][0]["poured"]);
             }
         }
 
