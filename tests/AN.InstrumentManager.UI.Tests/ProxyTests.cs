@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
@@ -45,9 +46,9 @@ namespace AN.InstrumentManager.UI.Tests
             InstrumentManagerProxy.GetWorklist("AutomatchicVision", data => got = data);
             Assert.True(got.Worklist.WorklistRecords.Single(r => r.Name == "Green").Measured);
 
-            var chosen = new List<Tuple<string, Exception>>();
-            InstrumentManagerProxy.SetActiveInstrument("Fractal", "FR-1001", (serial, e) => chosen.Add(Tuple.Create(serial, e)));
-            InstrumentManagerProxy.SetActiveInstrument("Fractal", "FR-9999", (serial, e) => chosen.Add(Tuple.Create(serial, e)));
+            var chosen = new ConcurrentQueue<Tuple<string, Exception>>();
+            InstrumentManagerProxy.SetActiveInstrument("Fractal", "FR-1001", (serial, e) => chosen.Enqueue(Tuple.Create(serial, e)));
+            InstrumentManagerProxy.SetActiveInstrument("Fractal", "FR-9999", (serial, e) => chosen.Enqueue(Tuple.Create(serial, e)));
             Assert.True(SpinWait.SpinUntil(() => chosen.Count == 2, 10000));
             Assert.Null(chosen.Single(c => c.Item1 == "FR-1001").Item2);
             Assert.NotNull(chosen.Single(c => c.Item1 == "FR-9999").Item2);
@@ -65,9 +66,9 @@ namespace AN.InstrumentManager.UI.Tests
         public void ConnectionChangesAndTheProgramsCloseReachTheClient()
         {
             InstrumentManagerProxy.Register("shop", "en-US", null, _program.InternalAddress);
-            var changed = new List<string>();
+            var changed = new ConcurrentQueue<string>();
             var closed = false;
-            EventHandler<ProxyEventArgs<JsonInstrument>> onChanged = (s, e) => changed.Add(e.Argument.SerialNumber);
+            EventHandler<ProxyEventArgs<JsonInstrument>> onChanged = (s, e) => changed.Enqueue(e.Argument.SerialNumber);
             EventHandler onClosed = (s, e) => closed = true;
             InstrumentManagerProxy.ConnectionChanged += onChanged;
             InstrumentManagerProxy.InstrumentManagerClosed += onClosed;
