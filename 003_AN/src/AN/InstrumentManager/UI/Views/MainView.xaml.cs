@@ -600,6 +600,22 @@ namespace AN.InstrumentManager.UI.Views
                 }, IMThreadHelper.MainDispatcher);
             });
 
+            // A synced worklist changes the cache, so the worklist tree and the icon's "_New" are
+            // read again.
+            Messenger.Default.Register<UpdateTrayUIWorkListMessage>(this, msg =>
+            {
+                IMThreadHelper.ExecuteThreadSafe(() =>
+                {
+                    PopulateTreeWorklists();
+                    ResetNotifyIcon(_logger);
+                }, IMThreadHelper.MainDispatcher);
+            });
+
+            Messenger.Default.Register<UpdateTrayUIInstrumentListMessage>(this, msg =>
+            {
+                IMThreadHelper.ExecuteThreadSafe(PopulateTreeInstruments, IMThreadHelper.MainDispatcher);
+            });
+
             Messenger.Default.Register<UpdateMessage>(this, msg =>
             {
                 IMThreadHelper.ExecuteThreadSafe(() =>
