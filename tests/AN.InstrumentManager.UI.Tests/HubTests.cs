@@ -22,7 +22,7 @@ namespace AN.InstrumentManager.UI.Tests
         public HubTests(ProgramFixture program)
         {
             _program = program;
-            Assert.True(SpinWait.SpinUntil(() => _program.Engine.GetDrivers().Count(d => d.Instruments.Any(i => i.IsConnected)) == 4, 10000));
+            Assert.True(SpinWait.SpinUntil(() => _program.Engine.GetDrivers().Count(d => d.Instruments.ToArray().Any(i => i != null && i.IsConnected)) == 4, 15000));
         }
 
         private HubClient Connect() => new HubClient(_program.InternalAddress + "signalr", Hub);

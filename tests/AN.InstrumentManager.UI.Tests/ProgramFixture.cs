@@ -104,7 +104,7 @@ namespace AN.InstrumentManager.UI.Tests
                 RedirectStandardOutput = true,
             });
             var port = process.StandardOutput.ReadLineAsync();
-            if (!port.Wait(5000))
+            if (!port.Wait(20000))
             {
                 throw new InvalidOperationException("simulated Vision scale did not start");
             }

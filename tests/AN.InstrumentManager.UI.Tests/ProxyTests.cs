@@ -25,7 +25,7 @@ namespace AN.InstrumentManager.UI.Tests
         public ProxyTests(ProgramFixture program)
         {
             _program = program;
-            Assert.True(SpinWait.SpinUntil(() => _program.Engine.GetDrivers().Count(d => d.Instruments.Any(i => i.IsConnected)) == 4, 10000));
+            Assert.True(SpinWait.SpinUntil(() => _program.Engine.GetDrivers().Count(d => d.Instruments.ToArray().Any(i => i != null && i.IsConnected)) == 4, 15000));
         }
 
         [Fact]

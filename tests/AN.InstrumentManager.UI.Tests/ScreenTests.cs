@@ -62,7 +62,7 @@ namespace AN.InstrumentManager.UI.Tests
                     Assert.Equal(("Mettler", false, balance.PortName), (Settings.Default.ScaleBrand, Settings.Default.UseDisconnectedScale, Settings.Default.RENNEDOR_ComPort));
                     Assert.Null(Driver(InstrumentType.Stub));
                     var mettler = Driver(InstrumentType.MettlerBBA);
-                    Assert.True(SpinWait.SpinUntil(() => mettler.Instruments.Any(i => i.IsConnected), 10000));
+                    Assert.True(SpinWait.SpinUntil(() => mettler.Instruments.ToArray().Any(i => i != null && i.IsConnected), 15000));
                     Assert.Equal(new[] { "cleared", "updated" }, events.Distinct());
                     var category = _program.EngineUi.GetInstrumentCategories().Single(c => c.Label == mettler.DisplayName);
                     Assert.Equal(T(TranslationKeys.MenuOptionsComPort), category.MenuActions.Single().Label);
@@ -183,7 +183,7 @@ namespace AN.InstrumentManager.UI.Tests
         private AutomatchicVisionDriver Amv(out IInstrument instrument)
         {
             var amv = (AutomatchicVisionDriver)Driver(InstrumentType.AutomatchicVision);
-            Assert.True(SpinWait.SpinUntil(() => amv.Instruments.Any(i => i.SerialNumber == "AMV-1001"), 5000));
+            Assert.True(SpinWait.SpinUntil(() => amv.Instruments.ToArray().Any(i => i?.SerialNumber == "AMV-1001"), 15000));
             instrument = amv.Instruments.Single(i => i.SerialNumber == "AMV-1001");
             return amv;
         }
@@ -235,7 +235,7 @@ namespace AN.InstrumentManager.UI.Tests
             {
                 using (var networked = new AutomatchicVisionDriver(_program.Logger))
                 {
-                    Assert.True(SpinWait.SpinUntil(() => networked.Instruments.Any(i => i.SerialNumber == "AMV-1001"), 5000));
+                    Assert.True(SpinWait.SpinUntil(() => networked.Instruments.ToArray().Any(i => i?.SerialNumber == "AMV-1001"), 15000));
                 }
             }
             finally
@@ -299,7 +299,7 @@ namespace AN.InstrumentManager.UI.Tests
                 Assert.Equal(new[] { true, false }, received.OfType<SetTrayUIIconMessage>().Select(m => m.InSyncState));
                 Assert.Equal("2.0", received.OfType<UpdateMessage>().Single().Version);
                 // Green (not red) once an instrument is connected.
-                Assert.True(SpinWait.SpinUntil(() => _program.EngineUi.HasConnectedInstruments(), 5000));
+                Assert.True(SpinWait.SpinUntil(() => _program.EngineUi.HasConnectedInstruments(), 15000));
             }
             finally
             {

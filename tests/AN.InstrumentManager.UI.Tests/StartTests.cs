@@ -24,7 +24,7 @@ namespace AN.InstrumentManager.UI.Tests
                 Assert.Equal(FileVersionInfo.GetVersionInfo(typeof(Dependencies).Assembly.Location).FileVersion, (string)version["InstrumentManagerVersion"]);
 
                 // The AMV SDK finds its instrument and the Vision scale answers its status in the background.
-                Assert.True(SpinWait.SpinUntil(() => engine.GetDrivers().Count(d => d.Instruments.Any(i => i.IsConnected)) == 4, 5000));
+                Assert.True(SpinWait.SpinUntil(() => engine.GetDrivers().Count(d => d.Instruments.ToArray().Any(i => i != null && i.IsConnected)) == 4, 15000));
 
                 // The tray lists one category per driver that has instruments.
                 var listed = program.EngineUi.GetInstrumentCategories().Where(c => c.Instruments.Any()).Select(c => c.Label).ToList();

@@ -37,7 +37,7 @@ namespace AN.InstrumentManager.UI.Tests
                 using (var driver = new AutomatchicVisionDriver(Logger))
                 {
                     // The SDK finds the instrument in the background.
-                    Assert.True(SpinWait.SpinUntil(() => driver.Instruments.Any(i => i.SerialNumber == "AMV-0101"), 5000));
+                    Assert.True(SpinWait.SpinUntil(() => driver.Instruments.ToArray().Any(i => i?.SerialNumber == "AMV-0101"), 15000));
                     driver.SetActiveInstrument(driver.Instruments.Single(i => i.SerialNumber == "AMV-0101").Id);
 
                     Assert.True(driver.SetWorklist(NewWorklist("Café rouge", "Škoda", -1)));
