@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using AN.Drivers.Variable.Driver;
 using AN.Drivers.Variable.Enums;
 using AN.Drivers.Variable.Exceptions;
 using AN.Drivers.Variable.Exceptions.DeviceErrors;
@@ -202,6 +203,23 @@ namespace AN.Drivers.Variable.Tests
             {
                 Assert.True(driver.CalibrateWhiteRepeat(out var white));
                 Assert.Equal(6 * 31, white.Reflections.SelectMany(r => r.ReflectionValues).Count(v => v == 90.0));
+            }
+        }
+
+        [Fact]
+        public void APortFilterListsOnlyTheInstrumentOnThatPort()
+        {
+            using (var second = new SimulatedAmx("--serial AMX0067890"))
+            using (var driver = new DriverAMX())
+            {
+                PortScanner.Instance.AddOrUpdateSerialPort(_amx.Port);
+                PortScanner.Instance.AddOrUpdateSerialPort(second.Port);
+                Assert.NotNull(driver.GetInstrument(_amx.PortNumber));
+                Assert.NotNull(driver.GetInstrument(second.PortNumber));
+                Assert.Equal(2, driver.GetInstruments().Count());
+
+                var found = driver.GetInstruments(false, false, "COM" + second.PortNumber).Single();
+                Assert.Equal(second.PortNumber, found.PortSettings.PortNumber);
             }
         }
     }

@@ -141,7 +141,7 @@ namespace AN.Drivers.Variable
                     {
                         if (connectionsExisting.Count > 0)
                         {
-                            return Connections;
+                            return connectionsExisting;
                         }
                     }
                 }

@@ -40,7 +40,7 @@ namespace AN.Drivers.Variable.Commands
         protected override bool SetResult(string[] jsonResponse)
         {
             var err = BaseCommandData.DeserializeOneLine<ErrorCommandData>(jsonResponse);
-            if (err.Code != AMXErrorCodes.NOERROR)
+            if (err.Code != AMXErrorCodes.NO_ERROR)
             {
                 Trace.TraceError($"Update worklist item name encountered an error: {err.Code} - {err.Message}");
                 throw new DeviceErrorException(err);

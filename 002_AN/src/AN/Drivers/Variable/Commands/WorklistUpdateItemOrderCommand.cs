@@ -41,7 +41,7 @@ namespace AN.Drivers.Variable.Commands
             // An error reply throws before the item is read, so it never shows up as a plain
             // false.
             var err = BaseCommandData.DeserializeOneLine<ErrorCommandData>(jsonResponse);
-            if (err.Code != AMXErrorCodes.NOERROR)
+            if (err.Code != AMXErrorCodes.NO_ERROR)
             {
                 Trace.TraceError($"Update worklist item order encountered an error: {err.Code} - {err.Message}");
                 throw new DeviceErrorException(err);
