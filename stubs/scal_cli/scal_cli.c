@@ -7,8 +7,9 @@
  *
  * The scale keeps its load on the pan, tare, target and last key press, and answers the CLI
  * commands: "W;<S>;<timeout>[;<highres>]" stability settings, "SI;N" / "SI;V" serial number and
- * firmware ("SI;<value>\r"), "T;S" tare, "W" net weight ("W;<S|D>;<value>;g\r"), "KB;G" last key
- * ("KB;G;<code>\r", 0 = none, read once), "TP;W;<x.x>" target. A load below zero (pan lifted)
+ * firmware ("SI;<value>\r"), "T;S" tare, "W" net weight less the target, what is still to pour
+ * ("W;<S|D>;<value>;g\r"), "KB;G" last key ("KB;G;<code>\r", 0 = none, read once), "TP;W;<x.x>"
+ * target. A load below zero (pan lifted)
  * is an underflow: "W" and "T;S" answer "ED;F;54"; unknown commands answer "ED;I;0".
  * Sim_load, Sim_press_key, Sim_target and Sim_tare are the operator's side, for the tests.
  */
@@ -29,7 +30,7 @@ void *Scale_open(const char *com, const char *mode)
     if (scale_open)
         return (void *)-16;     /* the scale interface can be opened only once at a time */
     scale_open = 1;
-    tare = 0;
+    tare = target = 0;
     return SCALE_HANDLE;
 }
 
@@ -66,7 +67,7 @@ int Scale_command(void *handle, const char *out, int outcount, unsigned char *in
         if (load < 0)
             strcpy(reply, "ED;F;54\r\n");
         else
-            snprintf(reply, sizeof reply, "W;S;%9.2f;g\r", load - tare);
+            snprintf(reply, sizeof reply, "W;S;%9.2f;g\r", load - tare - target);
     else if (strcmp(cmd, "T;S") == 0)
         if (load < 0)
             strcpy(reply, "ED;F;54\r\n");

@@ -114,12 +114,14 @@ namespace AN.InstrumentManager.UI.Tests
                 Call(client, "PMAV7500Hub", "StartMix", Log(100, 50), 1);
                 Sim_load(97);
 
-                // The V7500 reports the net weight on the pan.
-                client.WaitFor("UpdateStatus", s => (double)s[0]["poured"] > 0);
+                // The V7500 reads against the target, as the Mettler's preset tare does.
+                client.WaitFor("UpdateStatus", s => (double)s[0]["poured"] == 97 && (int)s[0]["percentage"] == 97);
                 Sim_press_key(MemKey);
                 Assert.Equal(MixActions.Next, client.WaitFor("RequestActionExecution")[0].ToObject<MixActions>());
                 Assert.Equal(1, (int)Call(client, "PMAV7500Hub", "NextToner")["selectedComponentIndex"]);
-                Call(client, "PMAV7500Hub", "CompleteMix");
+                Sim_load(137);
+                client.WaitFor("UpdateStatus", s => (double)s[0]["poured"] == 40 && (int)s[0]["percentage"] == 80);
+                Assert.Equal(new[] { 97.0, 40.0 }, Call(client, "PMAV7500Hub", "CompleteMix")["layers"][0]["components"].Select(c => (double)c["poured"]));
             }
         }
 
@@ -133,7 +135,7 @@ namespace AN.InstrumentManager.UI.Tests
                 Assert.True((bool)client.Invoke("SartoriusHub", "SetWeight", 5.0));
                 Sim_load(2.5);
 
-                client.WaitFor("UpdateStatus", s => (double)s[0] == 2.5);
+                client.WaitFor("UpdateStatus", s => (double)s[0] == -2.5);
                 client.Invoke("SartoriusHub", "Disconnect");
             }
         }

@@ -66,10 +66,11 @@ namespace Scale.Drivers.Tests
         }
 
         [Fact]
-        public void TareAndSetWeight_SetTareAndTargetOnTheScale()
+        public void TareAndSetWeight_SetTareAndTargetOnTheScale_ThatReadsAgainstTheTarget()
         {
             Sim_load(30);
             using (var scale = new RENNEDOR7500Scale("COM3"))
+            using (var weighed = new ManualResetEventSlim())
             {
                 scale.Tare();
                 Assert.Equal(30, Sim_tare());
@@ -77,6 +78,11 @@ namespace Scale.Drivers.Tests
                 Sim_load(42.5);
                 scale.SetWeight(5);
                 Assert.Equal(17.5, Sim_target());
+
+                // 2.5 g of the 5 g poured: the scale shows what remains.
+                scale.WeightReceived += (s, e) => { if (e.Weight == -2.5) weighed.Set(); };
+                Sim_load(45);
+                Assert.True(weighed.Wait(5000));
             }
         }
 

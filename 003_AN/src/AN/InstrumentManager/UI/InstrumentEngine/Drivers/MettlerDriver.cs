@@ -154,7 +154,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
                 _logger.LogError(e.Message, e);
             }
 
-            _logger.LogInfo("Start");
+            _logger.LogInfo("Finish");
         }
 
         public void Usb_DeviceRemoved()
