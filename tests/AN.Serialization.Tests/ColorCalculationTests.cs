@@ -47,9 +47,15 @@ namespace AN.Serialization.Tests
         }
 
         [Fact]
-        public void GlossIsTakenOffOnlyAtEightDegrees()
+        public void GlossIsTakenOffEachReadingOnlyAtEightDegrees()
         {
-            Assert.True(new Lab(Flat(8, 50), 0.01).L < new Lab(Flat(45, 50), 0.01).L);
+            var tenNm = new Lab(Flat(8, 50), 0.032);
+            var twentyNm = new Lab(Flat(8, 50, 400, 16, 20), 0.032);
+
+            Assert.True(tenNm.L < new Lab(Flat(45, 50), 0.032).L);
+            Assert.Equal(0.0, tenNm.A, 6);
+            Assert.Equal(0.0, tenNm.B, 6);
+            Assert.Equal(tenNm.L, twentyNm.L, 6);
         }
 
         [Fact]

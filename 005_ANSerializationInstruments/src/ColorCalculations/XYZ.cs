@@ -32,9 +32,7 @@ namespace AN.Serialization.Instruments.ColorCalculations
             {
                 for (int j = 0; j < info.ReflectionValues.Count; j++)
                 {
-                    // The correction is subtracted once per reflection value, so its total effect
-                    // grows with the number of readings.
-                    values[i] += weights[i][j] * info.ReflectionValues[j] - specularReflection;
+                    values[i] += weights[i][j] * (info.ReflectionValues[j] - specularReflection);
                 }
             }
 
