@@ -47,6 +47,11 @@ struct device {
     long clock_offset;           /* seconds between the instrument clock and the host clock */
     int flags[15];               /* unit flags, in the order the settings commands read them */
     int operation_mode, service; /* 0 OEM, 1 AM6i; service login for protected commands */
+    int switch_off;              /* seconds, 0 = never */
+    int camera75, chinese;       /* 75° camera on; AM3 Chinese mode */
+    double outlier[6];           /* outlier limits -15, 15, 25, 45, 75, 110 */
+    u32 ambient_light_limit;
+    int camera_done, color_done; /* a camera / colour operation (measurement, calibration, photo) finished */
     int samples;                 /* measurements taken; the last one is sample 'samples' */
     double unit_temperature, surface_temperature;
     time_t white_calibration, camera_calibration, cyan_check, qcal_color, qcal_camera;
@@ -101,6 +106,11 @@ static void reset_settings(struct device *d)
     memcpy(d->flags, flags, sizeof(flags));
     d->calibration_interval = 30;
     d->cyan_interval = 28;
+    d->switch_off = 0;
+    d->camera75 = 1;
+    double outlier[6] = { 1.4, 1.4, 1.2, 0.8, 0.5, 0.4 };
+    memcpy(d->outlier, outlier, sizeof(outlier));
+    d->ambient_light_limit = 75000;
 }
 
 static void init(void)
@@ -149,9 +159,20 @@ static void lab(int sample, int geo, double *l, double *a, double *b)
 
 static double texture(int sample, int i) { return 0.5 + 0.25 * i + 0.1 * (sample % 5); }
 
+#define CYAN_TILE 3     /* the cyan tile is simulated as this sample */
+
+static const int camera_geometry[4] = { 1, 3, 4, 5 };   /* cameras 15, 45, 75, diffuse (110) */
+
+/* exposure time of a camera: longer the less light the last sample reflects there */
+static int exposure(struct device *d, int camera)
+{
+    return (int)(100000.0 / reflectance(d->samples, camera_geometry[camera], 15));
+}
+
 static void take_measurement(struct device *d)
 {
     d->samples++;
+    d->color_done = 1;
     d->unit_temperature = 23.0 + 0.1 * (d->samples % 5);
     d->surface_temperature = 21.5 + 0.2 * (d->samples % 3);
     if (d->kind != MAC && d->kind != AM6I) return;
@@ -220,6 +241,15 @@ static void reply_spectra(struct device *d, double scale, double offset)
             reply(g + w ? "\t%.2f" : "%.2f", reflectance(d->samples, g, w) * scale + offset);
 }
 
+static void reply_lab(int sample)
+{
+    for (int g = 0; g < GEOS; g++) {
+        double l, a, b;
+        lab(sample, g, &l, &a, &b);
+        reply(g ? "\t%.2f\t%.2f\t%.2f" : "%.2f\t%.2f\t%.2f", l, a, b);
+    }
+}
+
 static void reply_record(struct device *d, struct record *r)
 {
     static const char *geometry[GEOS] = { "-15", "15", "25", "45", "75", "110" };
@@ -258,7 +288,9 @@ static u32 command_mac(struct device *d, int code, const u8 *p, int n)
     switch (code) {
     case 0x0000: reply_info(d); return 0;
     case 0x0001: reply("\"%s\"\t\"%s\"\t4\t12\t3\t1\t5", d->name, d->firmware); return 0;
-    case 0x0002: if (n < 1) return DE_INVALID_PARAMETER; d->flags[3] = p[0] != 0; return 0;
+    case 0x0002:                                                       /* switch-off time; without seconds it is read back */
+        if (n < 1) { reply("%d", d->switch_off); return 0; }
+        d->switch_off = p[0]; d->flags[3] = p[0] != 0; return 0;
     case 0x0003: reply("1\t1\t1\t%d", d->flags[7]); return 0;        /* camera, black, white, pins */
     case 0x0005: if (n < 7) return DE_INVALID_PARAMETER;
         d->clock_offset = (long)(bcd_to_time(p) - time(NULL)); return 0;
@@ -272,6 +304,7 @@ static u32 command_mac(struct device *d, int code, const u8 *p, int n)
     case 0x001f:                                                       /* service login / logout */
         d->service = n >= 8 && memcmp(p, "SERVICE!", 8) == 0; return 0;
     case 0x0022: d->flags[7] = 1; return 0;
+    case 0x0025: reply("%d", d->flags[7]); return 0;                   /* pins in order */
     case 0x0027: reply("%.1f", d->unit_temperature); return 0;
     case 0x0028: reply("%.1f", d->surface_temperature); return 0;
     case 0x0030: d->unit_temperature = 23.4; return 0;
@@ -279,50 +312,96 @@ static u32 command_mac(struct device *d, int code, const u8 *p, int n)
     case 0x0035: if (n < 1) return DE_INVALID_PARAMETER; d->flags[11] = p[0] != 0; return 0;
     case 0x0036: if (n < 1) return DE_INVALID_PARAMETER; d->flags[12] = p[0] != 0; return 0;
     case 0x0037: if (n < 1) return DE_INVALID_PARAMETER; d->flags[13] = p[0] != 0; return 0;
+    case 0x003d: reply_lab(CYAN_TILE); return 0;                       /* Lab references of the cyan tile */
     case 0x0047: if (n < 1) return DE_INVALID_PARAMETER; d->flags[7] = p[0] != 0; return 0;
     case 0x0048: reply("%d", d->flags[7]); return 0;
-    case 0x006c: d->camera_calibration = clock_now(d); return 0;
+    case 0x0064: if (n < 1 || p[0] > 5) return DE_INVALID_PARAMETER; d->camera_done = 1; return 0;  /* photo */
+    case 0x006a: d->camera_done = 1; return 0;                         /* photos at every camera */
+    case 0x0067: if (n < 1) return DE_INVALID_PARAMETER; d->camera75 = p[0] != 0; return 0;
+    case 0x006d:                                                       /* limits 15/45/75/diffuse, 75° camera, manual exposure, diffuse filter */
+        reply("1\t1\t1\t1\t%d\t0\t1", d->camera75); return 0;
+    case 0x006c: d->camera_calibration = clock_now(d); d->camera_done = 1; return 0;
     case 0x0076: reply_bcd_date(d->camera_calibration); return 0;
-    case 0x007b: reply("%d", d->samples > 0); return 0;
+    case 0x007b: reply("%d", d->camera_done); return 0;
     case 0x007c: case 0x00e1: reply("0"); return 0;                    /* no camera / spectro error */
     case 0x0083:                                                       /* C, DC, glints 25/45/75 */
         reply("%.2f\t%.2f\t%.2f\t%.2f\t%.2f", texture(d->samples, 0), texture(d->samples, 1),
               texture(d->samples, 2), texture(d->samples, 3), texture(d->samples, 4));
         return 0;
+    case 0x0086: reply("2\t1\t0"); return 0;                         /* texture algorithm version */
     case 0x0087: reply("1.0\t0.5\t0.25\t0.125"); return 0;            /* texture constants */
     case 0x0092: reply("%.1f", d->unit_temperature); return 0;
     case 0x0093: reply("%.1f", d->surface_temperature); return 0;
+    case 0x0099: {                                                     /* 10-bit histogram of the last photo */
+        if (n < 1 || p[0] > 3) return DE_INVALID_PARAMETER;
+        int bins[1024] = { 0 }, lo = 0, hi = 1023;
+        for (int x = 0; x < 640; x++) bins[x * 1023 / 639 * d->camera_done] += IMAGE_SIZE / 640;
+        while (!bins[lo]) lo++;
+        while (!bins[hi]) hi--;
+        reply("%d\t%d\t4\t%d", lo, hi, exposure(d, p[0]));           /* min, max, dark value, exposure */
+        for (int i = 0; i < 1024; i++) reply("\t%d", bins[i]);
+        return 0;
+    }
+    case 0x0097: case 0x009e:                                          /* ViUPS raw (15) / corrected (14), per camera */
+        for (int k = 0; k < (code == 0x0097 ? 15 : 14); k++)
+            for (int c = 0; c < 4; c++) {
+                double l, a, b;
+                lab(d->samples, camera_geometry[c], &l, &a, &b);
+                reply(k + c ? "\t%.2f" : "%.2f", (l + 0.5 * k) * (code == 0x0097 ? 0.97 : 1.0));
+            }
+        return 0;
     case 0x009b: reply_bcd_date(d->qcal_camera); return 0;
     case 0x009c: if (n < 7) return DE_INVALID_PARAMETER; d->qcal_camera = bcd_to_time(p); return 0;
-    case 0x00a3: case 0x00ca: take_measurement(d); return 0;
+    case 0x00a2: for (int c = 0; c < 4; c++) reply(c ? "\t%d" : "%d", exposure(d, c)); return 0;
+    case 0x00a3: d->camera_done = 1; /* fall through */
+    case 0x00ca: take_measurement(d); return 0;
     case 0x00a7:                                                       /* sparkle grade/area/intensity, graininess */
         if (d->kind != MAC) return DE_INVALID_COMMAND;
         for (int i = 0; i < 10; i++) reply(i ? "\t%.2f" : "%.2f", texture(d->samples, 5 + i));
         return 0;
-    case 0x00e4: d->white_calibration = clock_now(d); return 0;
+    case 0x00c6: reply("%d", d->kind == MAC); return 0;                /* power LED board for the 75° camera */
+    case 0x00d6:                                                       /* 26 LED voltages for each of 8 angles, falling as the LEDs warm */
+        for (int a = 0; a < 8; a++)
+            for (int i = 0; i < 26; i++)
+                reply(a + i ? "\t%.3f" : "%.3f", 3.0 + 0.1 * a - 0.005 * (d->unit_temperature + 0.1 * (i % 4)));
+        return 0;
+    case 0x00e3: d->color_done = 1; return 0;                          /* black calibration */
+    case 0x00e4: d->white_calibration = clock_now(d); d->color_done = 1; return 0;
     case 0x00e9:
         for (int i = 0; i < 26; i++) reply(i ? "\t%.1f" : "%.1f", d->unit_temperature + 0.1 * (i % 4));
         return 0;
-    case 0x00ea:                                                       /* Lab of the last measurement */
-        for (int g = 0; g < GEOS; g++) {
-            double l, a, b;
-            lab(d->samples, g, &l, &a, &b);
-            reply(g ? "\t%.2f\t%.2f\t%.2f" : "%.2f\t%.2f\t%.2f", l, a, b);
-        }
-        return 0;
+    case 0x00ea: reply_lab(d->samples); return 0;                      /* Lab of the last measurement */
     case 0x00eb: reply_spectra(d, 1.0, 0.0); return 0;
     case 0x01b4: reply_spectra(d, 0.97, 0.4); return 0;               /* before the instrument's correction */
     case 0x01b3: if (d->kind != MAC) return DE_INVALID_COMMAND; reply("%.2f", 0.1 + 0.05 * (d->samples % 4)); return 0;
     case 0x00f7: reply_bcd_date(d->white_calibration); return 0;
-    case 0x00fa: d->cyan_check = clock_now(d); return 0;
+    case 0x00f3: if (n < 1) return DE_INVALID_PARAMETER; d->flags[6] = p[0] != 0; return 0;  /* MacBeth mode */
+    case 0x00fa: d->cyan_check = clock_now(d); d->color_done = 1; return 0;
+    case 0x00fb: reply("%u", d->ambient_light_limit); return 0;
     case 0x00fc: reply_bcd_date(d->cyan_check); return 0;
-    case 0x00fe: reply("%d", d->samples > 0); return 0;
+    case 0x00fe: reply("%d", d->color_done); return 0;
     case 0x0100: reply("%d", d->cyan_interval); return 0;
+    case 0x0103: reply("%d", d->cyan_check >= d->white_calibration); return 0;  /* cyan checked since the white calibration */
     case 0x0109: reply_bcd_date(d->qcal_color); return 0;
     case 0x010a: if (n < 7) return DE_INVALID_PARAMETER; d->qcal_color = bcd_to_time(p); return 0;
+    case 0x010f:
+        for (int i = 0; i < 6; i++) reply(i ? "\t%.2f" : "%.2f", d->outlier[i]);
+        return 0;
     case 0x0117: reply("%.1f", d->unit_temperature); return 0;
     case 0x0118: reply("%.1f", d->surface_temperature); return 0;
+    case 0x011a:                                                       /* ambient light limit, 4 bytes little-endian */
+        if (!d->service || n < 4) return DE_INVALID_PARAMETER;
+        d->ambient_light_limit = p[0] | p[1] << 8 | p[2] << 16 | (u32)p[3] << 24; return 0;
     case 0x0266: reply("%d", d->operation_mode); return 0;
+    case 0xff34:                                                       /* outlier limits: six big-endian floats */
+        if (!d->service || n < 24) return DE_INVALID_PARAMETER;
+        for (int i = 0; i < 6; i++) {
+            u32 v = (u32)p[4 * i] << 24 | p[4 * i + 1] << 16 | p[4 * i + 2] << 8 | p[4 * i + 3];
+            float f;
+            memcpy(&f, &v, sizeof(f));
+            d->outlier[i] = f;
+        }
+        return 0;
     case 0xff60:                                                       /* set operation mode: 0, mode */
         if (!d->service || n < 2 || p[1] > 1) return DE_INVALID_PARAMETER;
         d->operation_mode = p[1]; return 0;
@@ -378,6 +457,8 @@ static u32 command_am3(struct device *d, int code, const u8 *p, int n)
               d->subtype, d->firmware);
         return 0;
     case 0x0001: reply("1\t2\t2\t5\t17"); return 0;                 /* bootloader 1.2, firmware 2.5.17 */
+    case 0x0002: case 0x0013: case 0x0025: case 0x0035: case 0x0036: case 0x0037: case 0x00e3: case 0x00e4: case 0x00fa:
+        return command_mac(d, code, p, n);                             /* taken as the BYK-mac i takes them */
     case 0x0003: reply("1\t1"); return 0;
     case 0x0005: if (n < 7) return DE_INVALID_PARAMETER;
         d->clock_offset = (long)(bcd_to_time(p) - time(NULL)); return 0;
@@ -400,12 +481,14 @@ static u32 command_am3(struct device *d, int code, const u8 *p, int n)
     case 0x00f7: reply_bcd_date(d->white_calibration); return 0;
     case 0x00f9: reply("%d", d->calibration_interval); return 0;
     case 0x00fc: reply_bcd_date(d->cyan_check); return 0;
-    case 0x00fe: reply("%d", d->samples > 0); return 0;
+    case 0x00fe: reply("%d", d->color_done); return 0;
     case 0x0100: reply("%d", d->cyan_interval); return 0;
     case 0x0103: reply("1"); return 0;
     case 0x0107: reply("%.1f", d->surface_temperature); return 0;
     case 0x0109: reply_bcd_date(d->qcal_color); return 0;
     case 0x010a: if (n < 7) return DE_INVALID_PARAMETER; d->qcal_color = bcd_to_time(p); return 0;
+    case 0x012c: reply("%d", d->chinese); return 0;
+    case 0x012d: if (n < 1) return DE_INVALID_PARAMETER; d->chinese = p[0] != 0; return 0;
     case 0x1000:                                                       /* job: list name(8) item(20) car make(20) */
         if (n == 0) return 0;                                          /* nothing sent: no manual activity */
         if (d->am3_job_count == MAX_RECORDS) return DE_MEMORY_FULL;
@@ -558,7 +641,7 @@ u32 sicUSBRawCommand(int handle, const u8 *cmd, int len, u8 *res, int max, int *
         return DE_INVALID_COMMAND;
     int size = max < IMAGE_SIZE ? max : IMAGE_SIZE;
     for (int i = 0; i < size; i++)
-        res[i] = code == 0x006f ? 4 : (u8)((i % 640) * 255 / 639 * (open_device->samples > 0));
+        res[i] = code == 0x006f ? 4 : (u8)((i % 640) * 255 / 639 * open_device->camera_done);
     *written = size;
     return 0;
 }

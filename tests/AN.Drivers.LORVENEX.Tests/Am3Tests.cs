@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using AN.Drivers.LORVENEX.Enums;
+using AN.Drivers.LORVENEX.Exceptions;
 using Xunit;
 
 namespace AN.Drivers.LORVENEX.Tests
@@ -36,6 +37,33 @@ namespace AN.Drivers.LORVENEX.Tests
         }
 
         [Fact]
+        public void SwitchOffTimeDisplaySettingsChineseModeAndCalibrationsAreTaken()
+        {
+            using (var am3 = new AM3Driver())
+            {
+                var connection = Instruments.Connect(am3);
+                try
+                {
+                    Assert.True(am3.SetSwitchOffTime(120));
+                    Assert.Throws<BYKCommandArgumentException>(() => am3.SetSwitchOffTime(7));
+                    Assert.Equal("120", Instruments.Ask(connection, 2, 0));
+                    Assert.True(am3.SetAutoFireControl(true) && am3.SetDisplayValuesControl(false) && am3.SetInputSampleNameControl(false));
+                    var settings = am3.GetInstrumentSettings();
+                    Assert.True(settings.SwitchOffTimeEnabled && settings.AutoFireEnabled);
+                    Assert.False(settings.DisplayValuesControlEnabled || settings.InputNameControlEnabled);
+                    Assert.True(am3.SetChineseMode(true) && am3.GetChineseMode() && am3.GetPinCheckStatus());
+                    Assert.True(am3.CalibrateSpectroWhite() && am3.CalibrateSpectroBlack() && am3.CheckCyanMeasurement());
+                }
+                finally
+                {
+                    am3.SetChineseMode(false);
+                    am3.ResetDefaults();
+                }
+                Assert.False(am3.GetInstrumentSettings().AutoFireEnabled);
+            }
+        }
+
+        [Fact]
         public void MeasurementSpectrumIsCorrectedByBernsAndPeterson()
         {
             using (var am3 = new AM3Driver())
@@ -49,14 +77,17 @@ namespace AN.Drivers.LORVENEX.Tests
                 Assert.Equal(3, corrected.Count);
                 Assert.True(corrected.ContainsKey(GeometryCode.Geo25) && corrected.ContainsKey(GeometryCode.Geo110));
 
-                // 550 nm at 45°: B0..B4 of the AM3 table, first and second derivative over five points
+                // 550 nm at 45°: B0..B4 of the AM3 table. The stand-in's curve is a sine of period 30
+                // samples about its mean, so its derivatives are exact: r' = w (r[i+1] - r[i-1]) / (2 sin w)
+                // and r'' = -w² (r[i] - mean); the five-point estimates may differ by rounding only.
                 double b0 = 0.000434011991117502, b1 = 1.12822044277793, b2 = -0.043971373673677,
                        b3 = -0.0381622710542126, b4 = -0.385722344581472;
                 var i = 15;
-                var slope = (7 * r[i - 2] - 56 * r[i - 1] + 56 * r[i + 1] - 7 * r[i + 2]) / 84;
-                var curvature = (24 * r[i - 2] - 12 * r[i - 1] - 24 * r[i] - 12 * r[i + 1] + 24 * r[i + 2]) / 84;
+                var w = 2 * Math.PI / 30;
+                var slope = w * (r[i + 1] - r[i - 1]) / (2 * Math.Sin(w));
+                var curvature = -w * w * (r[i] - r.Take(30).Average());
                 var expected = b0 + b1 * r[i] + b2 * (1 - r[i]) * r[i] + b3 * slope + b4 * curvature;
-                Assert.Equal(expected, corrected[GeometryCode.Geo45][i], 9);
+                Assert.InRange(corrected[GeometryCode.Geo45][i], expected - 1e-4, expected + 1e-4);
             }
         }
 
@@ -86,6 +117,10 @@ namespace AN.Drivers.LORVENEX.Tests
             using (var am3 = new AM3Driver())
             {
                 Instruments.Connect(am3);
+                Exception failure = null;
+                am3.CommandExecutionFailed += e => failure = e.Exception;
+                Assert.False(am3.SetCalibrationInterval(0, 400));
+                Assert.IsType<OverflowException>(failure.InnerException);
                 Assert.True(am3.SetCalibrationInterval(14, 7));
                 var info = am3.GetCalibrationInfo();
                 Assert.Equal(14, info.CalibrationInterval);

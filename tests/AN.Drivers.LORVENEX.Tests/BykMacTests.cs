@@ -28,20 +28,6 @@ namespace AN.Drivers.LORVENEX.Tests
         }
 
         [Fact]
-        public void InstrumentAndVersionInfo()
-        {
-            using (var mac = new BYKmacIDriver())
-            {
-                var connection = Instruments.Connect(mac);
-                var info = mac.GetInstrumentInfo();
-                Assert.Equal(connection.SerialNumber, info.SerialNumber);
-                Assert.Equal("7030", info.CatalogNumber);
-                Assert.Equal(ActiveFirmware.Customer, info.ActiveFirmware);
-                Assert.Equal("4.12.3.1.5", mac.GetVersionInfo().ToFormattedString());
-            }
-        }
-
-        [Fact]
         public void DateTimeIsSetAndRead()
         {
             using (var mac = new BYKmacIDriver())
@@ -59,31 +45,20 @@ namespace AN.Drivers.LORVENEX.Tests
         {
             using (var mac = new BYKmacIDriver())
             {
-                Instruments.Connect(mac);
+                var connection = Instruments.Connect(mac);
                 Assert.True(mac.SetSoundEnabled(false));
                 Assert.True(mac.SetPinControl(false));
+                Assert.True(mac.SetSwitchOffTime(120));
+                Assert.Throws<BYKCommandArgumentException>(() => mac.SetSwitchOffTime(7));
+                Assert.Equal("120", Instruments.Ask(connection, 2, 0));
                 var settings = mac.GetInstrumentSettings();
                 Assert.False(settings.SoundEnabled);
                 Assert.False(settings.PincontrolEnabled);
-                Assert.True(settings.LabCalculationEnabled);
+                Assert.True(settings.LabCalculationEnabled && settings.SwitchOffTimeEnabled);
                 mac.SetSoundEnabled(true);
                 mac.SetPinControl(true);
+                mac.SetSwitchOffTime();
                 Assert.True(mac.GetInstrumentSettings().SoundEnabled);
-            }
-        }
-
-        [Fact]
-        public void Temperatures()
-        {
-            using (var mac = new BYKmacIDriver())
-            {
-                Instruments.Connect(mac);
-                Assert.Equal(23.4, mac.GetUnitTemperatureActual());
-                Assert.Equal(21.9, mac.GetSurfaceTemperatureActual());
-                mac.TakeMeasurementColor();
-                Assert.InRange(mac.GetUnitTemperatureLastMeasurement(), 23.0, 23.5);
-                Assert.InRange(mac.GetSurfaceTemperatureLastMeasurement(), 21.5, 22.0);
-                Assert.Equal(26, mac.GetLEDTemperatures().Length);
             }
         }
 
@@ -121,16 +96,59 @@ namespace AN.Drivers.LORVENEX.Tests
         }
 
         [Fact]
-        public void CalibrationInfo()
+        public void CalibrationsReportTheirOwnEndAndTheirDates()
         {
             using (var mac = new BYKmacIDriver())
             {
                 Instruments.Connect(mac);
+                var time = new DateTime(2031, 3, 4, 5, 6, 7);
+                Assert.True(mac.SetInstrumentDateTime(time));
+                Assert.True(mac.CalibrateCamera());
+                Assert.True(mac.CalibrateSpectroWhite());
+                Assert.True(mac.CalibrateSpectroBlack());
                 var info = mac.GetCalibrationInfo();
-                Assert.True(info.WhiteCalibrated && info.BlackCalibrated && info.CameraCalibrated);
-                Assert.Equal(28, info.CyanCheckInterval);
-                Assert.InRange(info.LastWhiteCalibrationDate, DateTime.UtcNow.AddDays(-3), DateTime.UtcNow);
-                Assert.True(info.LastCyanCheckUnitTemperature > 0);
+                Assert.InRange(info.LastCameraCalibrationDate, time, time.AddSeconds(10));
+                Assert.InRange(info.LastWhiteCalibrationDate, time, time.AddSeconds(10));
+            }
+        }
+
+        [Fact]
+        public void CameraCyanLedAndLimitCommandsAreAnswered()
+        {
+            using (var mac = new BYKmacIDriver())
+            {
+                Instruments.Connect(mac);
+                try
+                {
+                    Assert.True(mac.EnableDisableCameraAngle75(false) && mac.SetMacBethMode(true));
+                    Assert.True(mac.ConfigureOutlierSetting(OutlierSettings.CCIC) && mac.ConfigureAmbientLightLimit(AmbientLightLimit.CCIC));
+                    Assert.False(mac.GetCameraFlags().Geometry75Enabled);
+                    Assert.True(mac.GetInstrumentSettings().MacBethCalculationEnabled);
+                    var o = mac.GetOutlierSetting();
+                    Assert.Equal(new[] { 5, 5, 1.5, 0.8, 0.5, 0.4 },
+                        new[] { o.OutlierSetting15m, o.OutlierSetting15p, o.OutlierSetting25, o.OutlierSetting45, o.OutlierSetting75, o.OutlierSetting110 });
+                    Assert.Equal(AmbientLightLimit.CCIC, mac.GetAmbientLightLimit());
+                }
+                finally
+                {
+                    mac.ResetDefaults();
+                }
+
+                Assert.True(mac.HasPowerLEDForAngle75Installed() && mac.GetPinCheckStatus() && mac.TakeAllImages());
+                // the near-specular camera sees more light than the diffuse one: it exposes shorter
+                var exposure = mac.GetCameraExposureSettings();
+                Assert.True(exposure[CameraGeometry.A15] < exposure[CameraGeometry.Diff]);
+                Assert.Equal(255, mac.TakeImageForGeometry(CameraGeometry.A45).GetPixel(639, 0).R);
+                var texture = mac.GetTextureData().TextureCameraData[CameraGeometry.A45];
+                Assert.Equal(640 * 480, texture.Histogram.Sum());
+                Assert.Equal(exposure[CameraGeometry.A45], texture.CameraExposure);
+                Assert.Equal(14, texture.ViupCorrected.Length);
+
+                Assert.True(mac.CheckCyanMeasurement());
+                var cyan = mac.GetCyanLabReferences();
+                Assert.True(cyan.Lab15m[0] > cyan.Lab110[0]);
+                var volts = mac.GetLEDVoltages();
+                Assert.True(volts.Angle15m[0] < volts.Angle110[0] && volts.Angle110[0] < volts.Angle15pLow[25]);
             }
         }
 

@@ -21,5 +21,22 @@ namespace AN.Drivers.LORVENEX.Tests
             driver.Connect(connection);
             return connection;
         }
+
+        /// <summary>
+        /// Sends one command frame to the instrument and returns its reply: reads back what no driver getter reads.
+        /// </summary>
+        public static string Ask(BYKConnection connection, params byte[] command)
+        {
+            var handle = 0;
+            NativeWrapper.Instance.Open(connection, ref handle);
+            try
+            {
+                return NativeWrapper.ExecuteFmtCommand(handle, command);
+            }
+            finally
+            {
+                NativeWrapper.Instance.Close(handle);
+            }
+        }
     }
 }

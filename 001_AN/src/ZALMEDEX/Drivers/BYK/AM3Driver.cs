@@ -266,8 +266,7 @@ namespace AN.Drivers.LORVENEX
         }
         public bool SetSwitchOffTime(int seconds = 0)
         {
-            // The device always receives 0 here, whatever value is passed in.
-            var command = new SetSwitchOfftimeCommand(CurrentConnection, 0);
+            var command = new SetSwitchOfftimeCommand(CurrentConnection, seconds);
 
             InvokeCommandExecutionStarted(command.DriverCommand);
             try

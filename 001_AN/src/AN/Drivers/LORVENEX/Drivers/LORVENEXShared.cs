@@ -768,8 +768,7 @@ namespace AN.Drivers.LORVENEX.Drivers
         /// <returns></returns>
         public bool SetSwitchOffTime(int seconds = 0)
         {
-            // The command is built with a fixed 0, not with the seconds argument.
-            var command = new SetSwitchOfftimeCommand(CurrentConnection, 0);
+            var command = new SetSwitchOfftimeCommand(CurrentConnection, seconds);
 
             InvokeCommandExecutionStarted(command.DriverCommand);
 

@@ -45,13 +45,10 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
             yield return new CommandObject<int>(2, new byte[] { 0xFD, Convert.ToByte(_intervalCyanCheck) });
         }
 
-        /// <summary>
-        /// Replies are ignored; Result is never set here and keeps its default of false.
-        /// </summary>
         protected override void SetResult(int key, string commandResult)
         {
-            // the reply's value is not needed: each reply means the interval was taken
-            Result = true;
+            // the reply's value is not needed: both intervals are taken once the second reply is in
+            Result = key == 2;
         }
 
         #region ICommandResult Members
