@@ -29,7 +29,7 @@ namespace AN.Drivers.Variable.Tests
         {
             // Mono 6.8's SerialPort cannot open a pseudo-terminal: see stubs/monopty/monopty.c.
             mono_dllmap_insert(IntPtr.Zero, "MonoPosixHelper", "set_signal",
-                Path.Combine(Folder, "libamxmonopty.so"), "set_signal");
+                Path.Combine(Folder, "libmonopty.so"), "set_signal");
         }
 
         private readonly Process _socat;

@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using AN.InstrumentManager.UI.Messages;
 using AN.InstrumentManager.UI.Properties;
@@ -29,17 +32,32 @@ namespace AN.InstrumentManager.UI.Tests
         }
 
         [Theory]
-        [InlineData("formula", "{ color: 'Red', colorDescription: 'Bright red', productline: 'Base', codes: ['R1'], original: 'OEM', formulaDate: '2026-12-01', amount: 100, unit: 'g', tonerWeights: " + Weights + ", total: " + Total + ", layer: 'Base', layerNumber: 1, primer: 'P', showPrice: true, priceGroup: 'A', showLayerPrice: true, layerPrice: { label: 'Price', value: 12.5 } }")]
-        [InlineData("distributor", "{ color: 'Red', colorDescription: { description: 'Bright red' }, colorCodes: { codes: ['R1'] }, mixedBy: { name: 'Mixed by', shopName: 'Shop', mixedAt: '2026-12-01' }, formulaVersion: { name: 'Version', formulaVersionDate: '2026-12-01' }, productline: { name: 'Line', productLine: 'Base' }, batchNumber: { name: 'Batch', number: 'B7' }, layer: 'Base', layerNumber: 1, primer: 'P', totalPouredLiters: " + Total + ", priceGroup: { name: 'Group', group: 'A' }, imVersion: { name: 'IM' } }")]
-        [InlineData("commercialproductformula", "{ description: 'Thinner', amount: 1, unit: 'l', componentWeights: " + Weights + ", total: " + Total + ", showPrice: true, price: { label: 'Price', value: 3 } }")]
-        [InlineData("ufiCode", "{ Ufi: 'N1QV-R02E-F00K-3T6V', Mix: { Label: 'Mix', Value: 'M1' }, Layer: { Label: 'Layer', Value: 'Base' }, TotalAmount: { Label: 'Total', Amount: 100 }, UfiRules: [], ImVersion: { name: 'IM' } }")]
-        public void LabelIsPrinted(string labelType, string json)
+        [InlineData("formula", "Base|100.00 g|T1 White|60.5g|100.0g|Red Bright red|R1|OEM|Dec 01, 2026|Base 1|Price 12.50", "{ color: 'Red', colorDescription: 'Bright red', productline: 'Base', codes: ['R1'], original: 'OEM', formulaDate: '2026-12-01', amount: 100, unit: 'g', tonerWeights: " + Weights + ", total: " + Total + ", layer: 'Base', layerNumber: 1, primer: 'P', showPrice: true, priceGroup: 'A', showLayerPrice: true, layerPrice: { label: 'Price', value: 12.5 } }")]
+        [InlineData("distributor", "Mixed by: Shop, Dec 01, 2026|Red (Bright red)|R1|Batch: #B7|Base: P|Total: 100.00 g|Group: A|IM:", "{ color: 'Red', colorDescription: { description: 'Bright red' }, colorCodes: { codes: ['R1'] }, mixedBy: { name: 'Mixed by', shopName: 'Shop', mixedAt: '2026-12-01' }, formulaVersion: { name: 'Version', formulaVersionDate: '2026-12-01' }, productline: { name: 'Line', productLine: 'Base' }, batchNumber: { name: 'Batch', number: 'B7' }, layer: 'Base', layerNumber: 1, primer: 'P', totalPouredLiters: " + Total + ", priceGroup: { name: 'Group', group: 'A' }, imVersion: { name: 'IM' } }")]
+        [InlineData("commercialproductformula", "1.00 l|Thinner|T1|60.5g|100.0g|Price 3.00", "{ description: 'Thinner', amount: 1, unit: 'l', componentWeights: " + Weights + ", total: " + Total + ", showPrice: true, price: { label: 'Price', value: 3 } }")]
+        [InlineData("ufiCode", "UFI: N1QV-R02E-F00K-3T6V|Mix: M1|Layer: Base|Total: 100.00|IM:", "{ Ufi: 'N1QV-R02E-F00K-3T6V', Mix: { Label: 'Mix', Value: 'M1' }, Layer: { Label: 'Layer', Value: 'Base' }, TotalAmount: { Label: 'Total', Amount: 100 }, UfiRules: [], ImVersion: { name: 'IM' } }")]
+        public void LabelIsPrintedWhole(string labelType, string fields, string json)
         {
             var printed = Directory.GetFiles(PdfFolder).Length;
 
             _client.Invoke(Hub, "Print", "shop", _client.ConnectionId, json, labelType);
 
             Assert.True(SpinWait.SpinUntil(() => Directory.GetFiles(PdfFolder).Length > printed, 20000), "no PDF");
+            var pdf = Directory.GetFiles(PdfFolder).OrderBy(File.GetLastWriteTimeUtc).Last();
+            var text = "";
+            // The printer may still be writing the file.
+            SpinWait.SpinUntil(() => (text = PdfText(pdf)).Length > 0, 10000);
+            Assert.All(fields.Split('|'), field => Assert.Contains(field, text));
+        }
+
+        private static string PdfText(string pdf)
+        {
+            using (var pdftotext = Process.Start(new ProcessStartInfo("pdftotext", $"\"{pdf}\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                var text = pdftotext.StandardOutput.ReadToEnd();
+                pdftotext.WaitForExit();
+                return Regex.Replace(text, @"\s+", " ");
+            }
         }
 
         [Fact]

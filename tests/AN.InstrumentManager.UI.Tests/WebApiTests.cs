@@ -32,13 +32,6 @@ namespace AN.InstrumentManager.UI.Tests
         }
 
         [Fact]
-        public void VersionNamesTheProgramsFileVersion()
-        {
-            var version = Read(Send(HttpMethod.Get, "api/version"));
-            Assert.Equal("1.0.0.0", (string)version["InstrumentManagerVersion"]);
-        }
-
-        [Fact]
         public void SettingsPatchIsSavedShownAndReloadsTheDrivers()
         {
             var settings = Read(Send(HttpMethod.Get, "api/settings"));

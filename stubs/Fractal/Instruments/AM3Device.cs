@@ -20,8 +20,6 @@ namespace SELROTEC.DDC.Fractal.Instruments
             InstrumentId = instrumentId;
         }
 
-        public event EventHandler SynchronizeRequested;
-
         public string Make => "SELROTEC";
 
         public string Model => "Fractal";
@@ -65,8 +63,7 @@ namespace SELROTEC.DDC.Fractal.Instruments
         }
 
         /// <summary>
-        /// The user measures the first unmeasured worklist item of that name; the instrument then
-        /// asks the host to synchronize.
+        /// The user measures the first unmeasured worklist item of that name.
         /// </summary>
         public SpectralMeasurement Measure(string itemName)
         {
@@ -82,7 +79,6 @@ namespace SELROTEC.DDC.Fractal.Instruments
                 item.Measurement = measurement = Compute(item);
             }
 
-            SynchronizeRequested?.Invoke(this, EventArgs.Empty);
             return measurement;
         }
 

@@ -70,6 +70,12 @@ namespace AN.InstrumentManager.UI.Helpers
 				// whole page.
 				printDocument.DefaultPageSettings.Landscape = true;
 				printDocument.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
+				// Mono's printing Graphics draws text in points (1/72 in) although it reports PageUnit
+				// Display; the handlers lay out in hundredths of an inch, as on Windows.
+				if (Type.GetType("Mono.Runtime") != null)
+				{
+					printDocument.PrintPage += (sender, e) => e.Graphics.ScaleTransform(0.72f, 0.72f);
+				}
 
 				logger.LogInfo("Start data conversion");
 				switch (labelType)
