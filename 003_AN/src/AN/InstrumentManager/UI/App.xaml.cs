@@ -1,7 +1,9 @@
 using System.Windows;
 using System.Windows.Media.Animation;
 using AN.IM.Shared.Logger;
+using AN.InstrumentManager.Common.Translations;
 using AN.InstrumentManager.UI.Helpers;
+using AN.InstrumentManager.UI.Properties;
 using AN.InstrumentManager.UI.ViewModels;
 using AN.InstrumentManager.UI.Views;
 using GalaSoft.MvvmLight.Ioc;
@@ -9,14 +11,16 @@ using GalaSoft.MvvmLight.Ioc;
 namespace AN.InstrumentManager.UI
 {
     /// <summary>
-    /// Start of the tray program: checks the .NET version, builds the services once, upgrades the
-    /// user settings and shows MainView, which starts the servers and the instrument engine.
+    /// Start of the tray program: loads the translations, checks the .NET version, builds the services
+    /// once, upgrades the user settings and shows MainView, which starts the servers and the instrument engine.
     /// </summary>
     public partial class App : Application
     {
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            // Every window created at start looks its labels up.
+            TranslationManager.Instance.InitializeTranslation(Settings.Default.WebApiUrl, Settings.Default.CurrentLocale);
 
             // The notification ends the application when it is closed.
             if (!DotNetVersionHelper.DotNet472OrHigher())

@@ -1,5 +1,7 @@
 using System.Windows;
+using AN.IM.Shared.Logger;
 using AN.InstrumentManager.UI.InstrumentEngine.Drivers;
+using GalaSoft.MvvmLight.Ioc;
 
 namespace AN.InstrumentManager.UI.Views
 {
@@ -8,6 +10,7 @@ namespace AN.InstrumentManager.UI.Views
     /// </summary>
     public partial class AMVAwakeTimeConfig
     {
+        private readonly ILogger _logger = SimpleIoc.Default.GetInstance<ILogger>();
         private readonly AutomatchicVisionDriver _driver;
         private readonly string _instrumentId;
 
@@ -24,15 +27,30 @@ namespace AN.InstrumentManager.UI.Views
             TxtMinutes.Text = (_driver.GetSwitchOffTime() / 60).ToString();
         }
 
-        private void BtnSave_Click(object sender, RoutedEventArgs e)
+        private void BtnCancel_Click(object sender, RoutedEventArgs e)
         {
+            DialogResult = false;
+            Close();
+        }
+
+        private void BtnConfirm_Click(object sender, RoutedEventArgs e)
+        {
+            _logger.LogInfo("Start");
+
             if (!int.TryParse(TxtMinutes.Text, out var minutes) || minutes < 0)
             {
-                return;
+                DialogResult = false;
+                _logger.LogWarning("No valid awake time entered");
+            }
+            else
+            {
+                _driver.SetActiveInstrument(_instrumentId);
+                DialogResult = _driver.SetSwitchOffTime(minutes * 60);
+                _logger.LogInfo("Awake time saved");
             }
 
-            _driver.SetActiveInstrument(_instrumentId);
-            DialogResult = _driver.SetSwitchOffTime(minutes * 60);
+            _logger.LogInfo("Finish");
+            Close();
         }
     }
 }

@@ -9,31 +9,53 @@ namespace AN.InstrumentManager.UI.Views
     /// </summary>
     public partial class LanguageSetup
     {
-        private readonly LanguageSetupViewModel _viewModel;
+        private readonly ILogger _logger;
 
         public LanguageSetup(ILogger logger)
         {
+            _logger = logger;
             InitializeComponent();
-            _viewModel = new LanguageSetupViewModel(logger);
-            DataContext = _viewModel;
         }
+
+        /// <summary>
+        /// The view model comes from the ViewModelLocator the XAML binds, so it is available right
+        /// after InitializeComponent.
+        /// </summary>
+        private LanguageSetupViewModel Vm => (LanguageSetupViewModel)DataContext;
 
         private void LanguageSetup_OnLoaded(object sender, RoutedEventArgs e)
         {
-            _viewModel.LoadLanguages();
+            Vm.LoadLanguages();
         }
 
         private void BtnRefresh_Click(object sender, RoutedEventArgs e)
         {
-            _viewModel.LoadLanguages();
+            Vm.LoadLanguages();
         }
 
-        private void BtnSave_Click(object sender, RoutedEventArgs e)
+        private void BtnCancel_Click(object sender, RoutedEventArgs e)
         {
-            if (_viewModel.SaveSelectedLanguage())
+            DialogResult = false;
+            Close();
+        }
+
+        private void BtnConfirm_Click(object sender, RoutedEventArgs e)
+        {
+            _logger.LogInfo("Start");
+
+            if (Vm.SaveSelectedLanguage())
             {
                 DialogResult = true;
+                _logger.LogInfo("Language saved");
             }
+            else
+            {
+                DialogResult = false;
+                _logger.LogWarning("No language selected");
+            }
+
+            _logger.LogInfo("Finish");
+            Close();
         }
     }
 }

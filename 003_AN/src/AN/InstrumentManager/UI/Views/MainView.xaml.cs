@@ -839,7 +839,8 @@ namespace AN.InstrumentManager.UI.Views
                 var instrumentItem = new TreeViewItem()
                 {
                     Header = item.Label,
-                    HeaderTemplate = _headerTemplateWl
+                    HeaderTemplate = _headerTemplateWl,
+                    ItemTemplate = _itemTemplate
                 };
 
                 foreach (var childItem in item.Items)
