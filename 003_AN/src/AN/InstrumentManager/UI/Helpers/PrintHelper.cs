@@ -514,7 +514,7 @@ namespace AN.InstrumentManager.UI.Helpers
 			if (label.IsOptimized)
 			{
 				var optimizedFormula = TranslationManager.Translate("Optimized_Formula");
-				origin = string.IsNullOrWhiteSpace(label.measurementName) ? optimizedFormula : $"${optimizedFormula}: {label.measurementName}";
+				origin = string.IsNullOrWhiteSpace(label.measurementName) ? optimizedFormula : $"{optimizedFormula}: {label.measurementName}";
 			}
 			else
 			{
@@ -522,13 +522,13 @@ namespace AN.InstrumentManager.UI.Helpers
 			}
 
 			// A two-row box lets a long origin wrap, so the next text starts two rows lower.
-			graphic.DrawString(origin, emphasisFont, brush, new RectangleF() { X = (float)area.Left, Y = (float)(area.Top + (emphasisFont.Height * ++row)), Height = (float)(emphasisFont.Height * 2), Width = (float)area.Width }, new StringFormat() { Alignment = StringAlignment.Far });
+			graphic.DrawString(origin, emphasisFont, brush, new RectangleF() { X = (float)area.Left, Y = (float)(area.Top + (emphasisFont.Height * ++row)), Height = (float)(emphasisFont.Height * 2), Width = (float)area.Width }, new StringFormat() { Alignment = StringAlignment.Far, FormatFlags = StringFormatFlags.NoClip });
 			row++;
 			graphic.DrawString($"{label.mix} #{label.batchNumber}", emphasisFont, brush, area.Right - graphic.MeasureString($"{label.mix} #{label.batchNumber}", emphasisFont).Width, (area.Top + (emphasisFont.Height * ++row)));
 
 			graphic.DrawString(workOrderNumber ?? "", regularFont, brush, area.Right - graphic.MeasureString(workOrderNumber ?? "", regularFont).Width,
 				(area.Top + (emphasisFont.Height * row) + regularFont.Height));
-			graphic.DrawString(codesText, codesFont, brush, new RectangleF() { X = (float)area.Left, Y = (float)(area.Top + (emphasisFont.Height * row) + (regularFont.Height) * 2), Height = (float)(codesFont.Height * 2), Width = (float)area.Width }, new StringFormat() { Alignment = StringAlignment.Far });
+			graphic.DrawString(codesText, codesFont, brush, new RectangleF() { X = (float)area.Left, Y = (float)(area.Top + (emphasisFont.Height * row) + (regularFont.Height) * 2), Height = (float)(codesFont.Height * 2), Width = (float)area.Width }, new StringFormat() { Alignment = StringAlignment.Far, FormatFlags = StringFormatFlags.NoClip });
 			if (label.showLayerPrice)
 			{
 				graphic.DrawString(
