@@ -46,8 +46,7 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
                 var retVal = NativeWrapper.ExecuteFmtCommand(handle, new byte[] { 0x02, 0x10 }, maxRetryCount);
                 var values = retVal.Split(new[] {'\t'});
                 // Records are accepted only with 100 or 101 fields. Field 100 is read
-                // unconditionally, so a 100-field reply throws an index error that gets wrapped as
-                // an execution failure.
+                // only when present, so a 100-field reply yields just the first record.
                 if (values.Length == 100 || values.Length == 101)
                 {
                     // Spaces are removed from every text field as well as quotes, so names lose
@@ -66,7 +65,8 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
 
                     // This value is used as the total number of records. The loop below fetches
                     // records 2 to N.
-                    returnCompletionStatus = Convert.ToInt16(values[100]);
+                    if (values.Length > 100)
+                        returnCompletionStatus = Convert.ToInt16(values[100]);
                     //Get spectrodata
                     var rdCol = CommandHelper.FilterReflectances(values, 4);
                     var r25 = new double[31];
