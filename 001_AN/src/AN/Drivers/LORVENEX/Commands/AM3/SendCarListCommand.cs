@@ -65,10 +65,9 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
                         "င" + itemName,
                         out formatResult);
 
-                // The whole list length is compared against the slots left after each send, not
-                // the items still pending; with 5 items and 4 slots left after the first, this
-                // throws.
-                if (_carlist.Length > carlistSlots)
+                // The items still pending are compared against the slots left after each send;
+                // with 5 items and 4 slots left after the first, the remaining 4 still fit.
+                if (_carlist.Length - 1 > carlistSlots)
                 {
                     throw new BYKCommandExecutionException(DriverCommand,
                        string.Format("Not enough free slots available on device, {0} slots left while trying to send {1}.",
@@ -84,7 +83,7 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
                             "င" + itemName,
                             out formatResult);
 
-                    if (_carlist.Length > carlistSlots)
+                    if (_carlist.Length - 1 - i > carlistSlots)
                     {
                         throw new BYKCommandExecutionException(DriverCommand,
                            string.Format("Not enough free slots available on device, {0} slots left while trying to send {1}.",
