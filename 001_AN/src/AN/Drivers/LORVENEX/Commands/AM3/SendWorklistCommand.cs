@@ -90,9 +90,9 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
                         "က" + worklistName + itemName + carmake,
                         out formatResult);
 
-                // As with the car list, the full item count is compared against the slots
+                // As with the car list, the items still to send are compared against the slots
                 // remaining after each send.
-                if (_worklistItemNames.Length > carlistSlots)
+                if (_worklistItemNames.Length - 1 > carlistSlots)
                 {
                     throw new BYKCommandExecutionException(DriverCommand,
                        string.Format("Not enough free slots available on device, {0} slots left while trying to send {1}.",
@@ -109,7 +109,7 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
                             "က" + worklistName + itemName + carmake,
                             out formatResult);
 
-                    if (_worklistItemNames.Length > carlistSlots)
+                    if (_worklistItemNames.Length - 1 - i > carlistSlots)
                     {
                         throw new BYKCommandExecutionException(DriverCommand,
                            string.Format("Not enough free slots available on device, {0} slots left while trying to send {1}.",
