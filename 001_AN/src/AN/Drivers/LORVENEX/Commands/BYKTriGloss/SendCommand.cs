@@ -98,9 +98,9 @@ namespace AN.Drivers.LORVENEX.Commands.BYKTriGloss
                         // Empty parts, such as from a trailing semicolon, are skipped; a part of
                         // only spaces still throws on p[0].
                         if (string.IsNullOrEmpty(cmdParts[i])) continue;
-                        var p = cmdParts[i].Trim().ToUpper();
+                        var p = cmdParts[i].Trim();
 
-                        switch (p[0])
+                        switch (char.ToUpper(p[0]))
                         {
                             case 'B':
                                 var d1 = uint.Parse(p.Substring(1));
