@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Diagnostics;
+using System.Globalization;
 
 #endregion
 
@@ -117,18 +118,17 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
                         catch { Trace.TraceError(string.Format("Error in command: {0} while processing LastCyanCheckDate", DriverCommand)); }
                         break;
                     case 5:
-                        // These conversions use the current culture, unlike the invariant parsing
-                        // elsewhere. A failure is only traced, and the property keeps its earlier
-                        // value.
-                        try { Result.CyanCheckInterval = Convert.ToInt32(commandResult); }
+                        // These conversions use the invariant culture. A failure is only traced,
+                        // and the property keeps its earlier value.
+                        try { Result.CyanCheckInterval = Convert.ToInt32(commandResult, CultureInfo.InvariantCulture); }
                         catch { Trace.TraceError(string.Format("Error in command: {0} while processing CyanCheckInterval", DriverCommand)); }
                         break;
                     case 6:
-                        try { Result.LastCyanCheckUnitTemperature = Convert.ToDouble(commandResult); }
+                        try { Result.LastCyanCheckUnitTemperature = Convert.ToDouble(commandResult, CultureInfo.InvariantCulture); }
                         catch { Trace.TraceError(string.Format("Error in command: {0} while processing LastCyanCheckUnitTemperature", DriverCommand)); }
                         break;
                     case 7:
-                        try { Result.LastCyanCheckSurfaceTemperature = Convert.ToDouble(commandResult); }
+                        try { Result.LastCyanCheckSurfaceTemperature = Convert.ToDouble(commandResult, CultureInfo.InvariantCulture); }
                         catch { Trace.TraceError(string.Format("Error in command: {0} while processing LastCyanCheckSurfaceTemperature", DriverCommand)); }
                         break;
                 }
