@@ -6,6 +6,7 @@ using AN.Drivers.LORVENEX.Exceptions;
 using AN.Drivers.LORVENEX.Info;
 using AN.Drivers.LORVENEX.Drivers;
 using System;
+using System.Globalization;
 
 #endregion
 
@@ -77,13 +78,13 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
                 BYKmacCyanLabReferences references = new BYKmacCyanLabReferences();
                 // Fields are consumed three at a time in the order 15m, 15p, 25, 45, 75, 110; for
                 // example, Lab45 takes indexes 9 to 11.
-                references.Lab15m = new double[] { Convert.ToDouble(values[index++]), Convert.ToDouble(values[index++]), Convert.ToDouble(values[index++]) };
-                references.Lab15p = new double[] { Convert.ToDouble(values[index++]), Convert.ToDouble(values[index++]), Convert.ToDouble(values[index++]) };
-                references.Lab25 = new double[] { Convert.ToDouble(values[index++]), Convert.ToDouble(values[index++]), Convert.ToDouble(values[index++]) };
-                references.Lab45 = new double[] { Convert.ToDouble(values[index++]), Convert.ToDouble(values[index++]), Convert.ToDouble(values[index++]) };
-                references.Lab75 = new double[] { Convert.ToDouble(values[index++]), Convert.ToDouble(values[index++]), Convert.ToDouble(values[index++]) };
+                references.Lab15m = new double[] { Convert.ToDouble(values[index++], CultureInfo.InvariantCulture), Convert.ToDouble(values[index++], CultureInfo.InvariantCulture), Convert.ToDouble(values[index++], CultureInfo.InvariantCulture) };
+                references.Lab15p = new double[] { Convert.ToDouble(values[index++], CultureInfo.InvariantCulture), Convert.ToDouble(values[index++], CultureInfo.InvariantCulture), Convert.ToDouble(values[index++], CultureInfo.InvariantCulture) };
+                references.Lab25 = new double[] { Convert.ToDouble(values[index++], CultureInfo.InvariantCulture), Convert.ToDouble(values[index++], CultureInfo.InvariantCulture), Convert.ToDouble(values[index++], CultureInfo.InvariantCulture) };
+                references.Lab45 = new double[] { Convert.ToDouble(values[index++], CultureInfo.InvariantCulture), Convert.ToDouble(values[index++], CultureInfo.InvariantCulture), Convert.ToDouble(values[index++], CultureInfo.InvariantCulture) };
+                references.Lab75 = new double[] { Convert.ToDouble(values[index++], CultureInfo.InvariantCulture), Convert.ToDouble(values[index++], CultureInfo.InvariantCulture), Convert.ToDouble(values[index++], CultureInfo.InvariantCulture) };
                 // The last read drops the increment because index 17 is the final field.
-                references.Lab110 = new double[] { Convert.ToDouble(values[index++]), Convert.ToDouble(values[index++]), Convert.ToDouble(values[index]) };
+                references.Lab110 = new double[] { Convert.ToDouble(values[index++], CultureInfo.InvariantCulture), Convert.ToDouble(values[index++], CultureInfo.InvariantCulture), Convert.ToDouble(values[index], CultureInfo.InvariantCulture) };
                 Result = references;
             }
             catch (Exception ex)
