@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using AN.Drivers.LORVENEX.Commands.Base;
 using AN.Drivers.LORVENEX.Drivers;
 using AN.Drivers.LORVENEX.Enums;
@@ -45,14 +46,14 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
                 // through the fields three at a time.
                 var pos = 0;
                 var result = new BYKmacLabValues();
-                result.Lab15m = new[] { Convert.ToDouble(vals[pos++]), Convert.ToDouble(vals[pos++]), Convert.ToDouble(vals[pos++]) };
-                result.Lab15p = new[] { Convert.ToDouble(vals[pos++]), Convert.ToDouble(vals[pos++]), Convert.ToDouble(vals[pos++]) };
-                result.Lab25 = new[] { Convert.ToDouble(vals[pos++]), Convert.ToDouble(vals[pos++]), Convert.ToDouble(vals[pos++]) };
-                result.Lab45 = new[] { Convert.ToDouble(vals[pos++]), Convert.ToDouble(vals[pos++]), Convert.ToDouble(vals[pos++]) };
-                result.Lab75 = new[] { Convert.ToDouble(vals[pos++]), Convert.ToDouble(vals[pos++]), Convert.ToDouble(vals[pos++]) };
+                result.Lab15m = new[] { Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture), Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture), Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture) };
+                result.Lab15p = new[] { Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture), Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture), Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture) };
+                result.Lab25 = new[] { Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture), Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture), Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture) };
+                result.Lab45 = new[] { Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture), Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture), Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture) };
+                result.Lab75 = new[] { Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture), Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture), Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture) };
                 // The last read uses pos without incrementing, because index 17 is the final
                 // field.
-                result.Lab110 = new[] { Convert.ToDouble(vals[pos++]), Convert.ToDouble(vals[pos++]), Convert.ToDouble(vals[pos]) };
+                result.Lab110 = new[] { Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture), Convert.ToDouble(vals[pos++], CultureInfo.InvariantCulture), Convert.ToDouble(vals[pos], CultureInfo.InvariantCulture) };
 
                 this.Result = result;
             }
