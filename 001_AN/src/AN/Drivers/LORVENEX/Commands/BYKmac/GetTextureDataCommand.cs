@@ -201,7 +201,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             // Add throws on a duplicate key, so each geometry may be parsed only once per Result.
             Result.TextureCameraData.Add(geometry, new TextureCameraData
                                                         {
-                                                            DarkValue = Convert.ToDouble(tmp2[2]),
+                                                            DarkValue = Convert.ToDouble(tmp2[2], CultureInfo.InvariantCulture),
                                                             CameraExposure = Convert.ToInt32(tmp2[3]),
                                                             Histogram = tmp3.Select(t => Convert.ToDouble(t, CultureInfo.InvariantCulture)).ToArray(),
                                                             HistogramMin = minHistogram,
