@@ -53,7 +53,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
         /// </summary>
         public override void Execute()
         {
-            // If Open fails, this stays 0, and the finally block still sends to it and closes it.
+            // If Open fails, this stays 0, and the finally block then skips the closing exchange.
             var instrument = 0;
             var starttime = DateTime.Now.Ticks;
             try
@@ -102,24 +102,27 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             }
             finally
             {
-                // This runs even after a failure, so the device always gets the closing class 0x1F
+                // This runs even after a failure, so an opened device always gets the closing class 0x1F
                 // command before the connection is closed.
-                NativeWrapper.ExecuteSimpleFmtCommand(instrument,
-                                                      new byte[]
-                                                          {
-                                                              0x1F, // Class
-                                                              0x00, // Function
-                                                              0x43,
-                                                              0x55,
-                                                              0x53,
-                                                              0x54,
-                                                              0x4F,
-                                                              0x4D,
-                                                              0x21,
-                                                              0x20,
-                                                              //CUSTOM!
-                                                          }, 50);
-                Close(instrument);
+                if (instrument != 0)
+                {
+                    NativeWrapper.ExecuteSimpleFmtCommand(instrument,
+                                                          new byte[]
+                                                              {
+                                                                  0x1F, // Class
+                                                                  0x00, // Function
+                                                                  0x43,
+                                                                  0x55,
+                                                                  0x53,
+                                                                  0x54,
+                                                                  0x4F,
+                                                                  0x4D,
+                                                                  0x21,
+                                                                  0x20,
+                                                                  //CUSTOM!
+                                                              }, 50);
+                    Close(instrument);
+                }
 
                 // Elapsed time is logged from ticks. For example, 30,000,000 ticks is 3 seconds.
                 Trace.WriteLine(string.Format("Command execution took: {0} seconds", new TimeSpan(DateTime.Now.Ticks - starttime).TotalSeconds));
