@@ -90,7 +90,7 @@ namespace AN.Drivers.LORVENEX.Drivers
                             var path = obj["PathName"] as string;
                             if (!string.IsNullOrEmpty(path))
                             {
-                                ftdiBusCheck = path.EndsWith("ftdibus.sys", StringComparison.Ordinal);
+                                ftdiBusCheck = path.EndsWith("ftdibus.sys", StringComparison.OrdinalIgnoreCase);
                                 if (ftdiBusCheck.Value) break;
                             }
                         }
@@ -103,7 +103,7 @@ namespace AN.Drivers.LORVENEX.Drivers
                             var path = obj["PathName"] as string;
                             if (!string.IsNullOrEmpty(path))
                             {
-                                ser2kCheck = path.EndsWith("ftser2k.sys", StringComparison.Ordinal);
+                                ser2kCheck = path.EndsWith("ftser2k.sys", StringComparison.OrdinalIgnoreCase);
                                 if (ser2kCheck.Value) break;
                             }
                         }
