@@ -92,7 +92,7 @@ namespace AN.Drivers.Variable.Commands
                     Trace.TraceError($"Instrument is still busy after some time of trying for {data}.");
                 }
                 Trace.WriteLine($"Command execution took: {new TimeSpan(DateTime.Now.Ticks - start.Ticks).TotalSeconds} seconds");
-            return _retrievedAllData;
+            return _retrievedAllData && Result;
             }
             catch (Exception ex)
             {
