@@ -60,39 +60,44 @@ namespace AN.Drivers.Variable.Commands
         }
 
         /// <summary>
-        /// Each supplied value overwrites the result, so only the last non-null value checked
-        /// decides the outcome. With no values supplied, the result keeps its default.
+        /// Every supplied value must match the echoed setting for the result to be true.
+        /// With no values supplied, the result keeps its default.
         /// </summary>
         protected override bool SetResult(string[] jsonResponse)
         {
             var sett = BaseCommandData.DeserializeOneLine<SettingsCommandData>(jsonResponse);
+            if (_wliKey1 != null || _wliKey2 != null || _userCalibrationLimit != null || _userVerificationLimit != null
+                || _silentMode != null || _forceNoStrictMode != null || _scanOnContact != null)
+            {
+                Result = true;
+            }
             if (_wliKey1 != null)
             {
-                Result = string.Equals(_wliKey1, sett.WorklistItemKey1);
+                Result = Result && string.Equals(_wliKey1, sett.WorklistItemKey1);
             }
             if (_wliKey2 != null)
             {
-                Result = string.Equals(_wliKey2, sett.WorklistItemKey2);
+                Result = Result && string.Equals(_wliKey2, sett.WorklistItemKey2);
             }
             if (_userCalibrationLimit != null)
             {
-                Result = _userCalibrationLimit == sett.UserCalibrationLimit;
+                Result = Result && _userCalibrationLimit == sett.UserCalibrationLimit;
             }
             if (_userVerificationLimit != null)
             {
-                Result = _userVerificationLimit == sett.UserVerificationLimit;
+                Result = Result && _userVerificationLimit == sett.UserVerificationLimit;
             }
             if (_silentMode != null)
             {
-                Result = _silentMode == sett.SilentMode;
+                Result = Result && _silentMode == sett.SilentMode;
             }
             if (_forceNoStrictMode != null)
             {
-                Result = _forceNoStrictMode == sett.ForceNoStrictMode;
+                Result = Result && _forceNoStrictMode == sett.ForceNoStrictMode;
             }
             if (_scanOnContact != null)
             {
-                Result = _scanOnContact == sett.ScanOnContact;
+                Result = Result && _scanOnContact == sett.ScanOnContact;
             }
             return Result;
         }
