@@ -46,9 +46,9 @@ namespace AN.Drivers.Variable.Commands
         protected override bool SetResult(string[] jsonResponse)
         {
             Result = BaseCommandData.DeserializeOneLine<GetTimeCommandData>(jsonResponse);
-            // Passes when the reported time is less than 30 seconds after the requested one. A
-            // device clock behind the request gives a negative difference and also passes.
-            return (Result.CurrentTime - _timeStamp).TotalSeconds < _TOLERANCE_IN_SECONDS;
+            // Passes when the reported time is within 30 seconds of the requested one, whether
+            // the device clock is ahead of or behind the request.
+            return Math.Abs((Result.CurrentTime - _timeStamp).TotalSeconds) < _TOLERANCE_IN_SECONDS;
         }
     }
 }
