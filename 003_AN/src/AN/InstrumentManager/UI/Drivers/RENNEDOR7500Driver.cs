@@ -108,9 +108,10 @@ namespace AN.InstrumentManager.UI.Drivers
 					identifier = Settings.Default.RENNEDOR_ComPort;
 				}
 				this.PortIdentifier = identifier;
+				PMAV7500Instrument instrument = null;
 				try
 				{
-					PMAV7500Instrument instrument = new PMAV7500Instrument();
+					instrument = new PMAV7500Instrument();
 					instrument.Initialize(new RENNEDOR7500Scale(this.PortIdentifier));
 
 					if (instrument.IsConnected)
@@ -136,6 +137,8 @@ namespace AN.InstrumentManager.UI.Drivers
 						// Attempts 0 to 3 make at most four tries, with a 1 s pause after each
 						// failure. The lock is re-entrant and is held for the whole chain, so the
 						// caller can block for about 3 s.
+						instrument.Dispose();
+						instrument = null;
 						if (attempt < 3)
 						{
 							LogHelper.LogInfo("[rennedor7500Driver] <Usb_DeviceAdded>", "RENNEDOR 7500 Scale not connected, retrying {0}", attempt);
@@ -150,6 +153,13 @@ namespace AN.InstrumentManager.UI.Drivers
 				catch (Exception ex)
 				{
 					LogHelper.LogError("[rennedor7500Driver] <Usb_DeviceAdded>", ex, "error while initializing the instrument driver");
+				}
+				finally
+				{
+					if (instrument != null && !Instruments.Contains(instrument))
+					{
+						instrument.Dispose();
+					}
 				}
 			}
 			LogHelper.LogInfo("[rennedor7500Driver] <Usb_DeviceAdded>", "finish");
@@ -184,6 +194,7 @@ namespace AN.InstrumentManager.UI.Drivers
 					if (device != null)
 					{
 						Instruments.Remove(device);
+						(device as IDisposable)?.Dispose();
 					}
 
 					this.OnConnectionChanged(new ConnectionChangedEventArgs(null, false));
