@@ -13,6 +13,7 @@ namespace AN.InstrumentManager.UI.Drivers
 		public const int DbtDeviceremovecomplete = 0x8004;
 		public const int WmDevicechange = 0x0219;
 		public const int DbtDevTypePort = 0x0003;
+		private const int DbtDevTypeDeviceinterface = 0x0005;
 		/// <summary>
 		/// Each pass of the registration loop overwrites this, so it holds the handle from the
 		/// registration for the last class GUID.
@@ -65,7 +66,7 @@ namespace AN.InstrumentManager.UI.Drivers
 			{
 				var dbi = new DevBroadcastDeviceinterface
 				{
-					DeviceType = DbtDevTypePort,
+					DeviceType = DbtDevTypeDeviceinterface,
 					Reserved = 0,
 					ClassGuid = guid,
 					Name = 0
