@@ -50,8 +50,8 @@ namespace AN.InstrumentManager.UI.Helpers
                 return 0;
             }
 
-            int thisMarker = 0, thisNumericChunk = 0;
-            int thatMarker = 0, thatNumericChunk = 0;
+            int thisMarker = 0;
+            int thatMarker = 0;
 
             while ((thisMarker < s1.Length) || (thatMarker < s2.Length))
             {
@@ -101,20 +101,18 @@ namespace AN.InstrumentManager.UI.Helpers
                 // If both chunks contain numeric characters, sort them numerically
                 if (char.IsDigit(thisChunk[0]) && char.IsDigit(thatChunk[0]))
                 {
-                    // Convert.ToInt32 throws OverflowException on a digit run longer than int
-                    // allows, for example eleven digits. Leading zeros compare equal, so "a01" and
-                    // "a1" give 0.
-                    thisNumericChunk = System.Convert.ToInt32(thisChunk.ToString());
-                    thatNumericChunk = System.Convert.ToInt32(thatChunk.ToString());
+                    // Digit runs compare by value without converting to a number, so runs of any
+                    // length work. Leading zeros compare equal, so "a01" and "a1" give 0.
+                    string thisDigits = thisChunk.ToString().TrimStart('0');
+                    string thatDigits = thatChunk.ToString().TrimStart('0');
 
-                    if (thisNumericChunk < thatNumericChunk)
+                    if (thisDigits.Length != thatDigits.Length)
                     {
-                        result = -1;
+                        result = thisDigits.Length < thatDigits.Length ? -1 : 1;
                     }
-
-                    if (thisNumericChunk > thatNumericChunk)
+                    else
                     {
-                        result = 1;
+                        result = System.Math.Sign(string.CompareOrdinal(thisDigits, thatDigits));
                     }
                 }
                 else
