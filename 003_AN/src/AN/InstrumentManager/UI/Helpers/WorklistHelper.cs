@@ -74,10 +74,11 @@ namespace AN.InstrumentManager.UI.Helpers
                         MessageHelper.UpdateTrayUIWorkList();
                         // The instrument cache is cleared only after a successful push. A failed
                         // push leaves it in place for the next run to combine again.
-                        if (SetWorklist(instrument, driver, logger, combinedInstrumentWorklist).Item1)
+                        Tuple<bool, string> returnValuesSetWl = SetWorklist(instrument, driver, logger, combinedInstrumentWorklist);
+                        if (returnValuesSetWl.Item1)
                             RemoveFromCache(instrumentType, CacheKeys.WorklistInstrument);
                         else
-                            return new Tuple<bool, string>(false, returnValuesGetWl.Item2);
+                            return new Tuple<bool, string>(false, returnValuesSetWl.Item2);
                     }
                 }
                 MessageHelper.UpdateTrayUIWorkList();
@@ -442,6 +443,8 @@ namespace AN.InstrumentManager.UI.Helpers
                             }
                         });
                     }
+                    else
+                        i++;
                     // Clearing exception here means that only a failure on the last attempt is
                     // rethrown.
                     exception = null;
