@@ -118,13 +118,20 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.UI.UiElements
         }
 
         /// <summary>
-        /// async void: the menu action cannot await it, and an exception from DeleteManualDevice is
-        /// not returned to the caller.
+        /// async void: the menu action cannot await it, so a failure of DeleteManualDevice is caught
+        /// and logged here.
         /// </summary>
         private async void RemoveRennedorVision(RENNEDORVisionInstrument instrument)
         {
-            var manualDeviceId = Guid.Parse(instrument.Id);
-            await _rennedorVisionDriver.DeleteManualDevice(manualDeviceId);
+            try
+            {
+                var manualDeviceId = Guid.Parse(instrument.Id);
+                await _rennedorVisionDriver.DeleteManualDevice(manualDeviceId);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex.Message, ex);
+            }
         }
 
         private void AddRennedorVision()
