@@ -183,14 +183,13 @@ namespace AN.InstrumentManager.UI.Instruments
                         //Hack because the amount 0 and or 0.00 is invalid the RENNEDOR
                         if (c.DesiredAmount < 0.1)
                         {
-                            // Only amounts under 0.1 are rounded, to one decimal: 0.04 becomes 0.0
-                            // and 0.06 becomes 0.1. The rounded value is written back into the
-                            // layer's component, so the mix log sees it too.
-                            c.DesiredAmount = Math.Round(c.DesiredAmount, 1);
+                            // Amounts under 0.1 are raised to 0.1, so 0.04 and 0.06 both become
+                            // 0.1. The raised value is written back into the layer's component, so
+                            // the mix log sees it too.
+                            c.DesiredAmount = 0.1;
                         }
 
-                        // Tolerance is five percent of the target weight, e.g. 12.40 gives 0.62,
-                        // so a zero target yields a zero tolerance.
+                        // Tolerance is five percent of the target weight, e.g. 12.40 gives 0.62.
                         var component = new JobComponent
                         {
                             ColorCode = noCodePresent ? null : c.Description,
