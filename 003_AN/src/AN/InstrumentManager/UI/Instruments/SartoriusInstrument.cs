@@ -261,9 +261,10 @@ namespace AN.InstrumentManager.UI.Instruments
             {
                 // Connecting twice is skipped so the weight handler is not subscribed a second
                 // time.
-                if (!Scale.Connected)
+                bool connected = Scale.Connected;
+                if (!connected)
                 {
-                    bool connected = Scale.Connect();
+                    connected = Scale.Connect();
 
                     if (connected)
                     {
@@ -272,8 +273,8 @@ namespace AN.InstrumentManager.UI.Instruments
                 }
 
                 LogHelper.LogInfo("[sartoriusInstrument] <Connect>", "finish");
-                // Returns true whatever the outcome of Scale.Connect.
-                return true;
+                // Returns whether the scale is connected.
+                return connected;
             }
         }
 
