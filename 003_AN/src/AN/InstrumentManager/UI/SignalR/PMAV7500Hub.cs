@@ -47,6 +47,29 @@ namespace AN.InstrumentManager.UI.SignalR
             LogHelper.LogInfo("[signalR rennedorV7500Hub] <OnScaleActionReceived>", "finish");
         }
 
+        private static readonly object SubscriptionLock = new object();
+        private static PMAV7500Hub subscribedHub;
+        private static IMixInstrument subscribedInstrument;
+
+        /// <summary>
+        /// Replaces the hub previously subscribed to instrument events with this one.
+        /// </summary>
+        private void SubscribeToInstrument(IMixInstrument instrument)
+        {
+            lock (SubscriptionLock)
+            {
+                if (subscribedHub != null && subscribedInstrument != null)
+                {
+                    subscribedInstrument.WeightStatusReceived -= subscribedHub.OnWeightStatusReceived;
+                    subscribedInstrument.ScaleActionReceived -= subscribedHub.OnScaleActionReceived;
+                }
+                instrument.WeightStatusReceived += this.OnWeightStatusReceived;
+                instrument.ScaleActionReceived += this.OnScaleActionReceived;
+                subscribedHub = this;
+                subscribedInstrument = instrument;
+            }
+        }
+
         /// <summary>
         /// Every hub method runs its instrument call on a thread-pool task; clientName and
         /// connectionId are accepted but not used.
@@ -58,11 +81,9 @@ namespace AN.InstrumentManager.UI.SignalR
                 () =>
                 {
                     // Handlers are attached before the mix starts so no early event is lost. Each
-                    // StartMix or ResumeMix call adds another subscription and nothing here
-                    // removes them, so repeated calls make each event reach clients once per
-                    // subscription.
-                    this.Instrument.WeightStatusReceived += this.OnWeightStatusReceived;
-                    this.Instrument.ScaleActionReceived += this.OnScaleActionReceived;
+                    // StartMix or ResumeMix call replaces the previous hub's subscription, so
+                    // each event reaches clients once.
+                    this.SubscribeToInstrument(this.Instrument);
                     var value = this.Instrument.StartMix(log, layerNumber);
                     LogHelper.LogInfo("[signalR rennedorV7500Hub] <StartMix>", "finish");
                     return value;
@@ -77,8 +98,7 @@ namespace AN.InstrumentManager.UI.SignalR
             return Task.Factory.StartNew(
                 () =>
                 {
-                    this.Instrument.WeightStatusReceived += this.OnWeightStatusReceived;
-                    this.Instrument.ScaleActionReceived += this.OnScaleActionReceived;
+                    this.SubscribeToInstrument(this.Instrument);
                     var value = this.Instrument.ResumeMix(log, layerNumber);
                     LogHelper.LogInfo("[signalR rennedorV7500Hub] <ResumeMix>", "finish");
                     return value;
