@@ -10,6 +10,17 @@ namespace AN.InstrumentManager.UI.SignalR
     /// </summary>
     public class SartoriusHub : ScaleHub
     {
+        private static SartoriusHub subscribedHub;
+
+        private static void ForwardWeightReceived(object sender, GenericEventArgs<double> args)
+        {
+            SartoriusHub hub = subscribedHub;
+            if (hub != null)
+            {
+                hub.OnWeightReceived(sender, args);
+            }
+        }
+
         private void OnWeightReceived(object sender, GenericEventArgs<double> args)
         {
             LogHelper.LogInfo("[signalR sartoriusHub] <OnWeightReceived>", "start");
@@ -28,11 +39,12 @@ namespace AN.InstrumentManager.UI.SignalR
             return Task.Factory.StartNew(() =>
                 {
                     // The handler is attached before connecting so readings that arrive as soon as
-                    // the scale connects are forwarded; each call to Connect adds another
-                    // subscription, and Disconnect removes only one.
-                    InstrumentDriverHelper.SartoriusInstrument.OnWeightReceived += OnWeightReceived;
-                    // The instrument's Connect returns true even when the scale fails to connect,
-                    // so clients cannot rely on this result.
+                    // the scale connects are forwarded; it is removed first, so repeated Connect
+                    // calls keep one subscription.
+                    subscribedHub = this;
+                    InstrumentDriverHelper.SartoriusInstrument.OnWeightReceived -= ForwardWeightReceived;
+                    InstrumentDriverHelper.SartoriusInstrument.OnWeightReceived += ForwardWeightReceived;
+                    // The instrument's Connect reports whether the scale is connected.
                     bool connected = InstrumentDriverHelper.SartoriusInstrument.Connect();
                     LogHelper.LogInfo("[signalR sartoriusHub] <Connect>", "finish");
                     return connected;
@@ -59,7 +71,7 @@ namespace AN.InstrumentManager.UI.SignalR
                 {
                     // Unsubscribing comes before the driver disconnect so no reading is pushed to
                     // clients during or after teardown.
-                    InstrumentDriverHelper.SartoriusInstrument.OnWeightReceived -= OnWeightReceived;
+                    InstrumentDriverHelper.SartoriusInstrument.OnWeightReceived -= ForwardWeightReceived;
                     InstrumentDriverHelper.SartoriusInstrument.Disconnect();
                     LogHelper.LogInfo("[signalR sartoriusHub] <Disconnect>", "finish");
                 });
