@@ -24,28 +24,24 @@ namespace AN.InstrumentManager.UI.Stores
 
         public void Dispatch<T>(T action)
         {
-            var store = GetStore();
-
-            foreach (ReducerBase reducer in _reducers)
+            lock (LockObject)
             {
-                // Each reducer receives the store returned by the previous one, so reducer order
-                // in _reducers matters.
-                store = reducer.Dispatch(action, store);
-            }
+                var store = GetStore();
 
-            UpdateStore(store);
+                foreach (ReducerBase reducer in _reducers)
+                {
+                    // Each reducer receives the store returned by the previous one, so reducer order
+                    // in _reducers matters.
+                    store = reducer.Dispatch(action, store);
+                }
+
+                UpdateStore(store);
+            }
         }
 
         public async Task DispatchAsync<T>(T action)
         {
-            var store = await GetStoreAsync();
-
-            foreach (ReducerBase reducer in _reducers)
-            {
-                store = reducer.Dispatch(action, store);
-            }
-
-            await UpdateStoreAsync(store);
+            await Task.Run(() => Dispatch(action));
         }
 
         /// <summary>
@@ -57,13 +53,13 @@ namespace AN.InstrumentManager.UI.Stores
             DirectoryHelper.EnsureDataFolderCreated(_logger);
             var storeFile = DirectoryHelper.GetStoreFile();
 
-            if (!File.Exists(storeFile))
-            {
-                return GetDefaultStore();
-            }
-
             lock (LockObject)
             {
+                if (!File.Exists(storeFile))
+                {
+                    return GetDefaultStore();
+                }
+
                 using (var file = File.OpenRead(storeFile))
                 {
                     using (var streamReader = new StreamReader(file))
@@ -72,9 +68,9 @@ namespace AN.InstrumentManager.UI.Stores
 
                         try
                         {
-                            // A file holding only "null" deserializes to null here rather than
-                            // throwing, so the default store is not used in that case.
-                            return JsonConvert.DeserializeObject<Store>(text);
+                            // An empty file or one holding only "null" deserializes to null here
+                            // rather than throwing, so the default store is used in that case.
+                            return JsonConvert.DeserializeObject<Store>(text) ?? GetDefaultStore();
                         }
                         catch (Exception ex)
                         {
@@ -86,36 +82,9 @@ namespace AN.InstrumentManager.UI.Stores
             }
         }
 
-        public async Task<Store> GetStoreAsync()
+        public Task<Store> GetStoreAsync()
         {
-            DirectoryHelper.EnsureDataFolderCreated(_logger);
-            var storeFile = DirectoryHelper.GetStoreFile();
-
-            if (!File.Exists(storeFile))
-            {
-                return GetDefaultStore();
-            }
-
-            /*  Currently, not specifying locks around read-write access to the store
-             *  These locks would need to be asynchronous using SemaphoreSlim
-             */
-            using (var file = File.OpenRead(storeFile))
-            {
-                using (var streamReader = new StreamReader(file))
-                {
-                    var text = await streamReader.ReadToEndAsync();
-
-                    try
-                    {
-                        return JsonConvert.DeserializeObject<Store>(text);
-                    }
-                    catch (Exception ex)
-                    {
-                        _logger.LogError(ex.Message, ex);
-                        return GetDefaultStore();
-                    }
-                }
-            }
+            return Task.Run(() => GetStore());
         }
 
         private void UpdateStore(Store store)
@@ -145,31 +114,6 @@ namespace AN.InstrumentManager.UI.Stores
                 {
                     file.WriteLine(JsonConvert.SerializeObject(store));
                 }
-            }
-        }
-
-        private async Task UpdateStoreAsync(Store store)
-        {
-            DirectoryHelper.EnsureDataFolderCreated(_logger);
-            var storeFile = DirectoryHelper.GetStoreFile();
-
-            /*  Attempting to ensure atomicity of the store file
-             *  Check if file exists and delete it to prevent "Access to Path is Denied exception"
-             */
-            try
-            {
-                if (File.Exists(storeFile))
-                    File.Delete(storeFile);
-            }
-            catch (Exception ex)
-            {
-                _logger.LogError(ex.Message, ex);
-            }
-
-            using (var file = File.CreateText(storeFile))
-            {
-                await file.WriteLineAsync(JsonConvert.SerializeObject(store));
-                await file.FlushAsync();
             }
         }
 
