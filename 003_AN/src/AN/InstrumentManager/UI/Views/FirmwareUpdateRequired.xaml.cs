@@ -29,6 +29,7 @@ namespace AN.InstrumentManager.UI.Views
             InitializeComponent();
             
             _amvDriver = amvDriver;
+            Closed += (s, args) => _amvDriver.ConnectionChanged -= ConnectionChanged;
 
             Vm.InstrumentSerialNumber = serialNumber;
             FirmwareUpdateMsg.Text = TranslationManager.Translate(TranslationKeys.TextUpdateRequired);
