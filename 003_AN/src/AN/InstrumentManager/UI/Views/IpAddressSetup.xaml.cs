@@ -54,9 +54,9 @@ namespace AN.InstrumentManager.UI.Views
             }
             else
             {
-                DialogResult = true;
                 if (IsValidIp(enteredIp))
                 {
+                    DialogResult = true;
                     // The stored address changes only for an entry that passed validation; Save
                     // persists it to the user settings.
                     Properties.Settings.Default.RENNEDOR_TcpAddress = enteredIp;
@@ -65,6 +65,7 @@ namespace AN.InstrumentManager.UI.Views
                 }
                 else
                 {
+                    DialogResult = false;
                     LogHelper.LogWarning("[ipAddressSetup] <Save>", string.Format("Entered ip-address {0} is not valid", enteredIp));
                 }
             }
