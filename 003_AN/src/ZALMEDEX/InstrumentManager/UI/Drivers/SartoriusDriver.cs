@@ -108,9 +108,10 @@ namespace AN.InstrumentManager.UI.Drivers
 
 				PortIdentifier = identifier;
 
+				SartoriusInstrument instrument = null;
 				try
 				{
-					var instrument = new SartoriusInstrument();
+					instrument = new SartoriusInstrument();
 					instrument.Initialize(new RENNEDOR7500Scale(PortIdentifier));
 
 					if (instrument.IsConnected)
@@ -122,6 +123,7 @@ namespace AN.InstrumentManager.UI.Drivers
 						if (prevSameInstrument == null)
 						{
 							Instruments.Add(instrument);
+							instrument = null;
 						}
 
 						// Raised only when nothing is active yet, so a repeat detection while
@@ -137,6 +139,10 @@ namespace AN.InstrumentManager.UI.Drivers
 				catch (Exception e)
 				{
 					LogHelper.LogError("[sartoriusDriver] <Usb_DeviceAdded>", e, "error while initializing the instrument driver");
+				}
+				finally
+				{
+					instrument?.Dispose();
 				}
 			}
 
@@ -168,6 +174,7 @@ namespace AN.InstrumentManager.UI.Drivers
 					if (instrumentToRemove != null)
 					{
 						Instruments.Remove(instrumentToRemove);
+						(instrumentToRemove as SartoriusInstrument)?.Dispose();
 					}
 					// Raised even when nothing matched; passing null also clears ActiveInstrument
 					// through SetActiveInstrument.
