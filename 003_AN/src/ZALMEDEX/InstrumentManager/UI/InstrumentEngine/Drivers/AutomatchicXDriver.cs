@@ -151,7 +151,14 @@ public class AutomatchicXDriver : ISpectroDriver, IDisposable
     /// <summary>
     /// IInstrument instance collection but only serial number and Firmware are filled out
     /// </summary>
-    public IList<IInstrument> Instruments => _connections?.Select(c => (IInstrument)new AutomatchicX(c, this)).ToList() ?? new List<IInstrument>();
+    public IList<IInstrument> Instruments
+    {
+        get
+        {
+            lock (lockObject)
+                return _connections?.Select(c => (IInstrument)new AutomatchicX(c, this)).ToList() ?? new List<IInstrument>();
+        }
+    }
 
     public string DisplayName => "Automatchic X";
     public InstrumentType InstrumentType => InstrumentType.AutomatchicX;
