@@ -120,7 +120,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
 
 
                     // The job Id is the mix log Id followed by the layer number, e.g. log "A12"
-                    // layer 3 gives "A123". DeleteMix relies on this by prefix match.
+                    // layer 3 gives "A123". DeleteMix relies on this by exact match.
                     var jobToDispense = new Job
                     {
                         Id = $"{log.Id}{mixLayer.Number}",
@@ -213,8 +213,8 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
 
         public int DeleteMix(string mixLogId, int layerDisplayNumber)
         {
-            // The prefix is built the same way as the job Id in StartMix. A prefix match also hits
-            // longer Ids, so "A12" with layer 1 matches "A121" and "A1210".
+            // The Id is built the same way as the job Id in StartMix and must match it exactly,
+            // so "A12" with layer 1 matches "A121" but not "A1210".
             return DeleteMix(new DeleteMixRequest { MixId = $"{mixLogId}{layerDisplayNumber}" });
         }
 
@@ -226,7 +226,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
             {
                 // Each matching job counts as deleted whatever DeleteJob returns, so the result is
                 // the number of attempts.
-                if (job.Id.StartsWith(request.MixId))
+                if (job.Id == request.MixId)
                 {
                     Scale.DeleteJob(job.Id);
                     successCount++;
