@@ -24,6 +24,23 @@ namespace AN.InstrumentManager.UI.SignalR
         private IInstrumentDriver Driver => InstrumentDriverHelper.StubScaleDriver;
         private StubScaleInstrument Instrument => InstrumentDriverHelper.StubScaleInstrument;
 
+        private static readonly object subscriptionLock = new object();
+        private static StubScaleHub subscribedHub;
+
+        /// <summary>
+        /// Replaces the previously attached weight handler with this hub's handler.
+        /// </summary>
+        private void SubscribeWeightStatus()
+        {
+            lock (subscriptionLock)
+            {
+                if (subscribedHub != null)
+                    Instrument.WeightStatusReceived -= subscribedHub.Instrument_WeightReceived;
+                Instrument.WeightStatusReceived += Instrument_WeightReceived;
+                subscribedHub = this;
+            }
+        }
+
         /// <summary>
         /// Forwards each weight status to Clients.Caller, the client whose call attached this
         /// handler.
@@ -45,9 +62,8 @@ namespace AN.InstrumentManager.UI.SignalR
 
             Task<MixLog> result = Task.Factory.StartNew(() =>
             {
-                // A handler is added on every start and never removed, so repeated starts or
-                // resumes add duplicate handlers and each status is pushed once per handler.
-                Instrument.WeightStatusReceived += Instrument_WeightReceived;
+                // The handler attached by the previous start or resume is replaced by this one.
+                SubscribeWeightStatus();
 
                 // clientName and connectionId are not used here; all clients share one mix
                 // session.
@@ -72,8 +88,8 @@ namespace AN.InstrumentManager.UI.SignalR
 
             Task<MixLog> result = Task.Factory.StartNew(() =>
             {
-                // Same subscription as StartMix, so resuming after a start adds a second handler.
-                Instrument.WeightStatusReceived += Instrument_WeightReceived;
+                // Same subscription as StartMix, replacing the previously attached handler.
+                SubscribeWeightStatus();
 
                 var mixLog = Instrument.ResumeMix(log, layerNumber);
 
