@@ -56,6 +56,9 @@ namespace AN.InstrumentManager.UI.Views
                 if (firstAdapterWiFi == null && networkAdapter.AdapterType == NetworkInterfaceType.Wireless80211)
                     firstAdapterWiFi = networkAdapter;
 
+                if (selectedAdapter == null && Equals(networkAdapter.Id, Settings.Default.AMV_DefaultNetworkAdaptorId))
+                    selectedAdapter = networkAdapter;
+
                 CmbAdapters.Items.Add(networkAdapter);
             }
             
