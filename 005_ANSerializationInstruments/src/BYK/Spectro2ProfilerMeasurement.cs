@@ -54,6 +54,12 @@ namespace AN.Serialization.Instruments.BYK
         {
             get
             {
+                // Version 1.0 keeps this value in the Instrument object; once the upgrade has
+                // moved it to a tag, the tag is read.
+                if (Version == version1 && Instrument.TryGet(GlobalConstants.MeasureMethod, out MeasureMethod stored))
+                {
+                    return stored;
+                }
                 MeasureMethod result;
                 // A missing or unparsable tag reads as Fine, so a record that never set a method
                 // behaves as a Fine measurement.
