@@ -115,7 +115,20 @@ namespace AN.Serialization.Measurement
             else if(targetType.IsEnum)
             {
                 // Name matching ignores case.
-                return Enum.TryParse(value, true, out result);
+                string text = value.ToString();
+                try
+                {
+                    result = (T)Enum.Parse(targetType, text, true);
+                    return true;
+                }
+                catch (ArgumentException)
+                {
+                    return false;
+                }
+                catch (OverflowException)
+                {
+                    return false;
+                }
             }
             // Any type without a branch above, such as Int64, always fails.
             return false;
