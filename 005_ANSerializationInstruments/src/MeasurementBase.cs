@@ -61,10 +61,13 @@ namespace AN.Serialization.Instruments
 
         public List<GlossInfo>? Gloss { get; set; }
 
+        [JsonProperty]
         private List<ColorInfo>? Color { get; set; }
 
+        [JsonProperty]
         private List<RadarInfo>? Radar { get; set; }
 
+        [JsonProperty]
         private List<TextureInfo>? Textures { get; set; }
 
         /// <summary>
