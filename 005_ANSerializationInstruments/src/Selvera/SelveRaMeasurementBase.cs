@@ -146,7 +146,9 @@ namespace AN.Serialization.Instruments.Selvera
             // remains per mode after the add.
             foreach (var r in Reflections ?? new List<ReflectionInfo>())
             {
-                if (!(r.Tag == String.Format("{0}", specularComponentSetting)))
+                if (!(System.Convert.ToString(r.Tag) == String.Format("{0}", specularComponentSetting)
+                    || (r.Tag is int && r.Tag == (int)specularComponentSetting)
+                    || (r.Tag is long && r.Tag == (long)specularComponentSetting)))
                 {
                     reflections.Add(r);
                 }
