@@ -121,7 +121,7 @@ namespace AN.Serialization.Instruments.XRite
             {
                 // Drops any existing curve with the same tag so each mode holds at most one
                 // reflection.
-                if (!(r.Tag == string.Format("{0}", specularComponentSetting)))
+                if (!(System.Convert.ToString(r.Tag) == string.Format("{0}", specularComponentSetting) || (r.Tag is int && r.Tag == (int) specularComponentSetting) || (r.Tag is long && r.Tag == (long) specularComponentSetting)))
                 {
                     newReflections.Add(r);
                 }
