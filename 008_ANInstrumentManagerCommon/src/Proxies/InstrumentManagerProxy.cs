@@ -127,15 +127,6 @@ namespace AN.InstrumentManager.Common.Proxies
             // only faults the continuation task.
             task?.ContinueWith(t =>
             {
-                // The callback can run here and again at the end of this method, so on success a
-                // caller may receive it twice.
-                if (t.IsCompleted && t.Exception == null && t.Result.Exception == null)
-                {
-                    if (callbackAction != null)
-                    {
-                        callbackAction(t.Result);
-                    }
-                }
                 if (t.IsFaulted || t.Exception != null || t.Result.Exception != null)
                 {
                     throw new Exception(ResourceHelper.InstrumentManagerError, t.Exception ?? t.Result.Exception);
@@ -162,6 +153,7 @@ namespace AN.InstrumentManager.Common.Proxies
             // Stored only after all checks pass; a failed registration leaves the previous id in
             // place.
             _connectionId = task != null && task.Result != null ? task.Result.ConnectionId : string.Empty;
+            // The callback runs once, here, after the checks pass.
             if (callbackAction != null)
             {
                 callbackAction(task.Result);
