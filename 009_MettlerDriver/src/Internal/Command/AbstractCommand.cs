@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 
 namespace Mettler.Driver.Internal.Command
@@ -15,6 +16,7 @@ namespace Mettler.Driver.Internal.Command
         private readonly IScaleConnection _connection;
         private readonly IEnumerable<string> _respondStartWithFilters;
         private bool _finished = false;
+        private Exception _error;
 
         public abstract void ExecuteCommand();
 
@@ -62,6 +64,11 @@ namespace Mettler.Driver.Internal.Command
                 }
             }
 
+            if (_error != null)
+            {
+                ExceptionDispatchInfo.Capture(_error).Throw();
+            }
+
             // Always true when reached. A timeout throws instead of returning false.
             return _finished; 
         }
@@ -77,6 +84,8 @@ namespace Mettler.Driver.Internal.Command
 
         public void OnError(Exception error)
         {
+            _error = error;
+            Finish();
         }
 
         public void OnCompleted()
