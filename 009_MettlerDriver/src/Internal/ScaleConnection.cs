@@ -54,7 +54,7 @@ namespace Mettler.Driver.Internal
             {
                 // Iterates over a copy, because an observer may unsubscribe (Finish) while OnNext
                 // is running.
-                foreach (IObserver<string> observer in _observers.ToList())
+                foreach (IObserver<string> observer in CopyObservers())
                 {
                     observer.OnNext(textLine.Replace("\r", ""));
                 }
@@ -73,8 +73,19 @@ namespace Mettler.Driver.Internal
 
         public IDisposable Subscribe(IObserver<string> observer)
         {
-            _observers.Add(observer);
-            return new ScaleConnectionSubscription(() => { _observers.Remove(observer);});
+            lock (_observers)
+            {
+                _observers.Add(observer);
+            }
+            return new ScaleConnectionSubscription(() => { lock (_observers) { _observers.Remove(observer); } });
+        }
+
+        private List<IObserver<string>> CopyObservers()
+        {
+            lock (_observers)
+            {
+                return _observers.ToList();
+            }
         }
 
         public bool IsConnected()
@@ -153,7 +164,7 @@ namespace Mettler.Driver.Internal
 
             _serialPort.Dispose();
 
-            foreach (IObserver<string> observer in _observers.ToList())
+            foreach (IObserver<string> observer in CopyObservers())
             {
                 // Completes every remaining command, so pending WaitForFinish loops end instead of
                 // waiting until their timeout.
