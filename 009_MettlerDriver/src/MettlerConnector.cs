@@ -44,7 +44,8 @@ namespace Mettler.Driver
 
                 try
                 {
-                    serialPort.Open();
+                    if (!serialPort.IsOpen)
+                        serialPort.Open();
                 }
                 catch (UnauthorizedAccessException)
                 {
