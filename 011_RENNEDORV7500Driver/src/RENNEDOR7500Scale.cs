@@ -307,6 +307,11 @@ namespace RENNEDOR.V7500.Driver
                     {
                         // Releases a waiting Connect before the exception faults the task.
                         ConnectWaitHandle.Set();
+                        if (connected)
+                        {
+                            connected = false;
+                            OnDisconnected();
+                        }
                         throw;
                     }
                     // 50 ms pause before the outer loop opens a new connection.
