@@ -46,9 +46,9 @@ namespace RENNEDOR.Vision.Driver.Model
         public override double Total
         {
             get => TotalWeighed;
-            // Assigning Total has no visible effect, since reads always return TotalWeighed. The
-            // zero-total fill in GetAllJobResults therefore leaves these results unchanged.
-            set => base.Total = TotalWeighed;
+            // Assigning Total stores the value in TotalWeighed, which reads return. The zero-total
+            // fill in GetAllJobResults therefore applies to these results.
+            set => base.Total = TotalWeighed = value;
         }
 
         public override string ScaleSerial
