@@ -17,6 +17,8 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
 
         public const int DbtDevTypePort = 3;
 
+        private const int DbtDevTypeDeviceinterface = 5;
+
         private static IntPtr _notificationHandle;
 
         /// <summary>
@@ -45,12 +47,11 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
         {
             foreach (var guid in GuidInterfaceList)
             {
-                // DeviceType is set to the port type constant (3) although the structure layout
-                // and ClassGuid describe a device interface filter.
+                // DeviceType, the structure layout and ClassGuid describe a device interface filter.
                 var devBroadcastDeviceInterface =
                     new DevBroadcastDeviceinterface
                     {
-                        DeviceType = DbtDevTypePort,
+                        DeviceType = DbtDevTypeDeviceinterface,
                         Reserved = 0,
                         ClassGuid = guid,
                         Name = 0,
