@@ -62,7 +62,9 @@ namespace AN.Serialization.Instruments.BYK
             // which keeps at most one entry per setting.
             foreach (var current in Reflections ?? new List<ReflectionInfo>())
             {
-                if (!(current.Tag == string.Format("{0}", specularComponentSetting)))
+                if (!(System.Convert.ToString(current.Tag) == string.Format("{0}", specularComponentSetting)
+                    || (current.Tag is int && current.Tag == (int)specularComponentSetting)
+                    || (current.Tag is long && current.Tag == (long)specularComponentSetting)))
                 {
                     updatedReflections.Add(current);
                 }
@@ -87,9 +89,10 @@ namespace AN.Serialization.Instruments.BYK
             }
 
             // A tag counts as a match when its text equals the setting name, or when it is an int
-            // equal to the enum value.
+            // or long equal to the enum value.
             var reflection = Reflections.FirstOrDefault(r => System.Convert.ToString(r.Tag) == string.Format("{0}", specularComponentSetting)
-                || (r.Tag is int && r.Tag == (int)specularComponentSetting));
+                || (r.Tag is int && r.Tag == (int)specularComponentSetting)
+                || (r.Tag is long && r.Tag == (long)specularComponentSetting));
 
             // For the Included setting, an untagged reflection is used when no tagged match
             // exists.
