@@ -157,6 +157,7 @@ namespace AN.InstrumentManager.UI.Drivers
 					if (device != null)
 					{
 						Instruments.Remove(device);
+						(device as IDisposable)?.Dispose();
 					}
 
 					this.OnConnectionChanged(new ConnectionChangedEventArgs(null, false));

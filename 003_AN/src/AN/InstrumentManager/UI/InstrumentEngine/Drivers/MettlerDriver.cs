@@ -167,6 +167,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
                 if (instrument != null)
                 {
                     Instruments.Remove(instrument);
+                    (instrument as IDisposable)?.Dispose();
                 }
 
                 OnConnectionChanged(new Common.EventArgs.ConnectionChangedEventArgs(null, false));

@@ -232,6 +232,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
                 if (instrument != null)
                 {
                     Instruments.Remove(instrument);
+                    (instrument as IDisposable)?.Dispose();
                 }
 
                 // Raised even when nothing was removed. A null instrument clears ActiveInstrument.
