@@ -47,8 +47,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
 
         public override void Execute()
         {
-            // This stays 0 if Open throws, and the finally block still sends its command and
-            // closes using that value.
+            // This stays 0 if Open throws, and the finally block then skips the closing exchange.
             var instrument = 0;
             var starttime = DateTime.Now.Ticks;
             try
@@ -120,24 +119,27 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             }
             finally
             {
-                // This runs on success and on failure, so the exchange opened before the switch is
+                // This runs on success and on failure, so an exchange opened before the switch is
                 // always followed by this closing class 0x1F command before Close.
-                NativeWrapper.ExecuteSimpleFmtCommand(instrument,
-                                 new byte[]
-                                    {
-                                        0x1F, // Class
-                                        0x00, // Function
-                                        0x43,
-                                        0x55,
-                                        0x53,
-                                        0x54,
-                                        0x4F,
-                                        0x4D,
-                                        0x21,
-                                        0x20,
-                                        //CUSTOM!
-                                    }, 50);
-                Close(instrument);
+                if (instrument != 0)
+                {
+                    NativeWrapper.ExecuteSimpleFmtCommand(instrument,
+                                     new byte[]
+                                        {
+                                            0x1F, // Class
+                                            0x00, // Function
+                                            0x43,
+                                            0x55,
+                                            0x53,
+                                            0x54,
+                                            0x4F,
+                                            0x4D,
+                                            0x21,
+                                            0x20,
+                                            //CUSTOM!
+                                        }, 50);
+                    Close(instrument);
+                }
 
                 // Ticks are 100 ns units. For example, 25,000,000 ticks gives 2.5 seconds.
                 Trace.WriteLine(string.Format("Command execution took: {0} seconds", new TimeSpan(DateTime.Now.Ticks - starttime).TotalSeconds));

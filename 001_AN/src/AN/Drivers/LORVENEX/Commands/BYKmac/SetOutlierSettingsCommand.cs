@@ -96,11 +96,13 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             finally
             {
                 // Configuration mode is left on every path, including failures, so the device is
-                // not left in it. This also runs when Open failed, and an exception here replaces
-                // the original one.
-                NativeWrapper.ExecuteSimpleFmtCommand(instrumentHandle, new byte[] { 0x1F, 0x00, 0x43,
-                                                         0x55, 0x53, 0x54, 0x4F, 0x4D, 0x21, 0x20});
-                Close(instrumentHandle);
+                // not left in it. When Open failed, the handle is 0 and nothing is sent.
+                if (instrumentHandle != 0)
+                {
+                    NativeWrapper.ExecuteSimpleFmtCommand(instrumentHandle, new byte[] { 0x1F, 0x00, 0x43,
+                                                             0x55, 0x53, 0x54, 0x4F, 0x4D, 0x21, 0x20});
+                    Close(instrumentHandle);
+                }
 
                 // capture the executing time.
                 Trace.WriteLine(String.Format("Command execution took: {0} seconds", new TimeSpan(DateTime.Now.Ticks - start).TotalSeconds));
