@@ -145,11 +145,11 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
                         // over-long code.
                         var isTonerDescriptionSentAsColorCode = component.Description.Length > MaxRennedorTonerCodeLength;
 
-                        // Amounts below 0.10 are rounded to one decimal, e.g. 0.04 becomes 0.0 and
-                        // 0.06 becomes 0.1. This changes the component itself, not only the job.
+                        // Amounts below 0.10 are raised to 0.10, e.g. 0.04 and 0.06 both become 0.1.
+                        // This changes the component itself, not only the job.
                         if (component.DesiredAmount < 0.10)
                         {
-                            component.DesiredAmount = Math.Round(component.DesiredAmount, 1);
+                            component.DesiredAmount = 0.10;
                         }
 
                         var jobComponent = new JobComponent
