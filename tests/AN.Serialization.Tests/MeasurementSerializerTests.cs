@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using AN.Serialization.Instruments;
+using AN.Serialization.Instruments.BYK;
+using AN.Serialization.Instruments.Enums;
 using AN.Serialization.Instruments.Variable;
 using Xunit;
 
@@ -68,6 +70,37 @@ namespace AN.Serialization.Tests
 
             Assert.IsType<AmxMeasurement>(restored);
             Assert.Equal("Panel 7", restored.Name);
+        }
+    
+        [Fact]
+        public void Version1ProfilerRecordKeepsItsMeasureMethodThroughTheUpgrade()
+        {
+            var json = "{\"Type\":\"Spectro2ProfilerMeasurement\",\"Version\":\"1.0\",\"InstrumentData\":"
+                + "{\"MeasureMethod\":\"Indicatrix\",\"Appearance.ReflectivityContrast\":0.5}}";
+
+            var record = (Spectro2ProfilerMeasurement)MeasurementSerializer.Deserialize(json);
+            Assert.Equal(MeasureMethod.Indicatrix, record.MeasureMethod);
+
+            var upgraded = (Spectro2ProfilerMeasurement)MeasurementSerializer.Deserialize(MeasurementSerializer.Serialize(record));
+            Assert.Equal(MeasureMethod.Indicatrix, upgraded.MeasureMethod);
+            var contrast = Assert.Single(upgraded.AppearanceInfo);
+            Assert.Equal(AppearanceKey.ReflectivityContrastIndicatrix, contrast.Key);
+            Assert.Equal(0.5, contrast.Value);
+        }
+
+        [Theory]
+        [InlineData("SelveRa500Measurement")]
+        [InlineData("Ci7800Measurement")]
+        [InlineData("Spectro2GuideD8Measurement")]
+        public void ReflectionReadBackWithANumericTagIsReplacedForItsMode(string type)
+        {
+            var json = "{\"Type\":\"" + type + "\",\"ReflectionData\":[{\"Angle\":8,\"Curve\":[1,2],\"Range\":[400,2,10],\"Tag\":1}]}";
+            dynamic record = MeasurementSerializer.Deserialize(json);
+
+            record.AddOrUpdateReflection(new ReflectionInfo(8, new List<double> { 9, 9 }, new List<int> { 400, 2, 10 }), SpecularComponentSetting.Included);
+
+            Assert.Equal(1, record.Reflections.Count);
+            Assert.Equal(9.0, record.GetReflection(SpecularComponentSetting.Included).ReflectionValues[0]);
         }
     }
 }
