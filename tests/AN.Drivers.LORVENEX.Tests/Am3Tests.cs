@@ -108,6 +108,14 @@ namespace AN.Drivers.LORVENEX.Tests
 
                 Assert.True(am3.SendCarListRecords(new[] { "Volvo", "Fiat" }));
                 Assert.True(am3.DeleteCarlistItems());
+
+                // Lists that fill the device: each send leaves one slot fewer, with one item fewer to go.
+                var full = Enumerable.Range(1, 50).Select(i => "Panel " + i).ToArray();
+                Assert.True(am3.SendWorkListRecords("Shop", full));
+                Assert.Equal(50, am3.GetWorkListRecordsCount());
+                Assert.True(am3.DeleteWorklistItems());
+                Assert.True(am3.SendCarListRecords(full));
+                Assert.True(am3.DeleteCarlistItems());
             }
         }
 

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using AN.Drivers.LORVENEX.Drivers;
 using AN.Drivers.LORVENEX.Enums;
 using AN.Drivers.LORVENEX.Exceptions;
@@ -81,6 +83,17 @@ namespace AN.Drivers.LORVENEX.Tests
                 var lab = mac.GetLastMeasurementLabValues();
                 Assert.Equal(3, lab.Lab45.Length);
                 Assert.True(lab.Lab15m[0] > lab.Lab110[0]);
+                // the instrument writes decimal points whatever the program's culture
+                var culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    Assert.Equal(lab.Lab45, mac.GetLastMeasurementLabValues().Lab45);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
 
                 var texture = mac.GetOEMTextureValues();
                 Assert.True(texture.Coarseness > 0 && texture.Glints45 > 0 && texture.Graininess > 0 && texture.IntEmission > 0);
