@@ -106,6 +106,22 @@ namespace Scale.Drivers.Tests
         }
 
         [Fact]
+        public void ScaleErrorWhileConnected_DropsTheConnection_SoTheNextCommandReconnects()
+        {
+            Sim_load(0);
+            using (var scale = new RENNEDOR7500Scale("COM3"))
+            {
+                Assert.True(scale.Connect());
+                Sim_load(-5);
+                Assert.True(SpinWait.SpinUntil(() => !scale.Connected, 5000));
+
+                Sim_load(10);
+                scale.Tare();
+                Assert.Equal(10, Sim_tare());
+            }
+        }
+
+        [Fact]
         public void ScaleErrorReply_RaisesRENNEDORException()
         {
             Sim_load(-5);
