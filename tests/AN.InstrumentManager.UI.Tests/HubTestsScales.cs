@@ -83,6 +83,9 @@ namespace AN.InstrumentManager.UI.Tests
                 log = Call(client, hub, "PauseMix");
                 Assert.Equal(MixState.Paused, log["state"].ToObject<MixState>());
                 Call(client, hub, "ResumeMix", log, 1);
+                Call(client, hub, "SetWeight", 10.0);
+                client.WaitFor("UpdateStatus");
+                Assert.Throws<TimeoutException>(() => client.WaitFor("UpdateStatus", timeoutMs: 500));
                 Assert.Equal(MixLayerState.Completed, Call(client, hub, "CompleteLayer", false)["layers"][0]["state"].ToObject<MixLayerState>());
                 Assert.Equal(MixState.Completed, Call(client, hub, "CompleteMix")["state"].ToObject<MixState>());
             }
@@ -112,12 +115,15 @@ namespace AN.InstrumentManager.UI.Tests
             {
                 Settings.Default.ScaleBrand = "RENNEDOR";
                 Call(client, "PMAV7500Hub", "StartMix", Log(100, 50), 1);
+                Call(client, "PMAV7500Hub", "ResumeMix", Call(client, "PMAV7500Hub", "PauseMix"), 1);
                 Sim_load(97);
 
                 // The V7500 reads against the target, as the Mettler's preset tare does.
                 client.WaitFor("UpdateStatus", s => (double)s[0]["poured"] == 97 && (int)s[0]["percentage"] == 97);
                 Sim_press_key(MemKey);
                 Assert.Equal(MixActions.Next, client.WaitFor("RequestActionExecution")[0].ToObject<MixActions>());
+                // The resumed mix asks once: one press, one request.
+                Assert.Throws<TimeoutException>(() => client.WaitFor("RequestActionExecution", timeoutMs: 500));
                 Assert.Equal(1, (int)Call(client, "PMAV7500Hub", "NextToner")["selectedComponentIndex"]);
                 Sim_load(137);
                 client.WaitFor("UpdateStatus", s => (double)s[0]["poured"] == 40 && (int)s[0]["percentage"] == 80);
@@ -132,10 +138,13 @@ namespace AN.InstrumentManager.UI.Tests
             using (var client = Connect("SartoriusHub"))
             {
                 Assert.True((bool)client.Invoke("SartoriusHub", "Connect"));
+                Assert.True((bool)client.Invoke("SartoriusHub", "Connect"));
                 Assert.True((bool)client.Invoke("SartoriusHub", "SetWeight", 5.0));
                 Sim_load(2.5);
 
                 client.WaitFor("UpdateStatus", s => (double)s[0] == -2.5);
+                // Connected twice, subscribed once.
+                Assert.Throws<TimeoutException>(() => client.WaitFor("UpdateStatus", s => (double)s[0] == -2.5, 300));
                 client.Invoke("SartoriusHub", "Disconnect");
             }
         }
@@ -157,8 +166,9 @@ namespace AN.InstrumentManager.UI.Tests
                 Call(client, hub, "ClearResults", request);
                 Assert.DoesNotContain(weighed.Id, Call(client, hub, "Sync", request).ToString());
 
-                var queued = Log(30);
-                Call(client, hub, "StartMix", queued);
+                // The scale takes no zero amount: one under 0.1 goes out, and is logged, as 0.1.
+                var queued = Log(30, 0.04);
+                Assert.Equal(0.1, (double)Call(client, hub, "StartMix", queued)["layers"][0]["components"][1]["desiredAmount"]);
                 Assert.Equal(1, (int)Call(client, hub, "DeleteMix", new DeleteMixRequest { SerialNumber = "VS-1001", MixId = queued.Id }));
 
                 var error = Assert.Throws<InvalidOperationException>(() => Call(client, hub, "StartMix", Log(10), "no-such-scale"));

@@ -32,7 +32,8 @@ namespace AN.InstrumentManager.UI.Tests
         public void RegisteredClientSyncsWorklistsChoosesTheInstrumentAndNotifies()
         {
             ClientRegistrationData registration = null;
-            InstrumentManagerProxy.Register("shop", "en-US", data => registration = data, _program.BaseAddress);
+            var registrations = 0;
+            InstrumentManagerProxy.Register("shop", "en-US", data => { registration = data; Interlocked.Increment(ref registrations); }, _program.BaseAddress);
             Assert.Contains("Sartorius RENNEDOR Vision", registration.Drivers.Select(d => d.Name));
 
             var worklist = new Worklist { WorklistName = "Shop", WorklistRecords = new List<WorklistRecord> { new WorklistRecord { WorklistRecordID = 1, Name = "Green" } } };
@@ -58,6 +59,8 @@ namespace AN.InstrumentManager.UI.Tests
             InstrumentManagerProxy.ShowNotification("Mix saved", true);
             Assert.Equal("Mix saved", notified.NotifyText);
             Assert.Equal(EventLogEntryType.Error, notified.NotifyLevel);
+            // One registration, one callback.
+            Assert.Equal(1, registrations);
 
             InstrumentManagerProxy.UnregisterClient();
         }

@@ -255,6 +255,7 @@ namespace AN.InstrumentManager.UI.Tests
                 {
                     new WorklistRecord { Name = "Job10", Carmake = "Audi", Coarseness = 3, Measured = true },
                     new WorklistRecord { Name = "Job9", Carmake = "Fiat", Coarseness = -1 },
+                    new WorklistRecord { Name = "Job20241231001", Carmake = "Kia", Coarseness = -1 },
                 },
             };
             IMCache.Cache.AddWorklist(worklist, InstrumentType.AutomatchicVision, CacheKeys.WorklistInstrument);
@@ -268,8 +269,8 @@ namespace AN.InstrumentManager.UI.Tests
                 IMCache.Cache.Deserialize();
 
                 var tree = _program.EngineUi.GetStorageItems().Single();
-                Assert.EndsWith("(AMV-1001) - 2", tree.Label);
-                Assert.Equal(new[] { ("Job9 (Fiat)", false), ("Job10 (Audi, 3)", true) }, tree.Items.Select(i => (i.Label, i.ShowImage)));
+                Assert.EndsWith("(AMV-1001) - 3", tree.Label);
+                Assert.Equal(new[] { ("Job9 (Fiat)", false), ("Job10 (Audi, 3)", true), ("Job20241231001 (Kia)", false) }, tree.Items.Select(i => (i.Label, i.ShowImage)));
                 // The tray icon takes its "_New" variant while an instrument worklist is cached.
                 Assert.True(IMCache.Cache.HasWorklist(CacheKeys.WorklistInstrument));
             }

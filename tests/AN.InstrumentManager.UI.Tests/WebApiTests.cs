@@ -109,13 +109,14 @@ namespace AN.InstrumentManager.UI.Tests
             var queue = "api/mixJobsQueue/" + Uri.EscapeDataString(InstrumentType.RENNEDORVisionScale.GetNameString()) + "/" + VisionId() + "/";
             var mixLog = JObject.Parse(@"{ Id: 'M7', Description: 'Red', Layers: [
                 { Number: 1, UnitOfMeasure: 3, DesiredAmount: 0.5, Components: [ { Description: 'T100', TonerDescription: 'Black', DesiredAmount: 0.3 }, { Description: 'T200', TonerDescription: 'White', DesiredAmount: 0.2 } ] },
-                { Number: 2, UnitOfMeasure: 3, DesiredAmount: 0.4, Components: [ { Description: 'T300', TonerDescription: 'Clear', DesiredAmount: 0.4 } ] } ] }");
+                { Number: 2, UnitOfMeasure: 3, DesiredAmount: 0.4, Components: [ { Description: 'T300', TonerDescription: 'Clear', DesiredAmount: 0.4 } ] },
+                { Number: 21, UnitOfMeasure: 3, DesiredAmount: 0.4, Components: [ { Description: 'T400', TonerDescription: 'Grey', DesiredAmount: 0.4 } ] } ] }");
 
             var queued = Read(Send(HttpMethod.Post, queue + "createFromMixLog", mixLog));
             Assert.Equal("Queued", Enum.GetName(typeof(AN.MM.Mix.Process.MixState), (int)queued["State"]));
             Assert.All(queued["Layers"], l => Assert.Equal((int)AN.MM.Mix.Process.MixLayerState.Queued, (int)l["State"]));
 
-            // The operator weighs the first layer; the second is taken off the queue.
+            // The operator weighs the first layer; the second is taken off the queue, and only it (not layer 21).
             _program.VisionScale.StandardInput.WriteLine("weigh");
             var answer = _program.VisionScale.StandardOutput.ReadLineAsync();
             Assert.True(answer.Wait(5000));
@@ -129,6 +130,7 @@ namespace AN.InstrumentManager.UI.Tests
             Assert.True((bool)Read(Send(HttpMethod.Delete, queue + "results")));
             Assert.Empty(Read(Send(HttpMethod.Get, queue + "results"))["Results"]);
             Assert.Equal(0, (int)Read(Send(HttpMethod.Delete, queue + "byMixLogReference/M7/layer/2")));
+            Assert.Equal(1, (int)Read(Send(HttpMethod.Delete, queue + "byMixLogReference/M7/layer/21")));
         }
 
         [Fact]
