@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Stand-in for an AMX colour instrument on its USB serial port, for AN.Drivers.Variable (002).
+"""Stand-in for an AMX colour instrument on its USB serial port, for AN.Drivers.Variable.
 
 Run behind a pty:  socat PTY,link=<port>,raw,echo=0 EXEC:"python3 amx_sim.py <state dir> [options]"
 Reads one JSON request per line on stdin and answers with JSON lines on stdout, from its own state:

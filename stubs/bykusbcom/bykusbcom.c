@@ -1,12 +1,12 @@
 /*
  * Stand-in for the BYK USB communication library bykusbcom.dll (and for the three kernel32
- * functions NativeMethods' static constructor calls), used by 001 (AN.Drivers.LORVENEX) under
+ * functions NativeMethods' static constructor calls), used by AN.Drivers.LORVENEX under
  * Mono. It is a simulated set of instruments, not a driver: it lists a BYK-mac i, an AM6i, an AM3
  * and a TriGloss, opens one at a time, and answers the command codes the command classes send
  * (2-byte little-endian code plus parameters) from each instrument's own state (clock, settings,
  * operation mode, worklist, last measurement) as tab-separated ASCII replies. A code it does not
  * know gets DeviceError InvalidCommand. Return codes: 0 = OK, low 16 bits ProtocolError, high 16
- * bits DeviceError. Built by the 001 project with gcc and mapped by AN.Drivers.LORVENEX.dll.config.
+ * bits DeviceError. Built by the AN.Drivers.LORVENEX project with gcc and mapped by AN.Drivers.LORVENEX.dll.config.
  */
 #include <dlfcn.h>
 #include <math.h>

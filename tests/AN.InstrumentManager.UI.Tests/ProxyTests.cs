@@ -16,7 +16,7 @@ using Xunit;
 namespace AN.InstrumentManager.UI.Tests
 {
     /// <summary>
-    /// A client program's InstrumentManagerProxy (008) against the running program's InstrumentManagerHub.
+    /// A client program's InstrumentManagerProxy (AN.InstrumentManager.Common) against the running program's InstrumentManagerHub.
     /// </summary>
     public class ProxyTests : IClassFixture<ProgramFixture>, IDisposable
     {

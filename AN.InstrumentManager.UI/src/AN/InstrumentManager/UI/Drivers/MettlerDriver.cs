@@ -14,7 +14,7 @@ using Settings = AN.InstrumentManager.UI.Properties.Settings;
 namespace AN.InstrumentManager.UI.Drivers
 {
 	/// <summary>
-	/// The older driver of the Mettler serial scale (009) for the legacy scale hubs, built like
+	/// The older driver of the Mettler serial scale (Mettler.Driver) for the legacy scale hubs, built like
 	/// RENNEDOR7500Driver.
 	/// </summary>
 	public class MettlerDriver : IInstrumentDriver, IDisposable

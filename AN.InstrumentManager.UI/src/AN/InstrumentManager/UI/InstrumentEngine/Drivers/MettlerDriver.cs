@@ -13,7 +13,7 @@ using AN.IM.Shared.Logger;
 namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
 {
     /// <summary>
-    /// Engine driver of the Mettler serial scale (009), built like RENNEDOR7500Driver over 011.
+    /// Engine driver of the Mettler serial scale (Mettler.Driver), built like RENNEDOR7500Driver over RENNEDOR.V7500.Driver.
     /// </summary>
     public class MettlerDriver : BaseSerialMixInstrumentDriver, IInstrumentDriver, IDisposable
     {
