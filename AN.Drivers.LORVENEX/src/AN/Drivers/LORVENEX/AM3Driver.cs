@@ -205,7 +205,7 @@ namespace AN.Drivers.LORVENEX
         public AM3InstrumentSettings GetInstrumentSettings()
         {
             var command = new GetInstrumentSettingsCommand(CurrentConnection);
-            var command2 = new Commands.AM3.GetPinControlCommand(CurrentConnection);
+            var pinControlCommand = new Commands.AM3.GetPinControlCommand(CurrentConnection);
             InvokeCommandExecutionStarted(command.DriverCommand);
             try
             {
@@ -214,10 +214,10 @@ namespace AN.Drivers.LORVENEX
                 command.Execute();
                 // If the first command throws, this read is skipped and PincontrolEnabled keeps
                 // whatever value the settings object had.
-                command2.Execute();
+                pinControlCommand.Execute();
                 // The pin control state is not part of the settings reply, so it is read
                 // separately and merged in here.
-                command.Result.PincontrolEnabled = command2.Result;
+                command.Result.PincontrolEnabled = pinControlCommand.Result;
             }
             catch (Exception ex)
             {

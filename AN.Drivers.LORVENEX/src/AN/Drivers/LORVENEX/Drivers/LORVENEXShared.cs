@@ -63,16 +63,16 @@ namespace AN.Drivers.LORVENEX.Drivers
             // The catalog-number query is built before the try block, but it only runs inside it.
             // A transport failure during the check is therefore wrapped the same way as a failure
             // of the set command itself.
-            var cateLogCommand = new GetCatalogNumberCommand(connection);
+            var catalogNumberCommand = new GetCatalogNumberCommand(connection);
             var command = new SetOperationModeCommand(connection, operationMode);
 
             try
             {
-                cateLogCommand.Execute();
+                catalogNumberCommand.Execute();
                 // 6363 is the only catalog number this method accepts. Any other instrument stops
                 // here, before SetOperationModeCommand is sent, so the device's mode is never
                 // touched on an unsupported instrument.
-                if (cateLogCommand.Result != 6363)
+                if (catalogNumberCommand.Result != 6363)
                     throw new BYKmacInstrumentException("Setting operation mode is only supported on Janus device (Catalog number 6363)");
 
                 // This line is reached only after the catalog check has passed. Keep the check
@@ -179,7 +179,7 @@ namespace AN.Drivers.LORVENEX.Drivers
             // Two device commands are combined into one settings object. Only the settings
             // command's DriverCommand is announced, so listeners see a single command, not two.
             var command = new GetInstrumentSettingsCommand(CurrentConnection);
-            var pincontrol = new GetPinControlCommand(CurrentConnection);
+            var pinControlCommand = new GetPinControlCommand(CurrentConnection);
 
             InvokeCommandExecutionStarted(command.DriverCommand);
 
@@ -188,12 +188,12 @@ namespace AN.Drivers.LORVENEX.Drivers
                 command.Execute();
                 // Pin control is read only after the settings command has produced its Result. If
                 // the settings command throws, the pin-control query is skipped entirely.
-                pincontrol.Execute();
+                pinControlCommand.Execute();
                 // The pin-control flag is copied onto the settings object, which means
                 // command.Result must be non-null at this point. If it is null, the resulting
                 // exception lands in the catch below and is reported as a failure of the whole
                 // call.
-                command.Result.PincontrolEnabled = pincontrol.Result;
+                command.Result.PincontrolEnabled = pinControlCommand.Result;
             }
             catch (Exception ex)
             {

@@ -216,8 +216,8 @@ namespace AN.Drivers.LORVENEX.Drivers
                         Trace.TraceWarning(instrument + " - " + items[0] +
                                            " cannot be parsed to USB Port (byte)");
 
-                    // Convert the device serial number to integers, removing the quotes characters
-                    var iNum = items[1].Replace("\"", "").Trim();
+                    // The instrument identifier, with the quote characters removed
+                    var instrumentId = items[1].Replace("\"", "").Trim();
 
                     byte iType;
                     if (!byte.TryParse(items[2], out iType))
@@ -239,7 +239,7 @@ namespace AN.Drivers.LORVENEX.Drivers
                     var fw = items[5];
 
                     // Create the new BYK connection
-                    var instConn = new BYKConnection(iNum, sNum, u, iType, iSubType, fw);
+                    var instConn = new BYKConnection(instrumentId, sNum, u, iType, iSubType, fw);
                     // Older replies have six fields, so the catalog number is optional.
                     if (items.Length > 6)
                     {

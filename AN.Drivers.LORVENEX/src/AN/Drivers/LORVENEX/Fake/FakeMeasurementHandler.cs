@@ -70,20 +70,20 @@ namespace AN.Drivers.LORVENEX.Fake
 			// Creation time sets the order, so the initial files rotate in the order they were
 			// written.
 			var filesInfo = di.GetFiles($"*.{FILE_EXTENSION}").OrderBy(p => p.CreationTime).ToArray();
-			// This is the index of the last file, not the count. It is -1 for an empty folder.
-			var fileCount = filesInfo.Length -1;
+			// -1 for an empty folder.
+			var lastFileIndex = filesInfo.Length -1;
 
 			foreach (var fileInfo in filesInfo)
 			{
 				// A stored index past the end (for example, after files were deleted) serves the
 				// last file instead of nothing.
-				if (i == _currentFile || i >= fileCount)
+				if (i == _currentFile || i >= lastFileIndex)
 				{
 					// increment for next measurement.
 					_currentFile++;
 					// Serving the last file wraps the rotation to 0. With 10 files, the indices
 					// run 0..9 and then back to 0.
-					if (i >= fileCount)
+					if (i >= lastFileIndex)
 					{
 						_currentFile = 0;
 					}

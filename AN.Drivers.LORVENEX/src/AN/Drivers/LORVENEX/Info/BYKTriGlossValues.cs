@@ -56,19 +56,19 @@ namespace AN.Drivers.LORVENEX.Info
                     BYKTriGlossStatusFlag flag1;
                     // A status text that does not parse is stored as Unknown, while the raw text
                     // is kept in Gloss20StatusValue.
-                    Gloss20StatusFlag = (BYKTriGlossStatusFlag) (Enum.TryParse(splitData[7], out flag1) ? flag1 : BYKTriGlossStatusFlag.Unknown);
+                    Gloss20StatusFlag = Enum.TryParse(splitData[7], out flag1) ? flag1 : BYKTriGlossStatusFlag.Unknown;
                 }
                 if (splitData.Length > 8)
                 {
                     Gloss60StatusValue = splitData[8];
                     BYKTriGlossStatusFlag flag2;
-                    Gloss60StatusFlag = (BYKTriGlossStatusFlag)(Enum.TryParse(splitData[8], out flag2) ? flag2 : BYKTriGlossStatusFlag.Unknown);
+                    Gloss60StatusFlag = Enum.TryParse(splitData[8], out flag2) ? flag2 : BYKTriGlossStatusFlag.Unknown;
                 }
                 if (splitData.Length > 9)
                 {
                     Gloss85StatusValue = splitData[9];
                     BYKTriGlossStatusFlag flag3;
-                    Gloss85StatusFlag = (BYKTriGlossStatusFlag)(Enum.TryParse(splitData[9], out flag3) ? flag3 : BYKTriGlossStatusFlag.Unknown);
+                    Gloss85StatusFlag = Enum.TryParse(splitData[9], out flag3) ? flag3 : BYKTriGlossStatusFlag.Unknown;
                 }
                 // Fields 10 to 12 hold the calibration status for each geometry, and each is
                 // parsed the same way as the measurement statuses.
@@ -76,19 +76,19 @@ namespace AN.Drivers.LORVENEX.Info
                 {
                     Gloss20CalibrationValue = splitData[10];
                     BYKTriGlossStatusFlag flag4;
-                    Gloss20CalibrationFlag = (BYKTriGlossStatusFlag)(Enum.TryParse(splitData[10], out flag4) ? flag4 : BYKTriGlossStatusFlag.Unknown);
+                    Gloss20CalibrationFlag = Enum.TryParse(splitData[10], out flag4) ? flag4 : BYKTriGlossStatusFlag.Unknown;
                 }
                 if (splitData.Length > 11)
                 {
                     Gloss60CalibrationValue = splitData[11];
                     BYKTriGlossStatusFlag flag5;
-                    Gloss60CalibrationFlag = (BYKTriGlossStatusFlag)(Enum.TryParse(splitData[11], out flag5) ? flag5 : BYKTriGlossStatusFlag.Unknown);
+                    Gloss60CalibrationFlag = Enum.TryParse(splitData[11], out flag5) ? flag5 : BYKTriGlossStatusFlag.Unknown;
                 }
                 if (splitData.Length > 12)
                 {
                     Gloss85CalibrationValue = splitData[12];
                     BYKTriGlossStatusFlag flag6;
-                    Gloss85CalibrationFlag = (BYKTriGlossStatusFlag)(Enum.TryParse(splitData[12], out flag6) ? flag6 : BYKTriGlossStatusFlag.Unknown);
+                    Gloss85CalibrationFlag = Enum.TryParse(splitData[12], out flag6) ? flag6 : BYKTriGlossStatusFlag.Unknown;
                 }
             }
 
@@ -114,7 +114,7 @@ namespace AN.Drivers.LORVENEX.Info
                     BYKTriGlossStatusFlag flag1;
                     // Status text that does not parse becomes Unknown, and the original text
                     // remains in ThicknessStatusValue.
-                    ThicknessStatusFlag = (BYKTriGlossStatusFlag)(Enum.TryParse(splitData[13], out flag1) ? flag1 : BYKTriGlossStatusFlag.Unknown);
+                    ThicknessStatusFlag = Enum.TryParse(splitData[13], out flag1) ? flag1 : BYKTriGlossStatusFlag.Unknown;
                 }
             }
         }

@@ -33,11 +33,11 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
             // Values outside 0 to 99 silently become 0 rather than throwing.
             if (bCode > 99 || bCode < 0) { return 0; }
 
-            var decimalPart = bCode / 10;
-            var residual = Convert.ToByte(bCode - 10 * decimalPart);
+            var tens = bCode / 10;
+            var residual = Convert.ToByte(bCode - 10 * tens);
 
             // 47 gives (4 << 4) + 7 = 0x47.
-            var result = (((Convert.ToByte(decimalPart)) << 4) + residual);
+            var result = (((Convert.ToByte(tens)) << 4) + residual);
 
             return (byte)result;
         }

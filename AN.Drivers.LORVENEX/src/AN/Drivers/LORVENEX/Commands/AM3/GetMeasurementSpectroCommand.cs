@@ -46,8 +46,8 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
                 var outputLen = 0;
                 uint retVal;
                 var cmdObject = new byte[] { 0xF5, 0x00 };
-                // The capacity of 10000 must match the buffer size passed to the native call.
-                var data = new StringBuilder(10000);
+                // The capacity must match the buffer size passed to the native call.
+                var data = new StringBuilder(NativeWrapper.USB_MAXRES);
                 var Retry = 0;
                 unsafe
                 {
@@ -58,7 +58,7 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
                         do
                         {
                             Retry++;
-                            retVal = NativeMethods.BYKCom_FmtCommand(handle, cmd, cmdObject.Length, data, 10000, ref outputLen);
+                            retVal = NativeMethods.BYKCom_FmtCommand(handle, cmd, cmdObject.Length, data, NativeWrapper.USB_MAXRES, ref outputLen);
                             if (retVal == 0 && outputLen > 0)
                             {
                                 break;

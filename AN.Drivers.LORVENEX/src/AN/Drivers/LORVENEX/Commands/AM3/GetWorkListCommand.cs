@@ -39,8 +39,8 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
             {
                 this.Open(ref handle);
 
-                //Get completionstatus
-                short returnCompletionStatus = 0;
+                //Get record count
+                short recordCount = 0;
                 AM3WorkList workList = null;
                 //Execute the GetJobListInfoCommand
                 var retVal = NativeWrapper.ExecuteFmtCommand(handle, new byte[] { 0x02, 0x10 }, maxRetryCount);
@@ -66,7 +66,7 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
                     // This value is used as the total number of records. The loop below fetches
                     // records 2 to N.
                     if (values.Length > 100)
-                        returnCompletionStatus = Convert.ToInt16(values[100]);
+                        recordCount = Convert.ToInt16(values[100]);
                     //Get spectrodata
                     var rdCol = CommandHelper.FilterReflectances(values, 4);
                     var r25 = new double[31];
@@ -104,11 +104,11 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
 
                 // No further records are fetched when the first reply was rejected, leaving
                 // workList null, or when the count does not exceed the one record already added.
-                if (workList != null && returnCompletionStatus > workList.Count)
+                if (workList != null && recordCount > workList.Count)
                 {
                     // This starts at 1 because record 1 was read above. Each call seems to return
                     // the next record, so records are read in order, with IDs running from 2 to N.
-                    for (var i = 1; i < returnCompletionStatus; i++)
+                    for (var i = 1; i < recordCount; i++)
                     {
                         //Execute the GetJobListRecInfoCommand
                         retVal = NativeWrapper.ExecuteFmtCommand(handle, new byte[] { 0x03, 0x10 }, maxRetryCount);

@@ -76,7 +76,7 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
             {
                 Open(ref instrumentHandle);
 
-                int carlistSlots;
+                int worklistSlots;
                 string formatResult;
 
                 // The worklist name is fixed at 8 characters and repeated in every frame, and item
@@ -86,17 +86,17 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
                 var itemName = CommandHelper.FillSpaces(_worklistItemNames[0], 20);
                 var carmake = CommandHelper.FillSpaces(_worklistItemCarmakes[0], 20);
 
-                carlistSlots = NativeWrapper.ExecuteAndHandleFormattedCommand(instrumentHandle,
+                worklistSlots = NativeWrapper.ExecuteAndHandleFormattedCommand(instrumentHandle,
                         "က" + worklistName + itemName + carmake,
                         out formatResult);
 
                 // As with the car list, the items still to send are compared against the slots
                 // remaining after each send.
-                if (_worklistItemNames.Length - 1 > carlistSlots)
+                if (_worklistItemNames.Length - 1 > worklistSlots)
                 {
                     throw new BYKCommandExecutionException(DriverCommand,
                        string.Format("Not enough free slots available on device, {0} slots left while trying to send {1}.",
-                          carlistSlots, _worklistItemNames.Length));
+                          worklistSlots, _worklistItemNames.Length));
                 }
 
                 // Item zero went out above; the loop sends the rest in order.
@@ -105,15 +105,15 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
                     itemName = CommandHelper.FillSpaces(_worklistItemNames[i], 20);
                     carmake = CommandHelper.FillSpaces(_worklistItemCarmakes[i], 20);
 
-                    carlistSlots = NativeWrapper.ExecuteAndHandleFormattedCommand(instrumentHandle,
+                    worklistSlots = NativeWrapper.ExecuteAndHandleFormattedCommand(instrumentHandle,
                             "က" + worklistName + itemName + carmake,
                             out formatResult);
 
-                    if (_worklistItemNames.Length - 1 - i > carlistSlots)
+                    if (_worklistItemNames.Length - 1 - i > worklistSlots)
                     {
                         throw new BYKCommandExecutionException(DriverCommand,
                            string.Format("Not enough free slots available on device, {0} slots left while trying to send {1}.",
-                              carlistSlots, _worklistItemNames.Length));
+                              worklistSlots, _worklistItemNames.Length));
                     }
                 }
                 Result = true;

@@ -10,7 +10,7 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
     #endregion
 
     /// <summary>
-    /// Reads the production date from the device and writes a QCAL check date two days after it.
+    /// Reads the device's current date and time and writes a QCAL check date two days after it.
     /// </summary>
     internal sealed class SetQcalCheckDateCommand : CustomExecutionCommand, ICommandWithResult<bool>
     {
@@ -41,12 +41,12 @@ namespace AN.Drivers.LORVENEX.Commands.AM3
             {
                 Open(ref instrumentHandle);
 
-                var productionDate = NativeWrapper.ExecuteFmtCommand(instrumentHandle,
+                var instrumentDateTime = NativeWrapper.ExecuteFmtCommand(instrumentHandle,
                                                 new byte[] { (byte)ByMacCommand.GetProductionDate, 0 }, 50);
 
-                // A production date of 03/15/24 10:00:00 gives a check date of 2024-03-17
+                // A device time of 03/15/24 10:00:00 gives a check date of 2024-03-17
                 // 10:00:00.
-                var calibrationDueDate = ToDateTime(productionDate).AddDays(2);
+                var calibrationDueDate = ToDateTime(instrumentDateTime).AddDays(2);
 
                 var commandObject = new byte[9];
                 commandObject[0] = (byte)ByMacCommand.SetQcalCheckDate;

@@ -102,7 +102,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKTriGloss
                 {
                     return;
                 }
-                // Success needs all three gloss status fields at "0", yet a reply of five fields
+                // Success needs all three gloss status fields at "0", yet a reply of four fields
                 // or fewer leaves Result false.
                 Result = s[0] == "0" && s[1] == "0" && s[2] == "0";
             }

@@ -117,7 +117,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKTriGloss
 
                 var s = commandResult.Split('\t');
 
-                // With five or fewer fields Result stays false, and a null reply does the same.
+                // With four or fewer fields Result stays false, and a null reply does the same.
                 if (s.Length <= 4)
                 {
                     return;

@@ -61,8 +61,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             var cmd = new byte[] { 0x7b, 0x00 };
             // The reply must parse as a byte, and any nonzero value means data is available. A
             // non-numeric reply throws FormatException.
-            var result = Convert.ToBoolean(Convert.ToByte(NativeWrapper.ExecuteFmtCommand(instrumentHandle, cmd)));
-            return result;
+            return Convert.ToBoolean(Convert.ToByte(NativeWrapper.ExecuteFmtCommand(instrumentHandle, cmd)));
         }
 
         /// <summary>
@@ -163,11 +162,9 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             {
                 return 0;
             }
-            int remainder = 0;
-            var tens = Math.DivRem(bCode, 10, out remainder);
-            int HexEquiv = bCode / 10;
-            byte ones = Convert.ToByte(bCode - (10 * HexEquiv));
-            return (byte)((Convert.ToByte(HexEquiv) << 4) + ones);
+            int tens = bCode / 10;
+            byte ones = Convert.ToByte(bCode - (10 * tens));
+            return (byte)((Convert.ToByte(tens) << 4) + ones);
         }
         
     }

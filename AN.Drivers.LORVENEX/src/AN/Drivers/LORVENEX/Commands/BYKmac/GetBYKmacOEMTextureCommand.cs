@@ -83,15 +83,15 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
                 SetTextureResult(cmdResult);
 
                 // now query for intensity emmission
-                byte[] cmdIntResult = BitConverter.GetBytes((ushort)InstrumentCommands.INTENSITY_EMISSION);
+                byte[] cmdIntEmission = BitConverter.GetBytes((ushort)InstrumentCommands.INTENSITY_EMISSION);
                 // Unlike the other queries, this command code is sent as the two bytes of a ushort
                 // from BitConverter, so its byte order follows the host machine.
-                cmdResult = AN.Drivers.LORVENEX.Drivers.NativeWrapper.ExecuteFmtCommand(connHandle, cmdIntResult, 50);
+                cmdResult = AN.Drivers.LORVENEX.Drivers.NativeWrapper.ExecuteFmtCommand(connHandle, cmdIntEmission, 50);
                 SetIntEmission(cmdResult);
 
                 // now query for Fenbelix texture
-                byte[] cmdFenbelixTextureResult = new byte[] { (byte)InstrumentCommands.GET_BYKMAC_TEXTURE, 0 };
-                cmdResult = AN.Drivers.LORVENEX.Drivers.NativeWrapper.ExecuteFmtCommand(connHandle, cmdFenbelixTextureResult, 50);
+                byte[] cmdFenbelixTexture = new byte[] { (byte)InstrumentCommands.GET_BYKMAC_TEXTURE, 0 };
+                cmdResult = AN.Drivers.LORVENEX.Drivers.NativeWrapper.ExecuteFmtCommand(connHandle, cmdFenbelixTexture, 50);
                 // This sends the same command code as GetBYKmacTextureCommand and parses the same
                 // five-value layout, then adds those values to the existing OEM result.
                 SetFenbelixTextureResult(cmdResult);
@@ -141,16 +141,16 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
 
                 // The layout is grade, area and intensity for 15, 45 and 75 in that order, then
                 // graininess at index 9.
-                double sg15 = Convert.ToDouble(valueDoubles[0], CultureInfo.InvariantCulture);
-                double sa15 = Convert.ToDouble(valueDoubles[1], CultureInfo.InvariantCulture);
-                double si15 = Convert.ToDouble(valueDoubles[2], CultureInfo.InvariantCulture);
-                double sg45 = Convert.ToDouble(valueDoubles[3], CultureInfo.InvariantCulture);
-                double sa45 = Convert.ToDouble(valueDoubles[4], CultureInfo.InvariantCulture);
-                double si45 = Convert.ToDouble(valueDoubles[5], CultureInfo.InvariantCulture);
-                double sg75 = Convert.ToDouble(valueDoubles[6], CultureInfo.InvariantCulture);
-                double sa75 = Convert.ToDouble(valueDoubles[7], CultureInfo.InvariantCulture);
-                double si75 = Convert.ToDouble(valueDoubles[8], CultureInfo.InvariantCulture);
-                double gr = Convert.ToDouble(valueDoubles[9], CultureInfo.InvariantCulture);
+                double sg15 = valueDoubles[0];
+                double sa15 = valueDoubles[1];
+                double si15 = valueDoubles[2];
+                double sg45 = valueDoubles[3];
+                double sa45 = valueDoubles[4];
+                double si45 = valueDoubles[5];
+                double sg75 = valueDoubles[6];
+                double sa75 = valueDoubles[7];
+                double si75 = valueDoubles[8];
+                double gr = valueDoubles[9];
 
                 Result = new BYKmacOEMTexture
                     {
@@ -199,11 +199,11 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
                     valueDoubles[i] = Convert.ToDouble(values[i], CultureInfo.InvariantCulture);
                 }
 
-                double c = Convert.ToDouble(valueDoubles[0], CultureInfo.InvariantCulture);
-                double dc = Convert.ToDouble(valueDoubles[1], CultureInfo.InvariantCulture);
-                double g25 = Convert.ToDouble(valueDoubles[2], CultureInfo.InvariantCulture);
-                double g45 = Convert.ToDouble(valueDoubles[3], CultureInfo.InvariantCulture);
-                double g75 = Convert.ToDouble(valueDoubles[4], CultureInfo.InvariantCulture);
+                double c = valueDoubles[0];
+                double dc = valueDoubles[1];
+                double g25 = valueDoubles[2];
+                double g45 = valueDoubles[3];
+                double g75 = valueDoubles[4];
 
                 Result.Coarseness = c;
                 Result.DiffuseCoarseness = dc;

@@ -112,11 +112,11 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
                     valueDoubles[i] = Convert.ToDouble(values[i], CultureInfo.InvariantCulture);
                 }
 
-                double c = Convert.ToDouble(valueDoubles[0], CultureInfo.InvariantCulture);
-                double dc = Convert.ToDouble(valueDoubles[1], CultureInfo.InvariantCulture);
-                double g25 = Convert.ToDouble(valueDoubles[2], CultureInfo.InvariantCulture);
-                double g45 = Convert.ToDouble(valueDoubles[3], CultureInfo.InvariantCulture);
-                double g75 = Convert.ToDouble(valueDoubles[4], CultureInfo.InvariantCulture);
+                double c = valueDoubles[0];
+                double dc = valueDoubles[1];
+                double g25 = valueDoubles[2];
+                double g45 = valueDoubles[3];
+                double g75 = valueDoubles[4];
                 
                 Result = new BYKmacTexture
                     {

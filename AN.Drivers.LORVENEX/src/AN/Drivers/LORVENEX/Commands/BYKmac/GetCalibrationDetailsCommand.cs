@@ -62,16 +62,16 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
         {
             // Each key selects the matching case in SetResult, so keys and cases must be changed
             // together.
-            yield return new CommandObject<int>((int) 1, new byte[] { (byte) InstrumentCommands.WHITE_CALIBRATION_AVAILABLE, 0 });
-            yield return new CommandObject<int>((int) 2, new byte[] { (byte) InstrumentCommands.LAST_BLACK_CALIBRATION, 0 });
-            yield return new CommandObject<int>((int) 3, new byte[] { (byte) InstrumentCommands.LAST_WHITE_CALIBRATION, 0 });
-            yield return new CommandObject<int>((int) 4, new byte[] { (byte) InstrumentCommands.LAST_CYAN_CHECK, 0 });
+            yield return new CommandObject<int>(1, new byte[] { (byte) InstrumentCommands.WHITE_CALIBRATION_AVAILABLE, 0 });
+            yield return new CommandObject<int>(2, new byte[] { (byte) InstrumentCommands.LAST_BLACK_CALIBRATION, 0 });
+            yield return new CommandObject<int>(3, new byte[] { (byte) InstrumentCommands.LAST_WHITE_CALIBRATION, 0 });
+            yield return new CommandObject<int>(4, new byte[] { (byte) InstrumentCommands.LAST_CYAN_CHECK, 0 });
 
             // Keys 5 to 7 send the ushort code as two bytes in host order, not as a byte followed
             // by zero.
-            yield return new CommandObject<int>((int) 5, BitConverter.GetBytes((ushort) InstrumentCommands.CYAN_CHECK_INTERVAL));
-            yield return new CommandObject<int>((int) 6, BitConverter.GetBytes((ushort) InstrumentCommands.MEAN_TEMP_AFTER_LAST_CYAN_CHECK));
-            yield return new CommandObject<int>((int)7, BitConverter.GetBytes((ushort) InstrumentCommands.MEAN_SURFACE_TEMP_AFTER_LAST_CYAN_CHECK));
+            yield return new CommandObject<int>(5, BitConverter.GetBytes((ushort) InstrumentCommands.CYAN_CHECK_INTERVAL));
+            yield return new CommandObject<int>(6, BitConverter.GetBytes((ushort) InstrumentCommands.MEAN_TEMP_AFTER_LAST_CYAN_CHECK));
+            yield return new CommandObject<int>(7, BitConverter.GetBytes((ushort) InstrumentCommands.MEAN_SURFACE_TEMP_AFTER_LAST_CYAN_CHECK));
         }
 
         #endregion

@@ -48,7 +48,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             var hndl = default(int);
             // The start time is taken before opening so the traced duration also covers open and
             // close.
-            var timeTickSpan = DateTime.Now.Ticks;
+            var startTicks = DateTime.Now.Ticks;
 
             try
             {
@@ -58,9 +58,9 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
 
                 uint result;
                 var cmd = new byte[] { 235, 0 };
-                // The StringBuilder capacity must match the 10000 passed as the buffer size to the
-                // native call.
-                var sb = new StringBuilder(10000);
+                // The StringBuilder capacity must match the USB_MAXRES passed as the buffer size to
+                // the native call.
+                var sb = new StringBuilder(NativeWrapper.USB_MAXRES);
                 var length = 0;
                 var retryCounter = 0;
 
@@ -71,7 +71,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
                     do
                     {
                         retryCounter++;
-                        result = NativeMethods.BYKCom_FmtCommand(hndl, command, cmd.Length, sb, 10000, ref length);
+                        result = NativeMethods.BYKCom_FmtCommand(hndl, command, cmd.Length, sb, NativeWrapper.USB_MAXRES, ref length);
 
                         // A try counts as a success only when the native result is 0 and a
                         // non-empty reply came back; otherwise it retries up to the retry limit.
@@ -106,7 +106,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             {
                 this.Close(hndl);
                 // The time is measured with DateTime ticks; a TimeSpan tick is 100 ns.
-                Trace.WriteLine(string.Format("Command execution took: {0} seconds", new TimeSpan(DateTime.Now.Ticks - timeTickSpan).TotalSeconds));
+                Trace.WriteLine(string.Format("Command execution took: {0} seconds", new TimeSpan(DateTime.Now.Ticks - startTicks).TotalSeconds));
             }
         }
 

@@ -50,9 +50,9 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
                                                 0xb4, //Class
                                                 0x01, //Function
                                             };
-                // The capacity of 10000 is passed to the native call as the buffer size, so these
-                // two numbers must stay equal.
-                var resultFromInstrument = new StringBuilder(10000);
+                // The capacity is also passed to the native call as the buffer size, so these two
+                // values must stay equal.
+                var resultFromInstrument = new StringBuilder(NativeWrapper.USB_MAXRES);
                 var trials = 0;
                 // The array is pinned so the native call receives a stable pointer for the whole
                 // retry loop.
@@ -67,7 +67,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
                                                               cmd,
                                                               cmdObject.Length,
                                                               resultFromInstrument,
-                                                              10000,
+                                                              NativeWrapper.USB_MAXRES,
                                                               ref returnedChars);
                         if (res == 0 && returnedChars > 0)
                         {

@@ -139,8 +139,8 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
 
         private void ParseViupRaw(string commandResult)
         {
-            var tmp = commandResult.Split('\t');
-            var tmp2 = tmp.Select(t => Convert.ToDouble(t, CultureInfo.InvariantCulture)).ToArray();
+            var items = commandResult.Split('\t');
+            var values = items.Select(t => Convert.ToDouble(t, CultureInfo.InvariantCulture)).ToArray();
             var rColour = new double[15];
             var gColour = new double[15];
             var bColour = new double[15];
@@ -148,12 +148,12 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             int index = 0;
             // Values are read in groups of four: R, G, B, L*. They are stored for A15, A45, A75
             // and Diff respectively.
-            for (int i = 0; i < tmp2.Length; )
+            for (int i = 0; i < values.Length; )
             {
-                rColour[index] = tmp2[i++];
-                gColour[index] = tmp2[i++];
-                bColour[index] = tmp2[i++];
-                lStar[index++] = tmp2[i++];
+                rColour[index] = values[i++];
+                gColour[index] = values[i++];
+                bColour[index] = values[i++];
+                lStar[index++] = values[i++];
             }
             Result.TextureCameraData[CameraGeometry.A15].ViupRaw = rColour;
             Result.TextureCameraData[CameraGeometry.A45].ViupRaw = gColour;
@@ -163,20 +163,20 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
 
         private void ParseViupCorrected(string commandResult)
         {
-            var tmp = commandResult.Split('\t');
-            var tmp2 = tmp.Select(t => Convert.ToDouble(t, CultureInfo.InvariantCulture)).ToArray(); 
+            var items = commandResult.Split('\t');
+            var values = items.Select(t => Convert.ToDouble(t, CultureInfo.InvariantCulture)).ToArray(); 
             var rColour = new double[14];
             var gColour = new double[14];
             var bColour= new double[14];
             var lStar = new double[14];
             int index = 0;
             // This works like the raw parse, but each target array has 14 slots instead of 15.
-            for (int i = 0; i < tmp2.Length; )
+            for (int i = 0; i < values.Length; )
             {
-                rColour[index] = tmp2[i++];
-                gColour[index] = tmp2[i++];
-                bColour[index] = tmp2[i++];
-                lStar[index++] = tmp2[i++];
+                rColour[index] = values[i++];
+                gColour[index] = values[i++];
+                bColour[index] = values[i++];
+                lStar[index++] = values[i++];
             }
             Result.TextureCameraData[CameraGeometry.A15].ViupCorrected = rColour;
             Result.TextureCameraData[CameraGeometry.A45].ViupCorrected = gColour;
@@ -190,20 +190,20 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
         /// </summary>
         private void ParseGeometry(string commandResult, CameraGeometry geometry)
         {
-            var tmp = commandResult.Split('\t');
-            var tmp2 = new string[4];
-            var tmp3 = new string[1024];
+            var items = commandResult.Split('\t');
+            var header = new string[4];
+            var bins = new string[1024];
             // Array.Copy throws if the reply is shorter than 1028 fields.
-            Array.Copy(tmp, 0, tmp2, 0, 4);
-            Array.Copy(tmp, 4, tmp3, 0, 1024);
-            var minHistogram = Convert.ToInt32(tmp2[0]);
-            var maxHistogram = Convert.ToInt32(tmp2[1]);
+            Array.Copy(items, 0, header, 0, 4);
+            Array.Copy(items, 4, bins, 0, 1024);
+            var minHistogram = Convert.ToInt32(header[0]);
+            var maxHistogram = Convert.ToInt32(header[1]);
             // Add throws on a duplicate key, so each geometry may be parsed only once per Result.
             Result.TextureCameraData.Add(geometry, new TextureCameraData
                                                         {
-                                                            DarkValue = Convert.ToDouble(tmp2[2], CultureInfo.InvariantCulture),
-                                                            CameraExposure = Convert.ToInt32(tmp2[3]),
-                                                            Histogram = tmp3.Select(t => Convert.ToDouble(t, CultureInfo.InvariantCulture)).ToArray(),
+                                                            DarkValue = Convert.ToDouble(header[2], CultureInfo.InvariantCulture),
+                                                            CameraExposure = Convert.ToInt32(header[3]),
+                                                            Histogram = bins.Select(t => Convert.ToDouble(t, CultureInfo.InvariantCulture)).ToArray(),
                                                             HistogramMin = minHistogram,
                                                             HistogramMax = maxHistogram
                                                         });

@@ -37,7 +37,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
         public override void Execute()
         {
             var hndl = default(int);
-            var timeTickSpan = DateTime.Now.Ticks;
+            var startTicks = DateTime.Now.Ticks;
 
             try
             {
@@ -78,7 +78,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             finally
             {
                 this.Close(hndl);
-                Trace.WriteLine(string.Format("Command execution took: {0} seconds", new TimeSpan(DateTime.Now.Ticks - timeTickSpan).TotalSeconds));
+                Trace.WriteLine(string.Format("Command execution took: {0} seconds", new TimeSpan(DateTime.Now.Ticks - startTicks).TotalSeconds));
             }
         }
 

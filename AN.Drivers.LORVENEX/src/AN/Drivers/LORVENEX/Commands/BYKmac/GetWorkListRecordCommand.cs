@@ -159,7 +159,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
             // stays null when it is missing.
             if (NativeWrapper.Check(items, currentPos, "Temperature C"))
             {
-                workListRecord.SurfaceTemperature = (double?)NativeWrapper.ItemToDouble(items, currentPos + 1);
+                workListRecord.SurfaceTemperature = NativeWrapper.ItemToDouble(items, currentPos + 1);
             }
 
             // The sparkle block is searched for by its label, and a position greater than 0 is
@@ -171,7 +171,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
 
                 if (NativeWrapper.GetDoubleValue(items, "Sparkle_Grade 15", currentPos, out sparkleValue))
                 {
-                    workListRecord.SparklingGrade15 = (double?)sparkleValue;
+                    workListRecord.SparklingGrade15 = sparkleValue;
                     // currentPos only moves forward when a pair is read, so a missing label leaves
                     // the next lookup at the same position.
                     currentPos += 2;
@@ -179,68 +179,68 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
 
                 if (NativeWrapper.GetDoubleValue(items, "Sparkle_Grade 45", currentPos, out sparkleValue))
                 {
-                    workListRecord.SparklingGrade45 = (double?)sparkleValue;
+                    workListRecord.SparklingGrade45 = sparkleValue;
                     currentPos += 2;
                 }
 
                 if (NativeWrapper.GetDoubleValue(items, "Sparkle_Grade 75", currentPos, out sparkleValue))
                 {
-                    workListRecord.SparklingGrade75 = (double?)sparkleValue;
+                    workListRecord.SparklingGrade75 = sparkleValue;
                     currentPos += 2;
                 }
 
                 if (NativeWrapper.GetDoubleValue(items, "Sparkle_area 15", currentPos, out sparkleValue))
                 {
-                    workListRecord.SparklingArea15 = (double?)sparkleValue;
+                    workListRecord.SparklingArea15 = sparkleValue;
                     currentPos += 2;
                 }
 
                 if (NativeWrapper.GetDoubleValue(items, "Sparkle_area 45", currentPos, out sparkleValue))
                 {
-                    workListRecord.SparklingArea45 = (double?)sparkleValue;
+                    workListRecord.SparklingArea45 = sparkleValue;
                     currentPos += 2;
                 }
 
                 if (NativeWrapper.GetDoubleValue(items, "Sparkle_area 75", currentPos, out sparkleValue))
                 {
-                    workListRecord.SparklingArea75 = (double?)sparkleValue;
+                    workListRecord.SparklingArea75 = sparkleValue;
                     currentPos += 2;
                 }
 
                 if (NativeWrapper.GetDoubleValue(items, "Sparkle_int 15", currentPos, out sparkleValue))
                 {
-                    workListRecord.SparklingIntensity15 = (double?)sparkleValue;
+                    workListRecord.SparklingIntensity15 = sparkleValue;
                     currentPos += 2;
                 }
 
                 if (NativeWrapper.GetDoubleValue(items, "Sparkle_int 45", currentPos, out sparkleValue))
                 {
-                    workListRecord.SparklingIntensity45 = (double?)sparkleValue;
+                    workListRecord.SparklingIntensity45 = sparkleValue;
                     currentPos += 2;
                 }
 
                 if (NativeWrapper.GetDoubleValue(items, "Sparkle_int 75", currentPos, out sparkleValue))
                 {
-                    workListRecord.SparklingIntensity75 = (double?)sparkleValue;
+                    workListRecord.SparklingIntensity75 = sparkleValue;
                     currentPos += 2;
                 }
 
                 if (NativeWrapper.GetDoubleValue(items, "Graininess diffuse", currentPos, out sparkleValue))
                 {
-                    workListRecord.Graininess = (double?)sparkleValue;
+                    workListRecord.Graininess = sparkleValue;
                     currentPos += 2;
                 }
 
                 if (NativeWrapper.GetDoubleValue(items, "Fluoro", currentPos, out sparkleValue))
                 {
-                    workListRecord.Fluoro = (double?)sparkleValue;
+                    workListRecord.Fluoro = sparkleValue;
                     currentPos += 2;
                 }
 
                 if (NativeWrapper.GetDoubleValue(items, "Int Emission", currentPos, out sparkleValue))
                 {
                     // This is the last pair, so currentPos does not move.
-                    workListRecord.IntEmission = (double?)sparkleValue;
+                    workListRecord.IntEmission = sparkleValue;
                 }
             }
 

@@ -72,7 +72,7 @@ namespace AN.Drivers.LORVENEX.Commands.BYKmac
 
                 NativeWrapper.ExecuteSimpleFmtCommand(instrumentHandle, cmd);
 
-                // read last QCAL actions
+                // write the same date as the camera QCAL approval date
                 cmd[0] = 0x9C;
                 cmd[1] = 0x00;
                 NativeWrapper.ExecuteSimpleFmtCommand(instrumentHandle, cmd);

@@ -102,7 +102,7 @@ namespace AN.Drivers.LORVENEX.Commands.Common
                 // The text is parsed as a byte and any nonzero value counts as true: "1" gives
                 // true, "0" gives false. Text such as "true" or a value above 255 throws and is
                 // wrapped below.
-                Result = Convert.ToBoolean((byte)Convert.ToByte(commandResult));
+                Result = Convert.ToBoolean(Convert.ToByte(commandResult));
             }
             catch (Exception ex)
             {

@@ -49,8 +49,7 @@ namespace AN.Drivers.LORVENEX.Commands.Common
         /// </summary>
         protected override byte[] GetCommandObject()
         {
-            // Convert.ToByte on these constants yields the same two bytes as plain literals.
-            return new byte[] { Convert.ToByte(17), Convert.ToByte(0) };
+            return new byte[] { 17, 0 };
         }
 
         /// <summary>

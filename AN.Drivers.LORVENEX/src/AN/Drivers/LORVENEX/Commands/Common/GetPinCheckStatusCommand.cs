@@ -95,7 +95,7 @@ namespace AN.Drivers.LORVENEX.Commands.Common
             {
                 // Only numbers from 0 to 255 parse; 0 means the pins have errors and any other
                 // value means the check passed.
-                Result = Convert.ToBoolean((byte)Convert.ToByte(commandResult));
+                Result = Convert.ToBoolean(Convert.ToByte(commandResult));
             }
             catch (Exception ex)
             {

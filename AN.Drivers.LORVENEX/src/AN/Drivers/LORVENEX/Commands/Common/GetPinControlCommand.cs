@@ -42,7 +42,7 @@ namespace AN.Drivers.LORVENEX.Commands.Common
         {
             // Any nonzero byte value counts as enabled. Parse errors are not wrapped here, so a
             // non-numeric reply or a value above 255 propagates as the raw conversion exception.
-            Result = Convert.ToBoolean((byte)Convert.ToByte(commandResult));
+            Result = Convert.ToBoolean(Convert.ToByte(commandResult));
         }
 
         /// <summary>
