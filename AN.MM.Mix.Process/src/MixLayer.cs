@@ -31,13 +31,13 @@ namespace AN.MM.Mix.Process
         /// </summary>
         public void RecalculateActualAmount()
         {
+            double kilograms = 0;
             double liters = 0;
-            double gallons = 0;
 
             foreach (var comp in Components)
             {
-                liters += comp.Poured / 1000;
-                gallons += comp.Poured / 1000 / comp.Density;
+                kilograms += comp.Poured / 1000;
+                liters += comp.Poured / 1000 / comp.Density;
             }
             // Unknown unit values fall through to the default branch, which keeps the raw volume
             // figure.
@@ -45,30 +45,30 @@ namespace AN.MM.Mix.Process
             {
                 case AN.MM.Mix.Process.UnitOfMeasure.Ounce:
                     // For example, a volume of 0.0295735296 comes out as 1 in this case.
-                    PouredAmount = gallons / 0.0295735296;
+                    PouredAmount = liters / 0.0295735296;
                     break;
                 case AN.MM.Mix.Process.UnitOfMeasure.Kilogram:
                     // In this case the mass sum is used unchanged; the Gram case scales the same
                     // sum by 1000.
-                    PouredAmount = liters;
+                    PouredAmount = kilograms;
                     break;
                 case AN.MM.Mix.Process.UnitOfMeasure.Gram:
-                    PouredAmount = liters * 1000;
+                    PouredAmount = kilograms * 1000;
                     break;
                 case AN.MM.Mix.Process.UnitOfMeasure.Gallon:
-                    PouredAmount = gallons / 3.78541178;
+                    PouredAmount = liters / 3.78541178;
                     break;
                 case AN.MM.Mix.Process.UnitOfMeasure.Pint:
-                    PouredAmount = gallons / 0.473176473;
+                    PouredAmount = liters / 0.473176473;
                     break;
                 case AN.MM.Mix.Process.UnitOfMeasure.Quart:
-                    PouredAmount = gallons / 0.946352946;
+                    PouredAmount = liters / 0.946352946;
                     break;
                 case AN.MM.Mix.Process.UnitOfMeasure.Milliliter:
-                    PouredAmount = gallons * 1000;
+                    PouredAmount = liters * 1000;
                     break;
                 default:
-                    PouredAmount = gallons;
+                    PouredAmount = liters;
                     break;
             }
         }

@@ -67,7 +67,7 @@ namespace AN.MM.Mix.Process
 		public MixStatus GetMixStatus()
 		{
 			var comp = CurrentLayer.GetSelectedMixComponent();
-			var poured = new MixStatus
+			var status = new MixStatus
 			{
 				PourStatus = CheckPoureStatus(comp),
 				Percentage = (int)Math.Round((comp.Poured / comp.DesiredAmount) * 100),
@@ -75,20 +75,20 @@ namespace AN.MM.Mix.Process
 				State = CurrentLayer.State
 			};
 
-			if(CurrentLayer.SelectedComponentIndex < (CurrentLayer.Components.Count - 1) && poured.State != MixLayerState.Paused)
+			if(CurrentLayer.SelectedComponentIndex < (CurrentLayer.Components.Count - 1) && status.State != MixLayerState.Paused)
             {
-				poured.MixActions.Add(MixActions.Next);
+				status.MixActions.Add(MixActions.Next);
 			}
 
-			if (CurrentLayer.SelectedComponentIndex == (CurrentLayer.Components.Count - 1) && poured.State != MixLayerState.Paused)
+			if (CurrentLayer.SelectedComponentIndex == (CurrentLayer.Components.Count - 1) && status.State != MixLayerState.Paused)
             {
-				poured.MixActions.Add(MixActions.Finish);
+				status.MixActions.Add(MixActions.Finish);
 			}
 
 			// Skip is offered only for an under-pour that is not on the last component.
-			if (CurrentLayer.SelectedComponentIndex < (CurrentLayer.Components.Count - 1) && poured.PourStatus == PourStatus.UnderPour && poured.State != MixLayerState.Paused)
+			if (CurrentLayer.SelectedComponentIndex < (CurrentLayer.Components.Count - 1) && status.PourStatus == PourStatus.UnderPour && status.State != MixLayerState.Paused)
             {
-				poured.MixActions.Add(MixActions.Skip);
+				status.MixActions.Add(MixActions.Skip);
             }
 
 			if(comp.Poured > 0)
@@ -98,15 +98,15 @@ namespace AN.MM.Mix.Process
 
 				// Recalculate is offered for any over-pour. It is offered for an under-pour only
 				// on the first component, before anything else has been poured.
-				if (poured.PourStatus == PourStatus.OverPour || 
-					(poured.PourStatus == PourStatus.UnderPour && poured.State != MixLayerState.Paused && CurrentLayer.SelectedComponentIndex == 0 && !otherComponentIsPoured))
-						poured.MixActions.Add(MixActions.Recalculate);
+				if (status.PourStatus == PourStatus.OverPour || 
+					(status.PourStatus == PourStatus.UnderPour && status.State != MixLayerState.Paused && CurrentLayer.SelectedComponentIndex == 0 && !otherComponentIsPoured))
+						status.MixActions.Add(MixActions.Recalculate);
 			}
 
-			poured.MixActions.Add(poured.State == MixLayerState.Paused ? MixActions.Resume : MixActions.Pause);
-			poured.MixActions.Add(MixActions.Cancel);
+			status.MixActions.Add(status.State == MixLayerState.Paused ? MixActions.Resume : MixActions.Pause);
+			status.MixActions.Add(MixActions.Cancel);
 
-			return poured;
+			return status;
 		}
 
 		/// <summary>
@@ -241,14 +241,14 @@ namespace AN.MM.Mix.Process
 		{
 			if(CurrentLayer.State != MixLayerState.Paused)
             {
-				var liters = 0.0;
+				var cumulativePoured = 0.0;
 				MixComponent comp;
 
                 // Writes a running total into CumulativePoured, in component list order.
                 foreach (var component in CurrentLayer.Components)
                 {
-					liters += component.Poured;
-					component.CumulativePoured = liters;
+					cumulativePoured += component.Poured;
+					component.CumulativePoured = cumulativePoured;
                 }
 
                 comp = CurrentLayer.GetSelectedMixComponent();

@@ -65,12 +65,12 @@ namespace AN.Drivers.Variable
         protected override ISetupInformation GetConnectedInstrumentInfo(string[] scanResult, IVariablePortSettings portSettings)
         {
             // cast to appropriate data objects
-            Commands.CommandData.GetDeviceInfoCommandData getDeviceInfo;
+            Commands.CommandData.GetDeviceInfoCommandData deviceInfo;
             // Answers that cannot be deserialized yield null, which the caller treats as no
             // instrument.
             try
             {
-                getDeviceInfo = Commands.CommandData.GetDeviceInfoCommandData.DeserializeFromJson(scanResult);
+                deviceInfo = Commands.CommandData.GetDeviceInfoCommandData.DeserializeFromJson(scanResult);
             }
             catch { return null; }
 
@@ -78,25 +78,25 @@ namespace AN.Drivers.Variable
             {
                 DeviceModel = DeviceModel,
                 Manufacturer = Manufacturer,
-                FirmwareVersion = Utils.FirmwareStringFromMainSub(getDeviceInfo.FirmwareMain, getDeviceInfo.FirmwareSub),
-                SerialNumber = getDeviceInfo.SerialNumber,
+                FirmwareVersion = Utils.FirmwareStringFromMainSub(deviceInfo.FirmwareMain, deviceInfo.FirmwareSub),
+                SerialNumber = deviceInfo.SerialNumber,
                 PortSettings = portSettings,
-                DeviceFullModelName = getDeviceInfo.ModelName,
-                ModelNumber = getDeviceInfo.ModelNumber,
+                DeviceFullModelName = deviceInfo.ModelName,
+                ModelNumber = deviceInfo.ModelNumber,
                 IsFirmwareSupported = Utils.IsFirmwareSupported(SupportedFirmwareMin, SupportedFirmwareMax,
-                    getDeviceInfo.FirmwareMain)
+                    deviceInfo.FirmwareMain)
             };
 
             // Unsupported firmware is still returned and connected; it only produces a warning.
             if (!returnValue.IsFirmwareSupported)
             {
                 System.Diagnostics.Trace.TraceWarning(
-                    "AMX Driver does not support Firmware " + getDeviceInfo.FirmwareMain + ". Firmware may not be fully compatible!");
+                    "AMX Driver does not support Firmware " + deviceInfo.FirmwareMain + ". Firmware may not be fully compatible!");
             }
 
             // LastStatus is replaced on every successful scan, so it reflects the most recently
             // read device.
-            LastStatus = AMXInstrumentStatus.CreateFromDeviceInfo(returnValue, getDeviceInfo);
+            LastStatus = AMXInstrumentStatus.CreateFromDeviceInfo(returnValue, deviceInfo);
 
             return returnValue;
         }

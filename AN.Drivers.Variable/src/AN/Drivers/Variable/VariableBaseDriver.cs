@@ -92,19 +92,14 @@ namespace AN.Drivers.Variable
             // ScanDevices returns a list, so the scan has already run here. Only the model filter
             // is deferred: it runs each time the result is enumerated, after auto-detection has
             // been set.
-            var dri = ScanDevices(rescan, portNameFilter).Where(c => CompareDeviceModel(c.InstrumentSetupInformation.DeviceModel));
+            var instruments = ScanDevices(rescan, portNameFilter).Where(c => CompareDeviceModel(c.InstrumentSetupInformation.DeviceModel));
             EnableInstrumentAutoDetection = enableAutoDetection;
-            return dri;
+            return instruments;
         }
 
         public IVariableConnection GetInstrument(ushort portNumber, bool rescan = false)
         {
-            var device = ScanDevices(portNumber, rescan);
-            if (device != null)
-            {
-                return device;
-            }
-            return null;
+            return ScanDevices(portNumber, rescan);
         }
 
         /// <summary>
@@ -255,7 +250,7 @@ namespace AN.Drivers.Variable
             try
             {
                 SerialJsonDeviceDriver.Instance.Open(connectionPortSettings);
-                var realInstrumentResponse = true;
+                var noValidReply = true;
                 // we need two attempts to get a realistic result, ZTC probably has some delay on first scan after power is turned on
                 for (var i = 0; i < 2; i++)
                 {
@@ -268,18 +263,18 @@ namespace AN.Drivers.Variable
                     if (devInfo.CurrentTime.Year < 2000)
                     {
                         Trace.TraceInformation($"Current date on device is {devInfo.CurrentTime:yyyy-MM-dd} so setting time on device.");
-                        SerialJsonDeviceDriver.Instance.ExecuteCommand(SetTimeCommandData as SetTimeCommandData, true, false);
+                        SerialJsonDeviceDriver.Instance.ExecuteCommand(SetTimeCommandData, true, false);
                         continue;
                     }
 
-                    realInstrumentResponse = false;
+                    noValidReply = false;
                     break;
                 }
-                // realInstrumentResponse stays true only if both replies reported a year before
+                // noValidReply stays true only if both replies reported a year before
                 // 2000. In that case null is returned and no connection is made for the port. A
                 // reply from 2000 on ends the loop and is turned into setup information by
                 // GetConnectedInstrumentInfo.
-                return realInstrumentResponse ? null : GetConnectedInstrumentInfo(response, connectionPortSettings);
+                return noValidReply ? null : GetConnectedInstrumentInfo(response, connectionPortSettings);
             }
             catch (CommunicationException)
             {
@@ -1103,15 +1098,14 @@ namespace AN.Drivers.Variable
 
         private IWorklist CreateWorklistFromCommandData(WorklistGetCommandData instrumentCommandData)
         {
-            var instWorklist = instrumentCommandData;
             var worklist = new Worklist(LastStatus.SerialNumber);
             // Null data or no items gives an empty worklist rather than null.
-            if (instWorklist == null || instWorklist.Items.IsNullOrEmpty())
+            if (instrumentCommandData == null || instrumentCommandData.Items.IsNullOrEmpty())
             {
                 return worklist;
             }
 
-            foreach (var instrumentWorklistItem in instWorklist.Items)
+            foreach (var instrumentWorklistItem in instrumentCommandData.Items)
             {
                 var worklistRecord = WorklistItemConverter.ConvertToWorklistRecord(instrumentWorklistItem);
                 worklist.Add(worklistRecord);

@@ -59,14 +59,14 @@ namespace AN.Drivers.Variable.Commands
                     // progress lines for the same command.
                     var result = firstRun ? SerialJsonDeviceDriver.Instance.ExecuteCommand(data, true, HasMultilineResponse) : SerialJsonDeviceDriver.Instance.Read(DriverCommand.ToString(), HasMultilineResponse);
                     firstRun = false;
-                    string lastresp = _lastResponse;
+                    string previousResponse = _lastResponse;
                     // A calibration threshold failure returns false rather than throwing, so
                     // callers see it as an ordinary failed calibration.
                     if (!HandleResult(result))
                     {
                         return false;
                     }
-                    if (lastresp == _lastResponse)
+                    if (previousResponse == _lastResponse)
                     {
                         stuck++;
                     }

@@ -62,12 +62,12 @@ namespace AN.Drivers.Variable.Commands
                     // the same command.
                     var result = firstRun ? SerialJsonDeviceDriver.Instance.ExecuteCommand(data, true, HasMultilineResponse) : SerialJsonDeviceDriver.Instance.Read(DriverCommand.ToString(), HasMultilineResponse);
                     firstRun = false;
-                    string lastresp = _lastResponse;
+                    string previousResponse = _lastResponse;
                     // Device errors throw from here and bypass the wrapping in the catch block.
                     HandleResult(result);
                     // Five unchanged responses in a row end polling even if the last stage never
                     // arrives.
-                    if (lastresp == _lastResponse)
+                    if (previousResponse == _lastResponse)
                     {
                         stuck++;
                     }

@@ -65,7 +65,7 @@ namespace AN.Drivers.Variable.Commands
         /// </summary>
         protected override bool SetResult(string[] jsonResponse)
         {
-            var sett = BaseCommandData.DeserializeOneLine<SettingsCommandData>(jsonResponse);
+            var settings = BaseCommandData.DeserializeOneLine<SettingsCommandData>(jsonResponse);
             if (_wliKey1 != null || _wliKey2 != null || _userCalibrationLimit != null || _userVerificationLimit != null
                 || _silentMode != null || _forceNoStrictMode != null || _scanOnContact != null)
             {
@@ -73,31 +73,31 @@ namespace AN.Drivers.Variable.Commands
             }
             if (_wliKey1 != null)
             {
-                Result = Result && string.Equals(_wliKey1, sett.WorklistItemKey1);
+                Result = Result && string.Equals(_wliKey1, settings.WorklistItemKey1);
             }
             if (_wliKey2 != null)
             {
-                Result = Result && string.Equals(_wliKey2, sett.WorklistItemKey2);
+                Result = Result && string.Equals(_wliKey2, settings.WorklistItemKey2);
             }
             if (_userCalibrationLimit != null)
             {
-                Result = Result && _userCalibrationLimit == sett.UserCalibrationLimit;
+                Result = Result && _userCalibrationLimit == settings.UserCalibrationLimit;
             }
             if (_userVerificationLimit != null)
             {
-                Result = Result && _userVerificationLimit == sett.UserVerificationLimit;
+                Result = Result && _userVerificationLimit == settings.UserVerificationLimit;
             }
             if (_silentMode != null)
             {
-                Result = Result && _silentMode == sett.SilentMode;
+                Result = Result && _silentMode == settings.SilentMode;
             }
             if (_forceNoStrictMode != null)
             {
-                Result = Result && _forceNoStrictMode == sett.ForceNoStrictMode;
+                Result = Result && _forceNoStrictMode == settings.ForceNoStrictMode;
             }
             if (_scanOnContact != null)
             {
-                Result = Result && _scanOnContact == sett.ScanOnContact;
+                Result = Result && _scanOnContact == settings.ScanOnContact;
             }
             return Result;
         }

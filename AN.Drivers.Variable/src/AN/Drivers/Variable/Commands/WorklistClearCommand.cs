@@ -29,8 +29,8 @@ namespace AN.Drivers.Variable.Commands
         protected override bool SetResult(string[] jsonResponse)
         {
             // Throws if the reply has more than one line.
-            var getCommand = BaseCommandData.DeserializeOneLine<WorklistGetCommandData>(jsonResponse);
-            Result = getCommand.Count == 0;
+            var worklist = BaseCommandData.DeserializeOneLine<WorklistGetCommandData>(jsonResponse);
+            Result = worklist.Count == 0;
             return Result;
         }
     }

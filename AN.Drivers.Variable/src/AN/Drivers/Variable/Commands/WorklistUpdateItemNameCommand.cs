@@ -45,8 +45,7 @@ namespace AN.Drivers.Variable.Commands
                 Trace.TraceError($"Update worklist item name encountered an error: {err.Code} - {err.Message}");
                 throw new DeviceErrorException(err);
             }
-            var res = BaseCommandData.DeserializeOneLine<WorklistGetItemResultCommandData>(jsonResponse);
-            Result = res;
+            Result = BaseCommandData.DeserializeOneLine<WorklistGetItemResultCommandData>(jsonResponse);
             // The name is compared ordinally with ==, so a difference in case counts as failure.
             return Result.Id == _id && Result.Name == _newName;
         }

@@ -46,8 +46,7 @@ namespace AN.Drivers.Variable.Commands
                 Trace.TraceError($"Update worklist item order encountered an error: {err.Code} - {err.Message}");
                 throw new DeviceErrorException(err);
             }
-            var res = BaseCommandData.DeserializeOneLine<WorklistGetItemResultCommandData>(jsonResponse);
-            Result = res;
+            Result = BaseCommandData.DeserializeOneLine<WorklistGetItemResultCommandData>(jsonResponse);
             return Result.Id == _id && Result.Order == _newOrder;
         }
     }

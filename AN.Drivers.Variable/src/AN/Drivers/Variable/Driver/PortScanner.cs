@@ -99,32 +99,32 @@ namespace AN.Drivers.Variable.Driver
             lock (_portScanner)
             {
                 // The closing ')' keeps COM1 from matching "(COM10)".
-                var port = $"SELECT * FROM Win32_PNPEntity WHERE Name Like '%(COM{portNumber})'";
+                var query = $"SELECT * FROM Win32_PNPEntity WHERE Name Like '%(COM{portNumber})'";
                 SerialPortInfo serialPortInfo = null;
                 try
                 {
-                    serialPortInfo = (from ManagementBaseObject scanQuery in ScanQuery(new SelectQuery(port))
+                    serialPortInfo = (from ManagementBaseObject device in ScanQuery(new SelectQuery(query))
                                       let info = new SerialPortInfo
                                       {
-                                          DeviceId = scanQuery["DeviceID"] as string,
-                                          Name = scanQuery["Name"] as string,
-                                          Manufacturer = scanQuery["Manufacturer"] as string,
-                                          Description = scanQuery["Description"] as string,
-                                          Status = scanQuery["Status"] as string,
-                                          ConfigManagerCode = Enum.GetName(typeof(ConfigManagerErrorCode), scanQuery["ConfigManagerErrorCode"])
+                                          DeviceId = device["DeviceID"] as string,
+                                          Name = device["Name"] as string,
+                                          Manufacturer = device["Manufacturer"] as string,
+                                          Description = device["Description"] as string,
+                                          Status = device["Status"] as string,
+                                          ConfigManagerCode = Enum.GetName(typeof(ConfigManagerErrorCode), device["ConfigManagerErrorCode"])
                                       }
                                       select info).FirstOrDefault(p => p.PortNumber == portNumber);
                 }
                 catch (Exception e)
                 {
-                    Trace.TraceError("Failed to run " + port + ": " + e.Message, e.StackTrace);
-                    foreach (var scanQuery in SerialPort.GetPortNames())
+                    Trace.TraceError("Failed to run " + query + ": " + e.Message, e.StackTrace);
+                    foreach (var portName in SerialPort.GetPortNames())
                     {
-                        if (scanQuery.Equals($"COM{portNumber}", StringComparison.InvariantCultureIgnoreCase))
+                        if (portName.Equals($"COM{portNumber}", StringComparison.InvariantCultureIgnoreCase))
                         {
                             serialPortInfo = new SerialPortInfo
                             {
-                                Name = $"SerialPort({scanQuery})",
+                                Name = $"SerialPort({portName})",
                                 Status = "OK"
                             };
                             break;

@@ -93,11 +93,11 @@ namespace AN.Drivers.Variable.Info.Internal
                 inst.Histograms[i] = hist;
             }
             // Six spectra of 31 floats each: 6 × 31 × 4 = 744 bytes.
-            inst.Spectra = new float[6][];
-            for (var i = 0; i < 6; i++)
+            inst.Spectra = new float[VMInfo.SPECTRAL_ANGLE_COUNT][];
+            for (var i = 0; i < VMInfo.SPECTRAL_ANGLE_COUNT; i++)
             {
-                inst.Spectra[i] = new float[30 + 1];
-                for (var j = 0; j < (30 + 1); j++)
+                inst.Spectra[i] = new float[VMInfo.SPECTRAL_PTS_CNT];
+                for (var j = 0; j < VMInfo.SPECTRAL_PTS_CNT; j++)
                 {
                     inst.Spectra[i][j] = bin.ReadSingle();
                 }
@@ -133,7 +133,7 @@ namespace AN.Drivers.Variable.Info.Internal
             inst.ContactFault = bin.ReadByte();
             inst.MotionFault = bin.ReadByte();
 
-            // Fixed record size is 4 + 3072 + 744 + 76 + 4 + 4 = 3904 bytes; trailing bytes are
+            // Fixed record size is 4 + 3072 + 744 + 72 + 4 + 4 = 3900 bytes; trailing bytes are
             // ignored.
             return inst;
         }

@@ -61,14 +61,14 @@ namespace AN.Drivers.Variable.Info.Internal
                 HasSpectra = bin.ReadByte(),
                 FwMajor = bin.ReadByte(),
                 FwMinor = bin.ReadByte(),
-                Spectra = new float[6][]
+                Spectra = new float[VMInfo.SPECTRAL_ANGLE_COUNT][]
             };
 
             // Spectra are stored set by set, each with 31 consecutive floats.
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < VMInfo.SPECTRAL_ANGLE_COUNT; i++)
             {
-                x.Spectra[i] = new float[31];
-                for (int j = 0; j < 31; j++)
+                x.Spectra[i] = new float[VMInfo.SPECTRAL_PTS_CNT];
+                for (int j = 0; j < VMInfo.SPECTRAL_PTS_CNT; j++)
                 {
                     x.Spectra[i][j] = bin.ReadSingle();
                 }

@@ -50,11 +50,11 @@ namespace AN.Drivers.Variable.Info.Internal
             
             // From here on the order matches the compact layout, beginning with 6 x 31 floats of 4
             // bytes, so 744 bytes.
-            x.Spectra = new float[6][];
-            for (int i = 0; i < 6; i++)
+            x.Spectra = new float[VMInfo.SPECTRAL_ANGLE_COUNT][];
+            for (int i = 0; i < VMInfo.SPECTRAL_ANGLE_COUNT; i++)
             {
-                x.Spectra[i] = new float[31];
-                for (int j = 0; j < 31; j++)
+                x.Spectra[i] = new float[VMInfo.SPECTRAL_PTS_CNT];
+                for (int j = 0; j < VMInfo.SPECTRAL_PTS_CNT; j++)
                 {
                     x.Spectra[i][j] = bin.ReadSingle();
                 }
