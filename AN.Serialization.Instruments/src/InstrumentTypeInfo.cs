@@ -133,11 +133,11 @@ namespace AN.Serialization.Instruments
                 default:
                     if (SpecificInfo != null && SpecificInfo.Any())
                     {
-                        foreach (var value in SpecificInfo)
+                        foreach (var info in SpecificInfo)
                         {
-                            if (value.Key.Equals(key, StringComparison.OrdinalIgnoreCase))
+                            if (info.Key.Equals(key, StringComparison.OrdinalIgnoreCase))
                             {
-                                return value.Value;
+                                return info.Value;
                             }
                         }
                     }

@@ -30,7 +30,7 @@ namespace AN.Serialization.Instruments
         }
 
         /// <summary>
-        /// Setting false always writes Physical, so any other origin value is replaced.
+        /// Setting false always writes Measured, so any other origin value is replaced.
         /// </summary>
         public static void Predicted(this MeasurementBase measurementBase, bool predicted)
         {
@@ -486,7 +486,7 @@ namespace AN.Serialization.Instruments
                 case InstrumentType.Any:
                     throw new NotSupportedException("No thresholds for instrument type Any.");
                 case InstrumentType.Macbeth:
-                    // Smaller thresholds at larger angles: 1.2 at 25, 0.8 at 45, 0.4 at 110.
+                    // Smaller thresholds at larger angles: 1.2 at -25, 0.8 at -45, 0.4 at 110.
                     return new Dictionary<int, double> {{-25, 1.2}, {-45, 0.8}, {110, 0.4}};
                 case InstrumentType.BykMac:
                     return new Dictionary<int, double>

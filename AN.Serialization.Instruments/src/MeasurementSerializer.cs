@@ -258,191 +258,161 @@ namespace AN.Serialization.Instruments
                     idInBase = $"{underlyingSystemType}";
                     if (idInBase == typeof(AM6iMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<AM6iMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<AM6iMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(BYKmaciMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<BYKmaciMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<BYKmaciMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(AMVisionMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<AMVisionMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<AMVisionMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(AutomatchicVision2Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<AutomatchicVision2Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<AutomatchicVision2Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(AM3Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<AM3Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<AM3Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(MicroTriGloss).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<MicroTriGloss>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<MicroTriGloss>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(MicroGlossManualEntry).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<MicroGlossManualEntry>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<MicroGlossManualEntry>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(DF110Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<DF110Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<DF110Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(SelveRa500Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<SelveRa500Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<SelveRa500Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(SF600Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<SF600Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<SF600Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(SelveRa800Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<SelveRa800Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<SelveRa800Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(SelveRa800WetMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<SelveRa800WetMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<SelveRa800WetMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(SelveRa1000Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<SelveRa1000Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<SelveRa1000Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(LabScanXEMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<LabScanXEMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<LabScanXEMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(Ci7800Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<Ci7800Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<Ci7800Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(TeleFlash445Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<TeleFlash445Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<TeleFlash445Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(ERX145Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<ERX145Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<ERX145Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(MacBethMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<MacBethMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<MacBethMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(MuseMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<MuseMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<MuseMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(IQ).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<IQ>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<IQ>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(GenericMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<GenericMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<GenericMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(GenericPaintMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<GenericPaintMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<GenericPaintMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(Spectro2Guide45Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<Spectro2Guide45Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<Spectro2Guide45Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(Spectro2GuideD8Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<Spectro2GuideD8Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<Spectro2GuideD8Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(Color2ViewMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<Color2ViewMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<Color2ViewMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(Spectro2ProfilerMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<Spectro2ProfilerMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<Spectro2ProfilerMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(NixPro2Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<NixPro2Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<NixPro2Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(AmxMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<AmxMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<AmxMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(RmsdMeasurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<RmsdMeasurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<RmsdMeasurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(Lambda950Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<Lambda950Measurement>(serializedMeasurementData);
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<Lambda950Measurement>(serializedMeasurementData);
                     }
 
                     if (idInBase == typeof(Spectro1Measurement).Name)
                     {
-                        var aObj = Newtonsoft.Json.JsonConvert.DeserializeObject<Spectro1Measurement>(serializedMeasurementData);
-                        // If the underlying type name is present but matches nothing, the code
-                        // goes on to the instrument code instead of returning null.
-                        return aObj;
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<Spectro1Measurement>(serializedMeasurementData);
                     }
+
+                    // If the underlying type name is present but matches nothing, the code
+                    // goes on to the instrument code instead of returning null.
                 }
 
                 // The instrument code is the last resort. It is read from a nested "Instrument" or
@@ -470,7 +440,7 @@ namespace AN.Serialization.Instruments
                         // non-numeric value such as "abc" throws FormatException, and the catch
                         // below turns that into null. A numeric value that names no listed case
                         // falls to the default branch.
-                        switch ((InstrumentType)Convert.ToInt32($"{idInBase}"))
+                        switch ((InstrumentType)Convert.ToInt32(idInBase))
                         {
                             case InstrumentType.Macbeth:
                                 return Newtonsoft.Json.JsonConvert.DeserializeObject<MacBethMeasurement>(serializedMeasurementData);

@@ -55,9 +55,9 @@ namespace AN.Serialization.Instruments.BYK
             // an angle with its gloss value.
             Gloss = new List<GlossInfo>
                         {
-                            new GlossInfo(20, gloss20),
-                            new GlossInfo(60, gloss60),
-                            new GlossInfo(85, gloss85)
+                            new GlossInfo(GlossGeometryDefinitions.TriGlossGeo20, gloss20),
+                            new GlossInfo(GlossGeometryDefinitions.TriGlossGeo60, gloss60),
+                            new GlossInfo(GlossGeometryDefinitions.TriGlossGeo85, gloss85)
                         };
         }
 

@@ -27,10 +27,10 @@ namespace AN.Serialization.Instruments.HunterLab
         {
             get
             {
-                ApertureSetting percentSetting;
+                ApertureSetting aperture;
                 // A stored value that parses overwrites the cached field; otherwise the last
                 // cached value is returned.
-                if (Instrument.TryGet(GlobalConstants.Aperture, out percentSetting)) _apertureSetting = percentSetting;
+                if (Instrument.TryGet(GlobalConstants.Aperture, out aperture)) _apertureSetting = aperture;
                 return _apertureSetting;
             }
             set

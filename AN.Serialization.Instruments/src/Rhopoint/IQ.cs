@@ -29,9 +29,9 @@ namespace AN.Serialization.Instruments.Rhopoint
         {
             Gloss = new List<GlossInfo>
             {
-                new GlossInfo(20, gloss20),
-                new GlossInfo(60, gloss60),
-                new GlossInfo(85, gloss85)
+                new GlossInfo(GlossGeometryDefinitions.RhopointGeo20, gloss20),
+                new GlossInfo(GlossGeometryDefinitions.RhopointGeo60, gloss60),
+                new GlossInfo(GlossGeometryDefinitions.RhopointGeo85, gloss85)
             };
             Haze = haze;
             RIQ = reflectionImageQuality;

@@ -53,10 +53,10 @@ namespace AN.Serialization.Instruments.Selvera
             {
                 // Only the first untagged reading gets the current mode as its label; readings
                 // already tagged keep their labels.
-                var r1 = Reflections.FirstOrDefault(r => r.Tag == null);
-                if (r1 != null)
+                var reflection = Reflections.FirstOrDefault(r => r.Tag == null);
+                if (reflection != null)
                 {
-                    r1.Tag = String.Format("{0}", SpecularComponentSetting);
+                    reflection.Tag = String.Format("{0}", SpecularComponentSetting);
                 }
             }
 

@@ -84,35 +84,35 @@ namespace AN.Serialization.Instruments.Variable
 					return this._texture;
 
 				dynamic graininess = this.GetTextureValue("Graininess");
-				dynamic h15 = this.GetTextureValue("SparklingArea15");
-				dynamic h45 = this.GetTextureValue("SparklingArea45");
-				dynamic h75 = this.GetTextureValue("SparklingArea75");
+				dynamic area15 = this.GetTextureValue("SparklingArea15");
+				dynamic area45 = this.GetTextureValue("SparklingArea45");
+				dynamic area75 = this.GetTextureValue("SparklingArea75");
 
-				dynamic g15 = this.GetTextureValue("SparklingGrade15");
-				dynamic g45 = this.GetTextureValue("SparklingGrade45");
-				dynamic g75 = this.GetTextureValue("SparklingGrade75");
+				dynamic grade15 = this.GetTextureValue("SparklingGrade15");
+				dynamic grade45 = this.GetTextureValue("SparklingGrade45");
+				dynamic grade75 = this.GetTextureValue("SparklingGrade75");
 
-				dynamic r15 = this.GetTextureValue("SparklingIntensity15");
-				dynamic r45 = this.GetTextureValue("SparklingIntensity45");
-				dynamic r75 = this.GetTextureValue("SparklingIntensity75");
+				dynamic intensity15 = this.GetTextureValue("SparklingIntensity15");
+				dynamic intensity45 = this.GetTextureValue("SparklingIntensity45");
+				dynamic intensity75 = this.GetTextureValue("SparklingIntensity75");
 
 				// One value present is enough to build the object, and any missing values stay
 				// null inside it.
-				if (graininess != null || h15 != null || h45 != null || h75 != null || g15 != null || g45 != null || g75 != null ||
-						r15 != null || r45 != null || r75 != null)
+				if (graininess != null || area15 != null || area45 != null || area75 != null || grade15 != null || grade45 != null || grade75 != null ||
+						intensity15 != null || intensity45 != null || intensity75 != null)
 				{
 					this._texture = new OemTextureInfo()
 					{
 						Graininess = graininess,
-						SparklingArea15 = h15,
-						SparklingArea45 = h45,
-						SparklingArea75 = h75,
-						SparklingGrade15 = g15,
-						SparklingGrade45 = g45,
-						SparklingGrade75 = g75,
-						SparklingIntensity15 = r15,
-						SparklingIntensity45 = r45,
-						SparklingIntensity75 = r75
+						SparklingArea15 = area15,
+						SparklingArea45 = area45,
+						SparklingArea75 = area75,
+						SparklingGrade15 = grade15,
+						SparklingGrade45 = grade45,
+						SparklingGrade75 = grade75,
+						SparklingIntensity15 = intensity15,
+						SparklingIntensity45 = intensity45,
+						SparklingIntensity75 = intensity75
 					};
 				}
 
@@ -343,10 +343,10 @@ namespace AN.Serialization.Instruments.Variable
 		{
 			get
 			{
-				int? x = this.CatalogNumber;
+				int? catalogNumber = this.CatalogNumber;
 				// A null CatalogNumber compares false, so an unknown catalog number is never Lite.
 				// The range includes 200 and excludes 250: 249 is Lite and 250 is not.
-				return x >= _amxLiteCatalogNumberLower && x < _amxLiteCatalogNumberUpper;
+				return catalogNumber >= _amxLiteCatalogNumberLower && catalogNumber < _amxLiteCatalogNumberUpper;
 			}
 		}
 
