@@ -16,8 +16,7 @@ namespace AN.InstrumentManager.UI
             var container = new UnityContainer();
             container.RegisterType<IPrintService, PrintService>();
 
-            UnityDependencyResolver resolver = new UnityDependencyResolver(container);
-            return resolver;
+            return new UnityDependencyResolver(container);
         }
     }
 }

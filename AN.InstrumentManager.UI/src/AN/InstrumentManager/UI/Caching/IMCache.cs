@@ -118,8 +118,7 @@ namespace AN.InstrumentManager.UI.Caching
         public IEnumerable<KeyValuePair<string, object>> GetWorklist(CacheKeys provider)
         {
             // Get all device provides worklists
-            var keyPairs = _objectCache.Where(p => p.Key.Contains(provider.ToString()));
-            return keyPairs;
+            return _objectCache.Where(p => p.Key.Contains(provider.ToString()));
         }
 
         /// <summary>
@@ -135,8 +134,7 @@ namespace AN.InstrumentManager.UI.Caching
         {
             string key = GetKey(instrumentType, provider);
             // Substring match: a key that merely contains this one would also count as present.
-            var keyPairs = _objectCache.Any(kvp => kvp.Key.Contains(key));
-            return keyPairs;
+            return _objectCache.Any(kvp => kvp.Key.Contains(key));
         }
 
         /// <summary>
@@ -228,16 +226,16 @@ namespace AN.InstrumentManager.UI.Caching
         public void ClearCache()
         {
             // Cast to enumerable list if any
-            var cacheEnumerator = _objectCache.Select(i => i.Key).ToList();
+            var keys = _objectCache.Select(i => i.Key).ToList();
             // Keys are copied to a list first so removal does not change the collection being
             // enumerated.
-            if (cacheEnumerator.Any())
+            if (keys.Any())
             {
                 lock (_lockObject)
                 {
-                    foreach (var value in cacheEnumerator)
+                    foreach (var key in keys)
                     {
-                        _objectCache.Remove(value);
+                        _objectCache.Remove(key);
                     }
                     WriteCacheToFile();
                 }

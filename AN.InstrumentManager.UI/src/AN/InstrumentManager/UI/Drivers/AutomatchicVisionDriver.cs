@@ -51,7 +51,7 @@ namespace AN.InstrumentManager.UI.Drivers
 
         public event System.EventHandler<InstrumentEventArgs> Synchronize;
 
-        private readonly CancellationTokenSource _s = new CancellationTokenSource();
+        private readonly CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
 
         public AutomatchicVisionDriver()
         {
@@ -696,8 +696,8 @@ namespace AN.InstrumentManager.UI.Drivers
         public void Dispose()
         {
             // The token source is cancelled once, and is never disposed.
-            if (!_s.IsCancellationRequested)
-                _s.Cancel();
+            if (!_cancellationTokenSource.IsCancellationRequested)
+                _cancellationTokenSource.Cancel();
 
             if (_amvDriverInternal != null)
             {

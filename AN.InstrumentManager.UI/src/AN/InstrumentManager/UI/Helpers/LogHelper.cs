@@ -177,8 +177,7 @@ namespace AN.InstrumentManager.UI.Helpers
                 // The setter takes a full file path, but the getter returns only the directory of
                 // the first file appender. Reading back after a set gives the folder, not the file
                 // name.
-                var filePath = new FileInfo(fileName ?? throw new InvalidOperationException()).DirectoryName;
-                return filePath;
+                return new FileInfo(fileName ?? throw new InvalidOperationException()).DirectoryName;
             }
             set
             {
@@ -214,19 +213,18 @@ namespace AN.InstrumentManager.UI.Helpers
             // share one unguarded instance.
             if (InstrumentLog.ContainsKey(key))
             {
-                var temp = InstrumentLog[key];
+                var entries = InstrumentLog[key];
                 InstrumentLog.Remove(key);
-                temp.Add(value);
-                if (temp.Count > 250)
+                entries.Add(value);
+                if (entries.Count > 250)
                 {
-                    temp.RemoveAt(0);
+                    entries.RemoveAt(0);
                 }
-                InstrumentLog.Add(key, temp);
+                InstrumentLog.Add(key, entries);
             }
             else
             {
-                var temp = new List<string> { value };
-                InstrumentLog.Add(key, temp);
+                InstrumentLog.Add(key, new List<string> { value });
             }
         }
 

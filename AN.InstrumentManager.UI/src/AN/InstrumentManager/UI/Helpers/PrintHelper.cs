@@ -43,21 +43,21 @@ namespace AN.InstrumentManager.UI.Helpers
 					return;
 				}
 
-				var yesPrintFormatAvailable = false;
+				var printFormatAvailable = false;
 				PaperSize printFormatToSet = null;
 				// Paper is matched by exact PaperName. If no name matches, printing stops below.
 				foreach (PaperSize size in printDocument.PrinterSettings.PaperSizes)
 				{
 					if (size.PaperName == printFormat)
 					{
-						yesPrintFormatAvailable = true;
+						printFormatAvailable = true;
 						printFormatToSet = size;
 						break;
 					}
 				}
 
 				if (printFormat == null ||
-					!yesPrintFormatAvailable)
+					!printFormatAvailable)
 				{
 					string message = "You first need to set a valid print format";
 					logger.LogWarning(message);
@@ -338,10 +338,8 @@ namespace AN.InstrumentManager.UI.Helpers
 		private static void CommercialProductFormulaLabelHandler(
 			object sender,
 			PrintPageEventArgs args,
-			CommercialProductFormulaLabel lbl)
+			CommercialProductFormulaLabel label)
 		{
-			var label = lbl;
-
 			var x = args.MarginBounds.Left;
 			var y = args.MarginBounds.Top;
 			var printHeight = args.MarginBounds.Height - (2 * (int)args.PageSettings.HardMarginY);
@@ -404,27 +402,25 @@ namespace AN.InstrumentManager.UI.Helpers
 		private static void MixLabelHandler(
 			object sender,
 			PrintPageEventArgs args,
-			MixLabel lbl)
+			MixLabel label)
 		{
-			var label = lbl;
-
 			var printHeight = args.MarginBounds.Height - (2 * (int)args.PageSettings.HardMarginY);
 			var printWidth = args.MarginBounds.Width - (2 * (int)args.PageSettings.HardMarginX);
 
 			var brush = Brushes.Black;
 			var graphics = args.Graphics;
 			var nrOfLines = label.tonerPoured.Count + 4;
-			// The start size of 8 is below the minimum of 10, so the clamp returns 10 and the
-			// height check never lowers it.
-			int startSuggestionFontSize = 8;
-			int minFontSize = 10;
+			// Both limits start at 10: the height limit stops at 8, the width limit has no
+			// floor.
+			int minFontSize = 8;
+			int startFontSize = 10;
 			var fontFamily = "Tahoma";
 			var workOrderNumbers = CreateWorkOrderNumberString(label.WorkOrderNumbers);
 
 			var suggestionFontSize = Math.Min(
-				FindMaxFontSizeBasedOnHeight(graphics, fontFamily, startSuggestionFontSize, minFontSize,
+				FindMaxFontSizeBasedOnHeight(graphics, fontFamily, minFontSize, startFontSize,
 					FontStyle.Bold, printHeight, nrOfLines),
-				FindMaxFontSizeBasedOnWidth(graphics, fontFamily, minFontSize, FontStyle.Bold, printWidth,
+				FindMaxFontSizeBasedOnWidth(graphics, fontFamily, startFontSize, FontStyle.Bold, printWidth,
 					label.productline + "  $" + workOrderNumbers));
 
 			var regularBigFont = new Font(fontFamily, suggestionFontSize, FontStyle.Bold);
@@ -438,9 +434,9 @@ namespace AN.InstrumentManager.UI.Helpers
 
 
 			var tonersFontSize = Math.Min(
-				FindMaxFontSizeBasedOnHeight(graphics, fontFamily, minFontSize, FontStyle.Bold,
+				FindMaxFontSizeBasedOnHeight(graphics, fontFamily, startFontSize, FontStyle.Bold,
 				leftRemainderOfScreenRectangle.Height, label.tonerPoured.Count, .1f),
-				FindMaxFontSizeBasedOnWidth(graphics, fontFamily, minFontSize, FontStyle.Bold, printWidth,
+				FindMaxFontSizeBasedOnWidth(graphics, fontFamily, startFontSize, FontStyle.Bold, printWidth,
 					label.productline + "  $" + workOrderNumbers));
 
 			var tonersFont = new Font(fontFamily, tonersFontSize);
@@ -550,9 +546,8 @@ namespace AN.InstrumentManager.UI.Helpers
 		}
 
 
-		private static void DistributorLabelHandler(object sender, PrintPageEventArgs args, DistributorLabel lbl)
+		private static void DistributorLabelHandler(object sender, PrintPageEventArgs args, DistributorLabel label)
 		{
-			var label = lbl;
 			var leftAllignVar = args.MarginBounds.Left;
 			var topAllignVar = args.MarginBounds.Top;
 			var printWidth = args.MarginBounds.Width - (2 * (int)args.PageSettings.HardMarginX);
@@ -646,9 +641,8 @@ namespace AN.InstrumentManager.UI.Helpers
 		private static void CommercialProductMixLabelHandler(
 			object sender,
 			PrintPageEventArgs args,
-			CommercialProductMixLabel lbl)
+			CommercialProductMixLabel label)
 		{
-			var label = lbl;
 			var leftAllignVar = args.MarginBounds.Left;
 			var topAllignVar = args.MarginBounds.Top;
 			var printHeight = args.MarginBounds.Height - (2 * (int)args.PageSettings.HardMarginY);
@@ -705,9 +699,8 @@ namespace AN.InstrumentManager.UI.Helpers
 
 		}
 
-		private static void MixLiteLabelHandler(object sender, PrintPageEventArgs args, MixLiteLabel lbl)
+		private static void MixLiteLabelHandler(object sender, PrintPageEventArgs args, MixLiteLabel label)
 		{
-			var label = lbl;
 			var topAlignVar = args.MarginBounds.Top;
 			var printHeight = args.MarginBounds.Height - (2 * (int)args.PageSettings.HardMarginY);
 			var printWidth = args.MarginBounds.Width - (2 * (int)args.PageSettings.HardMarginX);
@@ -800,8 +793,7 @@ namespace AN.InstrumentManager.UI.Helpers
 
 		/// <summary>
 		/// Clamps the height-based result to minFontSize from below, so the text may then overflow
-		/// the height. The argument order here is (min, max), the reverse of the names used at the
-		/// call site.
+		/// the height.
 		/// </summary>
 		private static int FindMaxFontSizeBasedOnHeight(Graphics g, string fontFamily, int minFontSize, int maxFontSize, FontStyle fontStyle, float maxHeight, int nrOfRows)
 		{

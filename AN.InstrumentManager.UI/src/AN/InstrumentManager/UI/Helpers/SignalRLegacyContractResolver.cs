@@ -13,11 +13,11 @@ namespace AN.InstrumentManager.UI.Helpers
     public class SignalRLegacyContractResolver : IContractResolver
     {
         private readonly IContractResolver _camelCaseContractResolver;
-        private readonly IContractResolver _defaultContractSerializer;
+        private readonly IContractResolver _defaultContractResolver;
 
         public SignalRLegacyContractResolver()
         {
-            _defaultContractSerializer = new DefaultContractResolver();
+            _defaultContractResolver = new DefaultContractResolver();
             _camelCaseContractResolver = new CamelCasePropertyNamesContractResolver();
             AssembliesToInclude = new HashSet<Assembly>();
             TypesToInclude = new HashSet<Type>();
@@ -35,7 +35,7 @@ namespace AN.InstrumentManager.UI.Helpers
                 return _camelCaseContractResolver.ResolveContract(type);
             }
 
-            return _defaultContractSerializer.ResolveContract(type);
+            return _defaultContractResolver.ResolveContract(type);
         }
     }        
 }

@@ -147,7 +147,7 @@ namespace AN.InstrumentManager.UI.Helpers
 
         private static IHubContext GetHubContext()
         {
-            return (IHubContext)GlobalHost.ConnectionManager.GetHubContext<InstrumentManagerHub>();
+            return GlobalHost.ConnectionManager.GetHubContext<InstrumentManagerHub>();
         }
 
         #endregion

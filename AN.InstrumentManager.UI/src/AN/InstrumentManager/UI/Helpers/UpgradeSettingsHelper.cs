@@ -187,13 +187,13 @@ namespace AN.InstrumentManager.UI.Helpers
                 int bNumber;
                 // bNumber is assigned only when the first parse succeeds, which the && guarantees
                 // before it is read.
-                var first = int.TryParse(aVersion[i], out aNumber) && int.TryParse(bVersion[i], out bNumber)
+                var comparison = int.TryParse(aVersion[i], out aNumber) && int.TryParse(bVersion[i], out bNumber)
                     ? aNumber.CompareTo(bNumber)
                     : string.Compare(aVersion[i], bVersion[i], StringComparison.Ordinal);
-                if (first > 0)
+                if (comparison > 0)
                     return true;
 
-                if (first < 0)
+                if (comparison < 0)
                     return false;
 
             }

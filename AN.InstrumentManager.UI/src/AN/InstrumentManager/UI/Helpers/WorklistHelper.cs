@@ -209,7 +209,7 @@ namespace AN.InstrumentManager.UI.Helpers
         {
             logger.LogInfo("Start");
             var returnString = "";
-            var ok = true;
+            var failed = true;
             try
             {
                 if (worklist == null)
@@ -225,10 +225,10 @@ namespace AN.InstrumentManager.UI.Helpers
                     logger.LogError(ex.Message, ex);
                     throw ex;
                 }
-                // ok is cleared only when the push succeeded, so the finally block reports
-                // SyncState.Faulted only after an exception. The method returns !ok, which means
-                // true on success.
-                ok = false;
+                // failed is cleared only when the push succeeded, so the finally block reports
+                // SyncState.Faulted only after an exception. The method returns !failed, which
+                // means true on success.
+                failed = false;
             }
             catch (NoActiveInstrumentException)
             {
@@ -250,7 +250,7 @@ namespace AN.InstrumentManager.UI.Helpers
                 // The claim taken in the first GetWorklist overload is released here on every
                 // path, whether the push succeeds or fails.
                 InstrumentHelper.ReleaseInstrument(InstrumentManagerInfo.TrayUIAppName, instrument.SerialNumber);
-                if (ok)
+                if (failed)
                 {
                     try
                     {
@@ -264,7 +264,7 @@ namespace AN.InstrumentManager.UI.Helpers
                 }
             }
             logger.LogInfo("Finish");
-            return new Tuple<bool, string>(!ok, returnString);
+            return new Tuple<bool, string>(!failed, returnString);
         }
         #endregion
 
@@ -388,15 +388,13 @@ namespace AN.InstrumentManager.UI.Helpers
                 worklistId++;
                 worklistDesc++;
             }
-            var updatedWorklist = new Worklist
+            return new Worklist
             {
                 InstrumentID = worklist.InstrumentID,
                 WorklistName = worklist.WorklistName,
                 // Sort the list by record id
                 WorklistRecords = new List<WorklistRecord>(recordsList.Select(r => r).OrderBy(o => o.WorklistRecordID))
             };
-
-            return updatedWorklist;
         }
 
         private static Worklist GetWorklist(string caller, IInstrumentDriver instrumentDriver, ILogger logger, int retry = 1)

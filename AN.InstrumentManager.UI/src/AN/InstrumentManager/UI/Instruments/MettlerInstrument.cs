@@ -60,15 +60,15 @@ namespace AN.InstrumentManager.UI.Instruments
                 string version = string.Empty;
                 if (!string.IsNullOrEmpty(ScaleInfo.FirmwareVersion))
                 {
-                    var twoDigits = ScaleInfo.FirmwareVersion.ToCharArray();
-                    for (int i = 0; i < twoDigits.Length; i++)
+                    var characters = ScaleInfo.FirmwareVersion.ToCharArray();
+                    for (int i = 0; i < characters.Length; i++)
                     {
-                        version += twoDigits[i];
+                        version += characters[i];
                         // Inserts a dot after every second character, except after the last one.
                         // For example, "0123" gives "01.23", "012345" gives "01.23.45", and the
                         // odd-length "01234" gives "01.23.4". A null or empty version gives an
                         // empty string.
-                        if (i > 0 && i % 2 == 1 && i < twoDigits.Length - 1)
+                        if (i > 0 && i % 2 == 1 && i < characters.Length - 1)
                             version += ".";
                     }
                 }

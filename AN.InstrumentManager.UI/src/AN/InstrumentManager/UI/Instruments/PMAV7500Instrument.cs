@@ -476,7 +476,7 @@ namespace AN.InstrumentManager.UI.Instruments
                 Monitor.TryEnter(_syncLock, ref lockTaken);
                 if (lockTaken)
                 {
-                    // Only the PG button maps to an action (Next); all other buttons are ignored.
+                    // Only the Confirm button maps to an action (Next); all other buttons are ignored.
                     if (e.PressedButton == ScaleButton.Confirm)
                     {
                         this.ScaleActionReceived?.Invoke(this, new GenericEventArgs<MixActions>(MixActions.Next));

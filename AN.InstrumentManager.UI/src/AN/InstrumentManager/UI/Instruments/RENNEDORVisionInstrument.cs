@@ -243,8 +243,8 @@ namespace AN.InstrumentManager.UI.Instruments
             LogHelper.LogInfo("[rennedorVisionInstrument] <DeleteMix>", "start");
             int amount = 0;
 
-            var job = Scale.GetAllJobs();
-            foreach (var j in job.JobList)
+            var jobs = Scale.GetAllJobs();
+            foreach (var j in jobs.JobList)
             {
                 // Prefix matching also catches other mixes whose id starts with this one, e.g.
                 // "A1" matches "A172". StartsWith without a StringComparison uses the current

@@ -37,8 +37,8 @@ namespace AN.InstrumentManager.UI.Owin
         {
             if (!_running)
             {
-                var sthread = new Thread(RunServer);
-                sthread.Start();
+                var serverThread = new Thread(RunServer);
+                serverThread.Start();
             }
         }
 

@@ -27,9 +27,9 @@ namespace AN.InstrumentManager.UI.ViewModels
         /// </summary>
         public void InvalidateTranslationsLabels()
         {
-            var nameyBois = this.GetType().GetProperties().Select(p => p.Name);
+            var propertyNames = this.GetType().GetProperties().Select(p => p.Name);
 
-            foreach (var name in nameyBois)
+            foreach (var name in propertyNames)
                 RaisePropertyChanged(name);
         }
     }

@@ -88,8 +88,7 @@ namespace AN.InstrumentManager.UI.ViewModels
         public bool LoadLanguages()
         {
             IsBusy = true;
-            var instance = TranslationManager.Instance;
-            var availableLanguages = instance.GetAvailableLanguages();
+            var availableLanguages = TranslationManager.Instance.GetAvailableLanguages();
 
             // This tests the manager's Languages collection, not the result fetched above, so it
             // relies on GetAvailableLanguages having filled it.
@@ -143,8 +142,7 @@ namespace AN.InstrumentManager.UI.ViewModels
         /// </summary>
         public void ResetSelectedLanguage()
         {
-            Language selectedLanguage = Languages.FirstOrDefault(l => l.Code.ToLowerInvariant().Equals("en".ToLowerInvariant()));
-            SelectedLanguage = selectedLanguage;
+            SelectedLanguage = Languages.FirstOrDefault(l => l.Code.ToLowerInvariant().Equals("en".ToLowerInvariant()));
             Settings.Default.CurrentLocale = "en";
             Settings.Default.Save();
             TranslationManager.Instance.InitializeTranslation(Settings.Default.WebApiUrl, "en", false);

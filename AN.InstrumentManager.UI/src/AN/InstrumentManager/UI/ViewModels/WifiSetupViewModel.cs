@@ -10,12 +10,12 @@ namespace AN.InstrumentManager.UI.ViewModels
     public class WifiSetupViewModel : CommonViewModel
     {
         #region Public Properties
-        private LegalTexts _text;
+        private LegalTexts _legalTexts;
         /// <summary>
         /// The legal texts are deserialised on first access and then kept for the lifetime of the
         /// instance.
         /// </summary>
-        public LegalTexts LegalTexts => _text ?? (_text = LegalTexts.DeSerialize());
+        public LegalTexts LegalTexts => _legalTexts ?? (_legalTexts = LegalTexts.DeSerialize());
         public string SubTitle { get; set; }
         #endregion
         public string WindowTitle => TranslationManager.Translate(TranslationKeys.WifiSetupWindowTitle);

@@ -123,9 +123,9 @@ namespace AN.InstrumentManager.UI.Views
             CmbFormat.IsEnabled = true;
             // Clearing first keeps formats from a previous printer out of the list.
             CmbFormat.Items.Clear();
-            foreach (PaperSize printer in ps)
+            foreach (PaperSize paperSize in ps)
             {
-                var name = printer.PaperName;
+                var name = paperSize.PaperName;
                 CmbFormat.Items.Add(name);
                 // The saved format is selected only when this printer offers a paper size with
                 // that exact name.

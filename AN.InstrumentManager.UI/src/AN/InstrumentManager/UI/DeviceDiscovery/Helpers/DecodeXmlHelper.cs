@@ -25,7 +25,7 @@ namespace AN.InstrumentManager.UI.DeviceDiscovery.Helpers
 
                 // Every device field is optional; a description without a device element still
                 // gives an abstraction with only UrlBase and XmlLocation set.
-                var deviceAbstraction = new DeviceAbstraction()
+                return new DeviceAbstraction()
                 {
                     UrlBase = new Uri(xml.URLBase?.Value),
                     DeviceFriendlyName = xml.device?.friendlyName?.Value,
@@ -35,8 +35,6 @@ namespace AN.InstrumentManager.UI.DeviceDiscovery.Helpers
                     DeviceSerialNumber = xml?.device?.serialNumber?.Value,
                     XmlLocation = xmlLocation
                 };
-
-                return deviceAbstraction;
             }
         }
     }

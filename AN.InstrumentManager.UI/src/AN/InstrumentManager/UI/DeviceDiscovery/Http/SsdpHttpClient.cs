@@ -45,8 +45,7 @@ namespace AN.InstrumentManager.UI.DeviceDiscovery.Http
                     // A successful response was received, convert it to a string
                     byte[] buffer = await response.Content.ReadAsByteArrayAsync();
                     // The body is always decoded as UTF-8, whatever charset the response declares.
-                    var xml = Encoding.UTF8.GetString(buffer);
-                    return xml;
+                    return Encoding.UTF8.GetString(buffer);
                 }
             }
             catch

@@ -176,7 +176,7 @@ namespace AN.InstrumentManager.UI.DeviceDiscovery.Udp
             _listeningThread.Start();
 
             // Set up destination address
-            IPAddress broadcast = IPAddress.Parse(MulticastAddress);
+            IPAddress multicastGroup = IPAddress.Parse(MulticastAddress);
 
             // Convert request details to byte array
             byte[] sendbuf = Encoding.ASCII.GetBytes(GetRequestBody());
@@ -184,7 +184,7 @@ namespace AN.InstrumentManager.UI.DeviceDiscovery.Udp
             // Send request
             foreach (var adapter in getNetworkInterfaces())
             {
-                IPEndPoint ep = new IPEndPoint(broadcast, SsdpPort);
+                IPEndPoint ep = new IPEndPoint(multicastGroup, SsdpPort);
                 // The multicast interface option takes the adapter index in network byte order,
                 // which is why HostToNetworkOrder is used.
                 _socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, IPAddress.HostToNetworkOrder(adapter.Index));

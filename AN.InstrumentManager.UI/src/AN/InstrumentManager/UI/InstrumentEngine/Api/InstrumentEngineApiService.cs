@@ -27,23 +27,23 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Api
             this._instrumentEngine = instrumentEngine;
             // Updates and clears both raise the same OnInstrumentsUpdated, so subscribers cannot
             // tell them apart and must re-query GetDrivers.
-            this._instrumentEngine.OnInstrumentsUpdated += (Action)this.InstrumentsUpdated;
-            this._instrumentEngine.OnInstrumentsCleared += (Action)this.InstrumentsUpdated;
+            this._instrumentEngine.OnInstrumentsUpdated += this.InstrumentsUpdated;
+            this._instrumentEngine.OnInstrumentsCleared += this.InstrumentsUpdated;
         }
 
         public IEnumerable<Driver> GetDrivers(IEnumerable<InstrumentType> supportedInstrumentTypes)
         {
             List<Driver> driverList = new List<Driver>();
-            using (IEnumerator<IInstrumentDriver> enumerator = ((IEnumerable<IInstrumentDriver>)((IEnumerable<IInstrumentDriver>)this._instrumentEngine.GetDrivers()).Where<IInstrumentDriver>((Func<IInstrumentDriver, bool>)(d => ((IEnumerable<InstrumentType>)supportedInstrumentTypes).Contains<InstrumentType>(d.InstrumentType)))).Where<IInstrumentDriver>((Func<IInstrumentDriver, bool>)(d =>
+            using (IEnumerator<IInstrumentDriver> enumerator = this._instrumentEngine.GetDrivers().Where(d => supportedInstrumentTypes.Contains(d.InstrumentType)).Where(d =>
        {
          IList<IInstrument> instruments = d.Instruments;
-         return instruments != null && ((IEnumerable<IInstrument>)instruments).Any<IInstrument>();
-       })).GetEnumerator())
+         return instruments != null && instruments.Any();
+       }).GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
                     IInstrumentDriver driver = enumerator.Current;
-                    List<JsonInstrument> list = ((IEnumerable<IInstrument>)(driver.Instruments ?? (IList<IInstrument>)new List<IInstrument>())).Where<IInstrument>((Func<IInstrument, bool>)(c => c.IsConnected)).FilterBySerialNumber().Select<IInstrument, JsonInstrument>((Func<IInstrument, JsonInstrument>)(instrument =>
+                    List<JsonInstrument> list = (driver.Instruments ?? new List<IInstrument>()).Where(c => c.IsConnected).FilterBySerialNumber().Select(instrument =>
                   {
                         JsonInstrument jsonInstrument = new JsonInstrument()
                         {
@@ -59,37 +59,33 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Api
                         // The worklist flag is looked up by the instrument's own type, so
                         // instruments of the same type all report the same value.
                         jsonInstrument.WorklistPresent = IMCache.Cache.HasWorklist(instrument.InstrumentType, CacheKeys.WorklistInstrument);
-                        IMixInstrumentV2 mixInstrumentV2 = (object)instrument as IMixInstrumentV2;
-                        JsonInstrument jsonInstrument1 = jsonInstrument;
-                        Decimal? nullable1;
+                        IMixInstrumentV2 mixInstrumentV2 = instrument as IMixInstrumentV2;
+                        Decimal? maximumWeight;
                         // Only IMixInstrumentV2 instruments report a maximum weight; for all
                         // others it stays null.
                         if (mixInstrumentV2 == null)
                         {
-                            Decimal? nullable2 = new Decimal?();
-                            nullable1 = nullable2;
+                            maximumWeight = new Decimal?();
                         }
                         else
-                            nullable1 = mixInstrumentV2.MaximumWeight;
-                        Decimal? nullable3 = nullable1;
-                        jsonInstrument1.MaximumWeight = nullable3;
+                            maximumWeight = mixInstrumentV2.MaximumWeight;
+                        jsonInstrument.MaximumWeight = maximumWeight;
                         return jsonInstrument;
-                    })).ToList<JsonInstrument>();
+                    }).ToList();
                     // Drivers whose instruments are all disconnected are left out, so an empty
                     // result means no connected instrument of the requested types.
-                    if (((IEnumerable<JsonInstrument>)list).Any<JsonInstrument>())
+                    if (list.Any())
                     {
-                        Driver driver1 = new Driver()
+                        driverList.Add(new Driver()
                         {
                             DisplayName = driver.DisplayName,
                             Name = driver.InstrumentType.GetNameString(),
                             Instruments = list
-                        };
-                        driverList.Add(driver1);
+                        });
                     }
                 }
             }
-            return (IEnumerable<Driver>)driverList;
+            return driverList;
         }
 
         public void ReloadDrivers()
@@ -129,8 +125,8 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Api
             // finalizer path leaves the engine untouched.
             if (disposing)
             {
-                this._instrumentEngine.OnInstrumentsUpdated -= (Action)this.InstrumentsUpdated;
-                this._instrumentEngine.OnInstrumentsCleared -= (Action)this.InstrumentsUpdated;
+                this._instrumentEngine.OnInstrumentsUpdated -= this.InstrumentsUpdated;
+                this._instrumentEngine.OnInstrumentsCleared -= this.InstrumentsUpdated;
             }
             this._disposed = true;
         }
@@ -138,7 +134,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Api
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize((object)this);
+            GC.SuppressFinalize(this);
         }
 
         ~InstrumentEngineApiService()

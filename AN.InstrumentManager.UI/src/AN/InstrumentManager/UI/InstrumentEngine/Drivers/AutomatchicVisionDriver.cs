@@ -36,7 +36,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
         public static string Driver = "AutomatchicVision driver";
         private readonly IList<AutomatchicVisionConnection> _amvConnections = new List<AutomatchicVisionConnection>();
         private readonly AutomatchicVision _amvDriverInternal;
-        private readonly CancellationTokenSource _s = new CancellationTokenSource();
+        private readonly CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
         private readonly ILogger _logger;
         private IInstrument _activeInstrument;
         /// <summary>
@@ -155,7 +155,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
             IInstrument connectedInstrument;
             // The active id is read before the lock, so the same instrument can be made active
             // again after the reset below.
-            var newActiveInstrument = ActiveInstrument?.Id;
+            var previousActiveInstrumentId = ActiveInstrument?.Id;
 
             if (ccEventArgs.Connected)
             {
@@ -171,7 +171,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
                     connectedInstrument = new AutomatchicVisionInstrument(ccEventArgs.Connection, true, this);
                     // A missing state report counts as idle, so the instrument is still added.
                     systemState = ccEventArgs.SystemStateInfo?.SystemSubstate ?? EnumSystemSubstate.DEVICE_IDLE;
-                    SetActiveInstrument(newActiveInstrument);
+                    SetActiveInstrument(previousActiveInstrumentId);
                 }
                 _logger.LogInfo($"Connection state changed for device {ccEventArgs.Connection.SerialNumber} to {systemState}", ccEventArgs.Connection);
 
@@ -241,12 +241,11 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
                 }
 
 
-                var changedInstrument = detachedInstrument;
-                changedInstrument.IsActive = false;
-                changedInstrument.IsConnected = false;
+                detachedInstrument.IsActive = false;
+                detachedInstrument.IsConnected = false;
                 // The instrument is released by serial number with an empty first argument.
                 InstrumentHelper.ReleaseInstrument("", detachedInstrument.SerialNumber);
-                ConnectionChanged?.Invoke(this, new InstrumentEventArgs { Instrument = changedInstrument, InstrumentDriver = this });
+                ConnectionChanged?.Invoke(this, new InstrumentEventArgs { Instrument = detachedInstrument, InstrumentDriver = this });
             }
 
 

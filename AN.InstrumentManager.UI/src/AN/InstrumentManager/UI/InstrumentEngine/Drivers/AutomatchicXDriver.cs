@@ -108,13 +108,13 @@ public class AutomatchicXDriver : ISpectroDriver, IDisposable
 
                 // This is a fresh wrapper flagged inactive and disconnected, so listeners see the
                 // lost instrument's final state.
-                var connectedDevice = new AutomatchicX(instrument, this)
+                var removedDevice = new AutomatchicX(instrument, this)
                 {
                     IsActive = false,
                     IsConnected = false
                 };
 
-                InvokeConnectionChanged(new ConnectionChangedEventArgs(connectedDevice, false));
+                InvokeConnectionChanged(new ConnectionChangedEventArgs(removedDevice, false));
             }
         }
     }

@@ -202,8 +202,8 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
                     throw new SyncWorklistException("Worklist could not be transferred to device with id: " + Id + " and serial: " + SerialNumber);
                 }
 
-                // Done is set only after the transfer reports success; any failure above falls
-                // through to the catch, which sets Error.
+                // Completed is set only after the transfer reports success; any failure above falls
+                // through to the catch, which sets Faulted.
                 SetSyncState(SyncState.Completed);
 
                 var measurements = new Worklist
@@ -214,14 +214,12 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
                     WorklistRecords = currentWorklist.WorklistRecords.Where(x => x.Measured).ToList()
                 };
 
-                var result = new SyncWorklistData
+                return new SyncWorklistData
                 {
                     SerialNumber = SerialNumber,
                     InstrumentType = InstrumentType.ToString(),
                     Worklist = measurements
                 };
-
-                return result;
             }
             catch
             {

@@ -143,7 +143,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
                         // Descriptions longer than the RENNEDOR code limit of 8 characters go in
                         // ColorDescription with no ColorCode, so the scale never receives an
                         // over-long code.
-                        var isTonerDescriptionSentAsColorCode = component.Description.Length > MaxRennedorTonerCodeLength;
+                        var isDescriptionTooLongForColorCode = component.Description.Length > MaxRennedorTonerCodeLength;
 
                         // Amounts below 0.10 are raised to 0.10, e.g. 0.04 and 0.06 both become 0.1.
                         // This changes the component itself, not only the job.
@@ -154,8 +154,8 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
 
                         var jobComponent = new JobComponent
                         {
-                            ColorCode = isTonerDescriptionSentAsColorCode ? null : component.Description,
-                            ColorDescription = isTonerDescriptionSentAsColorCode ? component.Description : component.TonerDescription,
+                            ColorCode = isDescriptionTooLongForColorCode ? null : component.Description,
+                            ColorDescription = isDescriptionTooLongForColorCode ? component.Description : component.TonerDescription,
                             TargetWeight = component.DesiredAmount,
                             Tolerance = 0.05 * component.DesiredAmount
                         };
@@ -206,9 +206,7 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Instruments
 
         internal ResultInfo Sync(SyncRequest request)
         {
-            var results = Scale.GetAllJobResults();
-
-            return results;
+            return Scale.GetAllJobResults();
         }
 
         public int DeleteMix(string mixLogId, int layerDisplayNumber)

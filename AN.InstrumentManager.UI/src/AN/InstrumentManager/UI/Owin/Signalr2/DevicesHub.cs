@@ -77,12 +77,12 @@ namespace AN.InstrumentManager.UI.Owin.Signalr2
 
         public static void Activate()
         {
-            _instrumentEngineApiService.OnInstrumentsUpdated += InstrumentDriverHelperOnOnInstrumentsUpdated;
+            _instrumentEngineApiService.OnInstrumentsUpdated += InstrumentEngineApiServiceOnInstrumentsUpdated;
         }
 
         public static void Deactivate()
         {
-            _instrumentEngineApiService.OnInstrumentsUpdated -= InstrumentDriverHelperOnOnInstrumentsUpdated;
+            _instrumentEngineApiService.OnInstrumentsUpdated -= InstrumentEngineApiServiceOnInstrumentsUpdated;
         }
 
         public static IEnumerable<Common.DataEntities.Driver> GetDrivers(IEnumerable<InstrumentType> supportedInstrumentTypes) => _instrumentEngineApiService?.GetDrivers(supportedInstrumentTypes) ?? System.Array.Empty<Common.DataEntities.Driver>();
@@ -90,7 +90,7 @@ namespace AN.InstrumentManager.UI.Owin.Signalr2
 
         #region Private Methods
 
-        private static void InstrumentDriverHelperOnOnInstrumentsUpdated()
+        private static void InstrumentEngineApiServiceOnInstrumentsUpdated()
         {
             DevicesHub.RefreshDevicesForAllClients();
         }

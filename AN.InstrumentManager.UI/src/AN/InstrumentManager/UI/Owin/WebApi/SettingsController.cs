@@ -38,9 +38,7 @@ namespace AN.InstrumentManager.UI.Owin.WebApi
         [HttpPatch]
         public async Task<IHttpActionResult> PatchSettings([FromBody] JObject patch)
         {
-            var settings = _settings;
-
-            var settingsModel = JObject.FromObject(SettingsMapper.ToSettingsApiModel(settings, await _storeManager.GetStoreAsync()));
+            var settingsModel = JObject.FromObject(SettingsMapper.ToSettingsApiModel(_settings, await _storeManager.GetStoreAsync()));
 
             var result =  (JObject)settingsModel.DeepClone();
             result.Merge(patch, new JsonMergeSettings{

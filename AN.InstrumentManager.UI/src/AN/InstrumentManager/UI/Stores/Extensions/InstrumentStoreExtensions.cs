@@ -21,8 +21,8 @@ namespace AN.InstrumentManager.UI.Stores.Extensions
             // Get explicitly defined tcp address connections.
             foreach (var rennedorVisionConnection in instrumentStore.RennedorVisionConnections)
             {
-                // Throws when a connection has no matching named scale, since FirstOrDefault then
-                // returns null before Name is read.
+                // ScaleNames is a struct, so a connection with no matching named scale gets the
+                // default entry from FirstOrDefault and a null Name.
                 var name = namedScales
                     .FirstOrDefault(x => x.Id != null && x.Id == rennedorVisionConnection.Id).Name;
 

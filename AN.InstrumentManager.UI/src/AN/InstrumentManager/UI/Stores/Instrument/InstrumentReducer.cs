@@ -111,8 +111,8 @@ namespace AN.InstrumentManager.UI.Stores.Instrument
         internal static Store RenameRennedorConnectionHandler(object action, Store store)
         {
             if (!(action is RenameRennedorConnectionAction rennedorConnectionAction)) return store;
-            // FirstOrDefault yields null when no scale has this serial, and reading SerialNumber
-            // from it then throws before the null check.
+            // ScaleNames is a struct, so when no scale has this serial FirstOrDefault yields a
+            // default entry whose SerialNumber is null, and the store is returned unchanged.
             var serialNumber = store.InstrumentStore.NamedScales
                 .FirstOrDefault(c => c.SerialNumber == rennedorConnectionAction.SerialNumber).SerialNumber;
 

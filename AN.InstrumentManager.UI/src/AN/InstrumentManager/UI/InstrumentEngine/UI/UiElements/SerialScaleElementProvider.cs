@@ -79,8 +79,8 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.UI.UiElements
 
         private void ComPortSetup()
         {
-            var browser = new ComPortSetup(_mixDeviceDriver, _logger);
-            var result = browser.ShowDialog();
+            var comPortDialog = new ComPortSetup(_mixDeviceDriver, _logger);
+            var result = comPortDialog.ShowDialog();
 
             // ShowDialog returns a nullable bool; settings change only when the dialog was
             // confirmed with true, so a cancel or close leaves every setting as it was.
@@ -89,8 +89,8 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.UI.UiElements
                 // Cleared first so a confirmed choice of a real port turns off disconnected mode
                 // left over from an earlier choice.
                 Settings.Default.UseDisconnectedScale = false;
-                var rennedorComPort = browser.CmbPorts.SelectedItem as ComDevice;
-                var scaleBrand = browser.CmdScaleBrand.SelectedItem as string;
+                var rennedorComPort = comPortDialog.CmbPorts.SelectedItem as ComDevice;
+                var scaleBrand = comPortDialog.CmdScaleBrand.SelectedItem as string;
                 // A null brand, meaning nothing selected or a non-string item, keeps the
                 // previously saved brand.
                 if (scaleBrand != null)
