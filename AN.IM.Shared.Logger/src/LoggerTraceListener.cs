@@ -20,10 +20,10 @@ namespace AN.IM.Shared.Logger
             // Null or empty text is dropped, so no blank log entries are written.
             if (!string.IsNullOrEmpty(message))
             {
-                // Event id 42069 and category 1 are fixed for every trace message.
+                // Event id Logger.Event_ID and category 1 are fixed for every trace message.
                 _logger.WriteLogEntry(System.Diagnostics.EventLogEntryType.Information,
                    message,
-                   42069,
+                   Logger.Event_ID,
                    1,
                    null,
                    null,
@@ -37,7 +37,7 @@ namespace AN.IM.Shared.Logger
             {
                 _logger.WriteLogEntry(System.Diagnostics.EventLogEntryType.Information,
                     message,
-                    42069,
+                    Logger.Event_ID,
                     1,
                     null,
                     null,

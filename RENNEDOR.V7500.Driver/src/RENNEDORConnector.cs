@@ -192,15 +192,15 @@ namespace RENNEDOR.V7500.Driver
         /// </summary>
         public void SetTargetWeight(string targetWeight)
         {
-            double currentwWeight = 0;
+            double currentWeight = 0;
             // Parsed with the calling thread's culture. The scale loop sets invariant culture,
             // which matches the "F" string it passes in.
             double valueToSet = double.Parse(targetWeight);
             Command("TP;W;0.0");
             var split = Command("W").Split(';');
             if (split.Length == 4)
-                currentwWeight = double.Parse(split[2]);
-            Command("TP;W;" + (currentwWeight + valueToSet).ToString("F1"));
+                currentWeight = double.Parse(split[2]);
+            Command("TP;W;" + (currentWeight + valueToSet).ToString("F1"));
         }
 
         #endregion Api

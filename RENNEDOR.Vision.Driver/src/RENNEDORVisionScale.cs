@@ -148,7 +148,7 @@ namespace RENNEDOR.Vision.Driver
         public Result GetJobResult(string id)
         {
             Result result = null;
-            var results = GetAllJobResults().Results.Where(result2 => result2.Id == id);
+            var results = GetAllJobResults().Results.Where(jobResult => jobResult.Id == id);
             foreach (var item in results)
             {
                 result = item;

@@ -27,8 +27,7 @@ namespace AN.InstrumentManager.Common.LegalText
             var stream = ResourceHelper.LegalTexts;
             var serializer = new XmlSerializer(typeof(LegalTexts));
 
-            var loaded = (LegalTexts)serializer.Deserialize(stream);
-            return loaded;
+            return (LegalTexts)serializer.Deserialize(stream);
         }
     }
 

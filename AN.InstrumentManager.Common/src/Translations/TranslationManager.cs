@@ -151,9 +151,9 @@ namespace AN.InstrumentManager.Common.Translations
             var path = Path.Combine(appDataPath, "bin/Resources", string.Format(TRANSLATION_FILE, locale));
             var defaultPath = Path.Combine(appDataPath, "bin/Resources", string.Format(TRANSLATION_FILE, DEFAULT_LOCALE));
             // Always load the default translations to ensure translations are always complete
-            var stream = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("AN.InstrumentManager.Common.Resources.UITranslations.default.json"));
-            var items = stream.ReadToEnd();
-            DefaultTranslations = Translation.FromJson(items);
+            var reader = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("AN.InstrumentManager.Common.Resources.UITranslations.default.json"));
+            var defaultJson = reader.ReadToEnd();
+            DefaultTranslations = Translation.FromJson(defaultJson);
 
             // A missing cache file forces a download, so the first start in a locale needs the web
             // service.

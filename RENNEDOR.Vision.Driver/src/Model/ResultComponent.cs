@@ -6,13 +6,13 @@ namespace RENNEDOR.Vision.Driver.Model
     [JsonObject(Title = JsonConstants.Component)]
     public class ResultComponent
     {
+        [JsonProperty("C")]
+        public string ColorCode { get; set; }
+
         /// <summary>
         /// The W key reuses the name of the target weight in JobComponent, but here it holds the
         /// weighed amount.
         /// </summary>
-        [JsonProperty("C")]
-        public string ColorCode { get; set; }
-
         [JsonProperty("W")]
         public double ActualWeigth { get; set; }
 

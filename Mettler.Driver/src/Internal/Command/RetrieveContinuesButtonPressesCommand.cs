@@ -62,7 +62,7 @@ namespace Mettler.Driver.Internal.Command
 
                 // Parse "Down" key
                 case "K C 3":
-                    // The "Down" key is reported as ReverseTare.
+                    // The "Down" key is reported as Next.
                     ButtonPressed?.Invoke(this, new ButtonPressedEventArgs(ScaleButton.Next));
                     break;
 
