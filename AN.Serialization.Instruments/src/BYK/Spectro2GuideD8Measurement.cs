@@ -62,9 +62,7 @@ namespace AN.Serialization.Instruments.BYK
             // which keeps at most one entry per setting.
             foreach (var current in Reflections ?? new List<ReflectionInfo>())
             {
-                if (!(System.Convert.ToString(current.Tag) == string.Format("{0}", specularComponentSetting)
-                    || (current.Tag is int && current.Tag == (int)specularComponentSetting)
-                    || (current.Tag is long && current.Tag == (long)specularComponentSetting)))
+                if (!current.IsTaggedAs(specularComponentSetting))
                 {
                     updatedReflections.Add(current);
                 }
@@ -90,9 +88,7 @@ namespace AN.Serialization.Instruments.BYK
 
             // A tag counts as a match when its text equals the setting name, or when it is an int
             // or long equal to the enum value.
-            var reflection = Reflections.FirstOrDefault(r => System.Convert.ToString(r.Tag) == string.Format("{0}", specularComponentSetting)
-                || (r.Tag is int && r.Tag == (int)specularComponentSetting)
-                || (r.Tag is long && r.Tag == (long)specularComponentSetting));
+            var reflection = Reflections.FirstOrDefault(r => r.IsTaggedAs(specularComponentSetting));
 
             // For the Included setting, an untagged reflection is used when no tagged match
             // exists.

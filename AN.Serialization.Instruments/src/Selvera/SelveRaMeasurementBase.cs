@@ -146,9 +146,7 @@ namespace AN.Serialization.Instruments.Selvera
             // remains per mode after the add.
             foreach (var r in Reflections ?? new List<ReflectionInfo>())
             {
-                if (!(System.Convert.ToString(r.Tag) == String.Format("{0}", specularComponentSetting)
-                    || (r.Tag is int && r.Tag == (int)specularComponentSetting)
-                    || (r.Tag is long && r.Tag == (long)specularComponentSetting)))
+                if (!r.IsTaggedAs(specularComponentSetting))
                 {
                     reflections.Add(r);
                 }
@@ -177,9 +175,7 @@ namespace AN.Serialization.Instruments.Selvera
 
             // Tags may come back as text or, after deserialization, as int or long, so all three
             // forms are matched against the enum.
-            var result = Reflections.FirstOrDefault(r => System.Convert.ToString(r.Tag) == String.Format("{0}", specularComponentSetting)
-                || (r.Tag is int && r.Tag == (int)specularComponentSetting)
-                || (r.Tag is long && r.Tag == (long)specularComponentSetting));
+            var result = Reflections.FirstOrDefault(r => r.IsTaggedAs(specularComponentSetting));
             // Used only when no tagged match exists; an untagged reading is treated as the
             // Included one.
             if (result == null && specularComponentSetting == Enums.SpecularComponentSetting.Included)

@@ -121,7 +121,7 @@ namespace AN.Serialization.Instruments.XRite
             {
                 // Drops any existing curve with the same tag so each mode holds at most one
                 // reflection.
-                if (!(System.Convert.ToString(r.Tag) == string.Format("{0}", specularComponentSetting) || (r.Tag is int && r.Tag == (int) specularComponentSetting) || (r.Tag is long && r.Tag == (long) specularComponentSetting)))
+                if (!r.IsTaggedAs(specularComponentSetting))
                 {
                     newReflections.Add(r);
                 }
@@ -151,9 +151,7 @@ namespace AN.Serialization.Instruments.XRite
 
             // Tags may come back as text or as a boxed int or long after deserialization, so all
             // three forms match.
-            ReflectionInfo reflection = Reflections.FirstOrDefault((r) =>
-                System.Convert.ToString(r.Tag) == string.Format("{0}", specularComponentSetting) || (r.Tag is int && r.Tag == (int) specularComponentSetting) || (r.Tag is long && r.Tag == (long) specularComponentSetting)
-            );
+            ReflectionInfo reflection = Reflections.FirstOrDefault((r) => r.IsTaggedAs(specularComponentSetting));
 
             if (reflection == null && specularComponentSetting == Enums.SpecularComponentSetting.Included)
             {
