@@ -108,6 +108,16 @@ namespace AN.InstrumentManager.UI.Tests
                 // A manual connection is renamed through Edit only.
                 await Assert.ThrowsAsync<NotSupportedException>(() => driver.RenameInstrument(id.ToString(), "X"));
 
+                // The connected scale stays chosen when another one fails to answer, and the driver
+                // moves off a chosen scale only when it is not connected.
+                await driver.AddManualDevice("Dead", "127.0.0.1:9");
+                driver.GetInstruments();
+                Assert.Same(instrument, driver.ActiveInstrument);
+                driver.SetActiveInstrument(driver.Instruments.Single(i => i.Name == "Dead").Id);
+                driver.GetInstruments();
+                Assert.True(driver.ActiveInstrument.IsConnected);
+                await driver.DeleteManualDevice(Guid.Parse(driver.Instruments.Single(i => i.Name == "Dead").Id));
+
                 // After a restart the driver builds it again from the store file.
                 using (var restarted = new RENNEDORVisionDriver(_program.Logger))
                 {

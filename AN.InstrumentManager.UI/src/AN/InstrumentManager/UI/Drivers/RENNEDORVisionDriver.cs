@@ -146,9 +146,10 @@ namespace AN.InstrumentManager.UI.Drivers
 			LogHelper.LogInfo("[rennedorVisionDriver] <Instrument_OnDisconnected>", "start");
 			(sender as RENNEDORVisionInstrument)?.Dispose();
 
-			// Cleared on any instrument's disconnect, even one that was not active. GetInstruments
-			// picks a connected one again later.
-			this.ActiveInstrument = null;
+			// Cleared only when the active instrument disconnects. GetInstruments picks a connected
+			// one again later.
+			if (this.ActiveInstrument == sender)
+				this.ActiveInstrument = null;
 
 			this.ConnectionChanged?.Invoke(this, new CommonEventArgs.InstrumentEventArgs { Instrument = null, InstrumentDriver = this });
 

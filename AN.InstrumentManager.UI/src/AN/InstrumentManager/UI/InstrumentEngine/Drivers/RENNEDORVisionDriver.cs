@@ -196,9 +196,9 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
             _logger.LogInfo("Start");
 
             (sender as RENNEDORVisionInstrument)?.Dispose();
-            // Cleared whichever instrument raised the event, not only when the sender was the
-            // active one.
-            ActiveInstrument = null;
+            // Cleared only when the instrument that raised the event is the active one.
+            if (ActiveInstrument == sender)
+                ActiveInstrument = null;
 
             ConnectionChanged?.Invoke(this, new InstrumentEventArgs { Instrument = null, InstrumentDriver = this });
 
@@ -346,11 +346,10 @@ namespace AN.InstrumentManager.UI.InstrumentEngine.Drivers
 
         public int GetInstruments()
         {
-            // Only when the active instrument is connected is it replaced by the first connected
-            // instrument in list order. That may be a different instrument. A null or disconnected
-            // active instrument is left unchanged.
-            if (ActiveInstrument != null &&
-                ActiveInstrument.IsConnected)
+            // A null or disconnected active instrument is replaced by the first connected
+            // instrument in list order. A connected active instrument is left unchanged.
+            if (ActiveInstrument == null ||
+                !ActiveInstrument.IsConnected)
             {
                 ActiveInstrument = Instruments.FirstOrDefault(i => i.IsConnected);
             }
