@@ -115,10 +115,6 @@ namespace AN.InstrumentManager.UI.Helpers
                 catch (Exception e)
                 {
                     Console.WriteLine(e);
-                    // A telemetry failure is rethrown after the exception text is already in the
-                    // log, so LogError and LogFatal can throw to their caller when
-                    // TelemetryEnabled is true.
-                    throw;
                 }
             }
         }
