@@ -113,10 +113,11 @@ namespace AN.InstrumentManager.UI.Tests
                 await driver.AddManualDevice("Dead", "127.0.0.1:9");
                 driver.GetInstruments();
                 Assert.Same(instrument, driver.ActiveInstrument);
-                driver.SetActiveInstrument(driver.Instruments.Single(i => i.Name == "Dead").Id);
+                var deadId = driver.Instruments.Single(i => i.Name == "Dead").Id;
+                driver.SetActiveInstrument(deadId);
                 driver.GetInstruments();
                 Assert.True(driver.ActiveInstrument.IsConnected);
-                await driver.DeleteManualDevice(Guid.Parse(driver.Instruments.Single(i => i.Name == "Dead").Id));
+                await driver.DeleteManualDevice(Guid.Parse(deadId));
 
                 // After a restart the driver builds it again from the store file.
                 using (var restarted = new RENNEDORVisionDriver(_program.Logger))
